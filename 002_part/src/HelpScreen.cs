@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behavior of its own beyond MenuScreen.
+/// </summary>
+public class HelpScreen : MenuScreen
+{
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class PlayerStart:FriendlyStart
+{
+	
+	public Vector3 GetPlayerStartLoc()
+	{
+		return GetStartLoc();
+	}
+	
+	public Quaternion GetPlayerStartRotation()
+	{
+		return GetStartRotation();
+	}
+}

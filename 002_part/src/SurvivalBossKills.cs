@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Saved under this class name, so renaming it loses progress.
+/// </summary>
+[AddComponentMenu("LORDAVIA/TordeRio Elite/Achievements/Survival/Bosses Killed")]
+public class SurvivalBossKills : AchievementBase
+{
+	public override System.Type GetMyType ()
+	{
+		return GetType();
+	}
+}
