@@ -2307,7 +2307,7 @@ public class AI_Base : FigureBase
 		}
 	}
 	
-	public bool IgnoreDamage
+	public override bool IgnoreDamage
 	{
 		get
 		{

@@ -1277,7 +1277,7 @@ public class ArenaManager : MonoBehaviour
 		{
 			power.m_effectManager.SkipActivationEffects = true;
 			power.ActivateType = SpecialPowerBase.Type.PERM_PASSIVE;
-			power.Activate(fbTarget.gameObject);
+			power.Activate(fbTarget.gameObject, null);
 		}
 		else
 		{
@@ -1317,7 +1317,7 @@ public class ArenaManager : MonoBehaviour
             pWavePower.IncreaseExistingBuffs(m_shWavePowerLoopCount);
             pWavePower.m_effectManager.SkipActivationEffects = true;
             pWavePower.ActivateType = SpecialPowerBase.Type.PERM_PASSIVE;
-            pWavePower.Activate(fbTarget.gameObject);
+            pWavePower.Activate(fbTarget.gameObject, null);
 		}
 		else
 		{

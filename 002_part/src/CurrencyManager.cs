@@ -55,8 +55,8 @@ public class CurrencyManager
             m_iSoftMoney = 0;
         }
         string sMoneyKey = SOFT_MONEY;
-        // DC and Unknown use the bare "currency.soft" key; other universes append ".Universe".
-        if ( currencyProperty != FigureInfo.UniverseType.DC && currencyProperty != FigureInfo.UniverseType.Unknown )
+        // DC and NONE use the bare "currency.soft" key; other universes append ".Universe".
+        if ( currencyProperty != FigureInfo.UniverseType.DC && currencyProperty != FigureInfo.UniverseType.NONE )
         {
             sMoneyKey += "." + Utils.CurrentProperty.ToString() ;
         }
@@ -75,7 +75,7 @@ public class CurrencyManager
         int iMoneyBefore = m_iSoftMoney;
         string sBeforeUniverse = currencyProperty.ToString();
 
-        if (Utils.CurrentProperty != FigureInfo.UniverseType.DC && Utils.CurrentProperty != FigureInfo.UniverseType.Unknown)
+        if (Utils.CurrentProperty != FigureInfo.UniverseType.DC && Utils.CurrentProperty != FigureInfo.UniverseType.NONE)
         {
             sMoneyKey += "." + Utils.CurrentProperty.ToString();
         }
@@ -117,7 +117,7 @@ public class CurrencyManager
         int iMoneyBefore = m_iSoftMoney;
         string sBeforeUniverse = property.ToString();
 
-        if ( property != FigureInfo.UniverseType.DC && property != FigureInfo.UniverseType.Unknown )
+        if ( property != FigureInfo.UniverseType.DC && property != FigureInfo.UniverseType.NONE )
         {
             sMoneyKey += "." + property.ToString();
         }

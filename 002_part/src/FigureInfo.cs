@@ -13,7 +13,8 @@ public class FigureInfo
 		STARTREK,
 		OTHERAPP,
 		TDK,
-		TDK_VILLAIN
+		TDK_VILLAIN,
+		NONE, GALLENIA
 	};
 
 	/// <summary>

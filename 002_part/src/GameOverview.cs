@@ -159,7 +159,7 @@ public class GameOverview : MenuScreen
                 continue;
 
             // Skip it if a universe exists and it doesn't match up.
-            if (set.Universe != MainMenu.PlayerUniverse.DEFAULT && set.Universe != FigureManager.Instance.MainFigure.Universe)
+            if (set.Universe != FigureInfo.UniverseType.ALL && set.Universe != FigureManager.Instance.MainFigure.Universe)
                 continue;
 
             // Packs marked m_bDontDisplay are still loaded but never get an item, so they can't be

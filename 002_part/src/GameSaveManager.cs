@@ -56,7 +56,7 @@ public class GameSaveManager : MonoBehaviour
 		
 		m_sGamesaveKeys.Add("KotH_SCORE", "gamesave.arena.kothscore");
 		
-		if (Utils.CurrentProperty != Scenario.Properties.None)
+		if (Utils.CurrentProperty != FigureInfo.UniverseType.NONE)
 		{
 			// Every save key gets this property prefix, so each property keeps a separate save. It
 			// is read only once, in Awake, so a later change of property does not change the keys.

@@ -857,11 +857,11 @@ public class GameState : MonoBehaviour {
 		if( m_inventory == null ) {
 			m_inventory = new List<InventoryItem>();
 		}
-		if( item.Activation == InventoryItem.ActivationType.Equipment )
+		if( item.Activation == SpecialPowerBase.Type.PASSIVE )
 		{
 			for( int i=0;i<m_inventory.Count; i++)
 			{
-				if(m_inventory[i].Activation == InventoryItem.ActivationType.Equipment)
+				if(m_inventory[i].Activation == SpecialPowerBase.Type.PASSIVE)
 				{
 					// Equipment is exclusive: any existing equipment is removed before the new
 					// item is added.

@@ -193,7 +193,6 @@ public class KOTHObj : Objective
 		return base.GetProgress();
 	}
 
-#if UNITY_EDITOR
 	public static bool DrawInspectorFields(ObjectiveManager manager, ObjectiveDesc objective)
 	{
 		return false;
@@ -203,7 +202,6 @@ public class KOTHObj : Objective
 	{
 		objective.GenericData = new string[]{"0",};
 	}
-#endif
 
 	public static ObjectiveData SendData(string sId, int iPoints, bool bDamaged)
 	{

@@ -6,7 +6,6 @@ public class KnockoffObj : CountObjective
 	{
 		UpdateCount(1);
 	}
-#if UNITY_EDITOR
 	public static bool DrawInspectorFields(ObjectiveManager manager, ObjectiveDesc objective)
 	{
 		return false;
@@ -16,7 +15,6 @@ public class KnockoffObj : CountObjective
 	{
 		objective.GenericData = new string[]{"0", "false"};
 	}
-#endif
 
 	public static ObjectiveData SendData(string sId)
 	{

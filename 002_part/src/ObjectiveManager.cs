@@ -277,7 +277,7 @@ public class ObjectiveManager : MonoBehaviour
 						// No slots for 5-pointers
 						bFindNew = false;
 					}
-					else if (list[i].Property != Utils.CurrentProperty && list[i].Property != Property.All)
+					else if (list[i].Property != Utils.CurrentProperty && list[i].Property != FigureInfo.UniverseType.ALL)
 					{
 						// Wrong property
 						bFindNew = false;
@@ -592,7 +592,7 @@ public class ObjectiveManager : MonoBehaviour
 		List<ObjectiveDesc> desired = new List<ObjectiveDesc>();
 		foreach (ObjectiveDesc desc in list)
 		{
-			if (desc.Property == Property.All || desc.Property == Utils.CurrentProperty)
+			if (desc.Property == FigureInfo.UniverseType.ALL || desc.Property == Utils.CurrentProperty)
 			{
 				desired.Add (desc);
 			}
@@ -742,7 +742,7 @@ public class ObjectiveManager : MonoBehaviour
 		{
 			if (!m_allCompletedIndex.Contains(desc.UniqueId))
 			{
-				if (desc.Property == Property.All || desc.Property == Utils.CurrentProperty)
+				if (desc.Property == FigureInfo.UniverseType.ALL || desc.Property == Utils.CurrentProperty)
 				{
 				list.Add(desc);
 			}

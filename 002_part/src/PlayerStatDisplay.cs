@@ -537,7 +537,7 @@ public class PlayerStatDisplay : MonoBehaviour
         PlayerHelper.HasUsedSpecialPower();
 
         // Powers that are not immediate are queued on the figure and their icon starts wobbling.
-        if (attack.ActivateTime == ACTIVATE_TIME.IMMEDIATE)
+        if (attack.ActivateTime == SpecialPowerBase.ActivationTime.IMMEDIATE)
         {
             m_player.ActivatePower(attack);
         }
@@ -558,7 +558,7 @@ public class PlayerStatDisplay : MonoBehaviour
         if (damage == null)
             return;
 
-        if (damage.ActivateTime == ACTIVATE_TIME.IMMEDIATE)
+        if (damage.ActivateTime == SpecialPowerBase.ActivationTime.IMMEDIATE)
         {
             m_player.ActivatePower(damage);
         }

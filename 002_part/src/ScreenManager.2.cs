@@ -10,7 +10,8 @@ public class ScreenManager : UIBase
     protected enum Direction
     {
         LEFT,
-        RIGHT
+        RIGHT,
+        Normal = LEFT, Reverse = RIGHT
     }
 
     private GameObject m_current;

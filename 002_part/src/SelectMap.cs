@@ -167,7 +167,7 @@ public class SelectMap : MenuScreen
 			{
 				// Only list the proper mode
 				if(scene.m_gameMode != m_info.Mode ||
-				   (scene.m_property != Scenario.Properties.DEMO &&
+				   (scene.m_property != FigureInfo.UniverseType.ALL &&
 					scene.m_property != Utils.CurrentProperty))
 				{
 					continue;
@@ -408,7 +408,7 @@ public class SelectMap : MenuScreen
 			// Refreshes the tile so the map now shows as purchased.
 			m_selectedItem.GetComponent<NewMapItem>().UpdateDisplay();
 			
-			StatTracker.ReportSoftCurrencyPurchase(inv.Name, 1, SimpleFlurryAgent.SoftCurrencySources.SHOP, true);
+			StatTracker.ReportSoftCurrencyPurchase(inv.Name, 1, StatTracker.SELECT_MAP, true);
 		}
 		else
 		{

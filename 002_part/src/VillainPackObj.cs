@@ -159,7 +159,7 @@ public class VillainPackObj : Objective
     /// <param name="desc"> objective we want to initialize the data of </param>
     static public void InitializeInspectorData(ObjectiveDesc objective)
     {
-        objective.GenericData = new String[5];
+        objective.GenericData = new string[5];
         objective[0] = string.Empty;
         objective[1] = string.Empty;
         objective[2] = string.Empty;

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class MuzzleFlashAnimate
+{
+	private Transform myTransform;
+}

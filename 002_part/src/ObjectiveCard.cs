@@ -1,0 +1,88 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows one objective: name, description, reward, progress, and the skip button while it is
+/// not yet completed.
+/// </summary>
+public class ObjectiveCard : MonoBehaviour
+{
+	public UILabel m_nameLabel;
+	public UILabel m_descriptionLabel;
+	public UILabel m_rewardLabel;
+	public UILabel m_skipCostLabel;
+	public UISlider m_progressBar;
+	public GameObject m_skipButton;
+	public GameObject m_completedMark;
+
+	protected ObjectiveDesc m_desc;
+
+	public ObjectiveDesc Description
+	{
+		get { return m_desc; }
+	}
+
+	/// <summary>
+	/// A live objective: its description plus current progress.
+	/// </summary>
+	public void SetObjective(Objective objective)
+	{
+		if (objective == null)
+		{
+			NGUITools.SetActive(gameObject, false);
+			return;
+		}
+		SetObjective(objective.Parameters, objective.IsCompleted);
+		if (m_progressBar != null && !objective.IsCompleted)
+		{
+			m_progressBar.sliderValue = objective.GetProgress();
+		}
+	}
+
+	public void SetObjective(ObjectiveDesc desc, bool bCompleted)
+	{
+		m_desc = desc;
+		if (desc == null)
+		{
+			NGUITools.SetActive(gameObject, false);
+			return;
+		}
+		NGUITools.SetActive(gameObject, true);
+		if (m_nameLabel != null)
+		{
+			m_nameLabel.text = desc.Name;
+		}
+		if (m_descriptionLabel != null)
+		{
+			m_descriptionLabel.text = desc.Description;
+		}
+		if (m_rewardLabel != null && desc.Reward != null)
+		{
+			m_rewardLabel.text = desc.Reward.DisplayName != string.Empty ? desc.Reward.DisplayName : desc.Reward.Amount + " " + desc.Reward.Type;
+		}
+		if (m_skipCostLabel != null)
+		{
+			m_skipCostLabel.text = desc.SkipCost.ToString();
+		}
+		if (m_progressBar != null)
+		{
+			m_progressBar.sliderValue = bCompleted ? 1f : 0f;
+		}
+		PurchaseComplete(bCompleted);
+	}
+
+	/// <summary>
+	/// After a skip is bought (or for a completed objective) the skip button gives way to the
+	/// completed mark.
+	/// </summary>
+	public void PurchaseComplete(bool bComplete)
+	{
+		if (m_skipButton != null)
+		{
+			NGUITools.SetActive(m_skipButton, !bComplete);
+		}
+		if (m_completedMark != null)
+		{
+			NGUITools.SetActive(m_completedMark, bComplete);
+		}
+	}
+}

@@ -1,0 +1,37 @@
+/// <summary>
+/// Kinds of objective; ObjectiveManager maps each to the Objective script that tracks it.
+/// </summary>
+public enum ObjectiveType
+{
+	Total_Minion_KO,
+	Total_Quick_Minion_KO,
+	Total_Boss_KO,
+	Single_Attack_KO,
+	Match_Used_Inventory,
+	Total_Used_Inventory,
+	Match_Powerups_Collect,
+	Total_Powerups_Collect,
+	Revive_Use,
+	Revive_Ally,
+	Total_Critical_Hits,
+	Objects_Total,
+	Objects_Session,
+	Objects_NoDestroy,
+	Power_Damage_Total,
+	Power_Single_Targets,
+	Power_Heal_Total,
+	Power_Use_Boss,
+	Knockoff_KOs,
+	Store_Ingame_Buy,
+	KOTH_Single_Points,
+	KOTH_All_Points,
+	KOTH_Match_Points,
+	Hero_Defeats_Boss,
+	Tiki_Bomb_Damage,
+	Build_Total_Character,
+	Build_Match_Character,
+	Villain_Pack_Any,
+	Villain_Pack_Single,
+	Villain_Pack_Trio,
+	Hero_Complete_Match,
+}

@@ -1,0 +1,89 @@
+using UnityEngine;
+
+/// <summary>
+/// In-game page listing a build's clicks, one ClickInfoLine each; tapping a power icon shows that
+/// power's name and icon.
+/// </summary>
+public class ViewBuildScreen : PauseScreen
+{
+	/// <summary>
+	/// InitData payload: the dial to show, and the ChangeFigureScreen data to reopen it with (null
+	/// when opened from ChangeForceScreen or the in-game stats).
+	/// </summary>
+	public class PassedData
+	{
+		public DialSettings Dial;
+		public bool[] Data;
+	}
+
+	public UIGrid m_grid;
+	public GameObject m_clickLinePrefab;
+	public GameObject m_powerPopup;
+	public UILabel m_powerNameLabel;
+	public UISprite m_powerIcon;
+
+	// Set by IngamePause.CallFigureStats: Back then resumes the game directly.
+	public bool m_bInstaExit = false;
+
+	protected PassedData m_data;
+
+	public override void InitData(object data)
+	{
+		m_data = data as PassedData;
+		if (m_data == null || m_data.Dial == null || m_grid == null || m_clickLinePrefab == null)
+		{
+			return;
+		}
+
+		foreach (ClickSetting click in m_data.Dial.m_Clicks)
+		{
+			ClickInfoLine line = NGUITools.AddChild(m_grid.gameObject, m_clickLinePrefab).GetComponent<ClickInfoLine>();
+			if (line != null)
+			{
+				line.ViewScreen = this;
+				line.SetClick(click);
+			}
+		}
+		m_grid.Reposition();
+		DisplayPowerInfo(null);
+	}
+
+	public void DisplayPowerInfo(SpecialPowerBase power)
+	{
+		if (m_powerPopup != null)
+		{
+			NGUITools.SetActive(m_powerPopup, power != null);
+		}
+		if (power == null)
+		{
+			return;
+		}
+		if (m_powerNameLabel != null)
+		{
+			m_powerNameLabel.text = power.DisplayName;
+		}
+		if (m_powerIcon != null)
+		{
+			m_powerIcon.spriteName = power.IconName;
+		}
+	}
+
+	/// <summary>
+	/// Back to the game, to the change-figure page that opened this one, or to the force page.
+	/// </summary>
+	public override void Back()
+	{
+		if (m_bInstaExit)
+		{
+			Menu.ResumeGame();
+		}
+		else if (m_data != null && m_data.Data != null)
+		{
+			Menu.OpenChangeFigure(m_data.Data);
+		}
+		else
+		{
+			Menu.OpenChangeForce();
+		}
+	}
+}

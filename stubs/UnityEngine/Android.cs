@@ -1,0 +1,32 @@
+// Stand-in for the Unity engine's Android bridge (AndroidJavaObject, AndroidJavaClass, AndroidJNI), written for this build: there is no Android device, so nothing happens.
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args) { }
+		public void Call(string methodName, params object[] args) { }
+		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+		public void CallStatic(string methodName, params object[] args) { }
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+		public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
+		public void Set<FieldType>(string fieldName, FieldType val) { }
+		public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
+		public void SetStatic<FieldType>(string fieldName, FieldType val) { }
+		public IntPtr GetRawObject() { return IntPtr.Zero; }
+		public IntPtr GetRawClass() { return IntPtr.Zero; }
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className) { }
+	}
+
+	public static class AndroidJNI
+	{
+		public static int AttachCurrentThread() { return 0; }
+		public static int DetachCurrentThread() { return 0; }
+	}
+}

@@ -1,0 +1,378 @@
+// Stand-in for the Unity engine's services (Time, Debug, PlayerPrefs, Resources, Application, Screen, Input, SystemInfo, Handheld), written for this build.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		static float s_fTime, s_fDelta, s_fUnscaled, s_fUnscaledDelta, s_fReal, s_fScale = 1f;
+		static int s_iFrame;
+		internal static float s_fLevelLoadTime;
+		public static float time { get { return s_fTime; } }
+		public static float deltaTime { get { return s_fDelta; } }
+		public static float smoothDeltaTime { get { return s_fDelta; } }
+		public static float unscaledTime { get { return s_fUnscaled; } }
+		public static float unscaledDeltaTime { get { return s_fUnscaledDelta; } }
+		public static float realtimeSinceStartup { get { return s_fReal; } }
+		public static float timeSinceLevelLoad { get { return s_fTime - s_fLevelLoadTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedTime { get { return s_fTime; } }
+		public static int frameCount { get { return s_iFrame; } }
+		public static float timeScale { get { return s_fScale; } set { s_fScale = Math.Max(0f, value); } }
+
+		internal static void Advance(float step)
+		{
+			s_iFrame++;
+			s_fUnscaledDelta = step;
+			s_fUnscaled += step;
+			s_fReal += step;
+			s_fDelta = step * s_fScale;
+			s_fTime += s_fDelta;
+		}
+		internal static void ResetClock()
+		{
+			s_fTime = s_fDelta = s_fUnscaled = s_fUnscaledDelta = s_fReal = s_fLevelLoadTime = 0f;
+			s_fScale = 1f;
+			s_iFrame = 0;
+		}
+	}
+
+	public static class Debug
+	{
+		public static bool isDebugBuild { get { return false; } }
+		static void Write(string s) { lock (Console.Out) Console.Out.WriteLine(s); }
+		public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { Write("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { Write("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogException(Exception exception) { Write("Error: " + exception); }
+		public static void LogException(Exception exception, Object context) { LogException(exception); }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void Break() { }
+	}
+
+	// Kept in <persistentDataPath>/PlayerPrefs.txt, one key a line: type(i|f|s) TAB key TAB value, with \\ \t \n \r escaped.
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, KeyValuePair<char, string>> s_Prefs;
+		static string s_sFile;
+
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
+
+		static Dictionary<string, KeyValuePair<char, string>> Prefs
+		{
+			get
+			{
+				string file = FilePath;
+				if (s_Prefs != null && s_sFile == file) return s_Prefs;
+				s_sFile = file;
+				s_Prefs = new Dictionary<string, KeyValuePair<char, string>>();
+				if (File.Exists(file))
+					foreach (string line in File.ReadAllLines(file, Encoding.UTF8))
+					{
+						string[] p = line.Split('\t');
+						if (p.Length == 3 && p[0].Length == 1) s_Prefs[Unescape(p[1])] = new KeyValuePair<char, string>(p[0][0], Unescape(p[2]));
+					}
+				return s_Prefs;
+			}
+		}
+
+		static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
+		static string Unescape(string s)
+		{
+			var sb = new StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] != '\\' || i + 1 >= s.Length) { sb.Append(s[i]); continue; }
+				char c = s[++i];
+				sb.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+			}
+			return sb.ToString();
+		}
+
+		static void Write()
+		{
+			var sb = new StringBuilder();
+			foreach (var kv in Prefs) sb.Append(kv.Value.Key).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(kv.Value.Value)).Append('\n');
+			Directory.CreateDirectory(Path.GetDirectoryName(s_sFile));
+			File.WriteAllText(s_sFile, sb.ToString(), new UTF8Encoding(false));
+		}
+
+		static void Set(string key, char type, string value) { Prefs[key ?? ""] = new KeyValuePair<char, string>(type, value ?? ""); Write(); }
+		static bool TryGet(string key, char type, out string value)
+		{
+			value = null;
+			if (key == null || !Prefs.TryGetValue(key, out var kv) || kv.Key != type) return false;
+			value = kv.Value;
+			return true;
+		}
+
+		public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(CultureInfo.InvariantCulture)); }
+		public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture)); }
+		public static void SetString(string key, string value) { Set(key, 's', value); }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue)
+		{
+			return TryGet(key, 'i', out string v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int r) ? r : defaultValue;
+		}
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue)
+		{
+			return TryGet(key, 'f', out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
+		}
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { return TryGet(key, 's', out string v) ? v : defaultValue; }
+		public static bool HasKey(string key) { return key != null && Prefs.ContainsKey(key); }
+		public static void DeleteKey(string key) { if (key != null && Prefs.Remove(key)) Write(); }
+		public static void DeleteAll() { Prefs.Clear(); Write(); }
+		public static void Save() { Write(); }
+
+		internal static IEnumerable<KeyValuePair<string, string>> All()
+		{
+			return Prefs.OrderBy(kv => kv.Key, StringComparer.Ordinal).Select(kv => new KeyValuePair<string, string>(kv.Key, kv.Value.Value)).ToList();
+		}
+		internal static void Drop() { s_Prefs = null; s_sFile = null; }
+	}
+
+	public sealed class TextAsset : Object
+	{
+		internal byte[] m_Bytes = new byte[0];
+		public string text { get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); } }
+		public byte[] bytes { get { return m_Bytes; } }
+		public override string ToString() { return text; }
+	}
+
+	public static class Resources
+	{
+		static readonly string[] s_Ext = { "", ".txt", ".xml", ".bytes", ".json", ".csv", ".html", ".htm", ".yaml" };
+		internal static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
+
+		static TextAsset LoadText(string path)
+		{
+			string f = FindFile(path);
+			return f == null ? null : new TextAsset { m_sName = Path.GetFileName(path), m_Bytes = File.ReadAllBytes(f) };
+		}
+
+		// Unity's resource paths ignore case and extension.
+		static string FindFile(string path)
+		{
+			string dir = Root;
+			string[] parts = path.Replace('\\', '/').Trim('/').Split('/');
+			for (int i = 0; i < parts.Length - 1; i++)
+			{
+				if (!Directory.Exists(dir)) return null;
+				string next = Path.Combine(dir, parts[i]);
+				if (!Directory.Exists(next))
+					next = Directory.GetDirectories(dir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase));
+				if (next == null) return null;
+				dir = next;
+			}
+			if (!Directory.Exists(dir)) return null;
+			string leaf = parts[parts.Length - 1];
+			foreach (string ext in s_Ext)
+				if (File.Exists(Path.Combine(dir, leaf + ext))) return Path.Combine(dir, leaf + ext);
+			return Directory.GetFiles(dir).OrderBy(x => x, StringComparer.Ordinal).FirstOrDefault(x =>
+				string.Equals(Path.GetFileNameWithoutExtension(x), leaf, StringComparison.OrdinalIgnoreCase) && s_Ext.Contains(Path.GetExtension(x).ToLowerInvariant()));
+		}
+
+		static bool IsArt(Type t)
+		{
+			return typeof(Texture).IsAssignableFrom(t) || typeof(AudioClip).IsAssignableFrom(t) || typeof(Font).IsAssignableFrom(t)
+				|| typeof(Material).IsAssignableFrom(t) || typeof(Shader).IsAssignableFrom(t) || typeof(Mesh).IsAssignableFrom(t);
+		}
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (path == null) return null;
+			Type t = systemTypeInstance ?? typeof(Object);
+			if (t == typeof(Object) || t == typeof(TextAsset)) return LoadText(path);
+			if (IsArt(t) && !t.IsAbstract)
+			{
+				var o = (Object)Activator.CreateInstance(t, true);
+				o.m_sName = Path.GetFileName(path);
+				return o;
+			}
+			return null;
+		}
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+		public static Object[] LoadAll(string path, Type systemTypeInstance)
+		{
+			if (systemTypeInstance != typeof(Object) && systemTypeInstance != typeof(TextAsset)) return new Object[0];
+			string dir = Path.Combine(Root, path ?? "");
+			if (!Directory.Exists(dir)) return new Object[0];
+			return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal)
+				.Select(f => LoadText(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(a => a != null).ToArray<Object>();
+		}
+		public static void UnloadAsset(Object assetToUnload) { }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_bDone = true }; }
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
+		WindowsEditor = 7, IPhonePlayer = 8, PS3 = 9, XBOX360 = 10, Android = 11, LinuxPlayer = 13
+	}
+
+	public static class Application
+	{
+		internal static string s_sLoadedLevelName = "";
+		internal static int s_iLoadedLevel = -1;
+		public static string loadedLevelName { get { return s_sLoadedLevelName; } }
+		public static int loadedLevel { get { return s_iLoadedLevel; } }
+		public static int levelCount { get { return EngineHost.LevelNames.Length; } }
+		public static bool isLoadingLevel { get { return false; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static string unityVersion { get { return "4.6.9f1"; } }
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+
+		public static string persistentDataPath
+		{
+			get
+			{
+				string p = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+				if (string.IsNullOrEmpty(p)) p = Path.Combine(Directory.GetCurrentDirectory(), "userdata");
+				Directory.CreateDirectory(p);
+				return p;
+			}
+		}
+		public static string temporaryCachePath { get { return persistentDataPath; } }
+		public static string dataPath
+		{
+			get
+			{
+				string p = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+				return string.IsNullOrEmpty(p) ? AppContext.BaseDirectory : p;
+			}
+		}
+		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+
+		public static void LoadLevel(string name) { EngineHost.RequestLoad(name, null, false); }
+		public static void LoadLevel(int index) { LoadLevel(LevelName(index)); }
+		public static AsyncOperation LoadLevelAsync(string levelName)
+		{
+			var op = new AsyncOperation();
+			EngineHost.RequestLoad(levelName, op, false);
+			return op;
+		}
+		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(LevelName(index)); }
+		public static void LoadLevelAdditive(string name) { EngineHost.RequestLoad(name, null, true); }
+		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
+		{
+			var op = new AsyncOperation();
+			EngineHost.RequestLoad(levelName, op, true);
+			return op;
+		}
+		static string LevelName(int index)
+		{
+			return index >= 0 && index < EngineHost.LevelNames.Length ? EngineHost.LevelNames[index] : index.ToString(CultureInfo.InvariantCulture);
+		}
+		public static void Quit() { EngineHost.QuitRequested = true; }
+		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+
+	public static class Screen
+	{
+		public static int width { get { return 1280; } }
+		public static int height { get { return 720; } }
+		public static float dpi { get { return 160f; } }
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+		public static bool fullScreen { get; set; } = true;
+		public static bool showCursor { get; set; }
+	}
+
+	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
+	public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
+
+	public static class SystemInfo
+	{
+		public static string operatingSystem { get { return "Android OS (stand-in)"; } }
+		public static string deviceModel { get { return "Stand-in Device"; } }
+		public static string deviceName { get { return "stand-in"; } }
+		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
+		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef"; } }
+		public static int systemMemorySize { get { return 2048; } }
+		public static int graphicsMemorySize { get { return 512; } }
+		public static int processorCount { get { return Environment.ProcessorCount; } }
+	}
+
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
+		A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
+		N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
+		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Menu = 319,
+		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+	}
+
+	public static class Input
+	{
+		public static int touchCount { get { return 0; } }
+		public static Touch[] touches { get { return new Touch[0]; } }
+		public static Touch GetTouch(int index) { throw new IndexOutOfRangeException("Index out of bounds."); }
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 acceleration { get { return Vector3.zero; } }
+		public static bool anyKey { get { return false; } }
+		public static bool anyKeyDown { get { return false; } }
+		public static string inputString { get { return ""; } }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetKey(KeyCode key) { return false; }
+		public static bool GetKey(string name) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(string name) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKeyUp(string name) { return false; }
+		public static float GetAxis(string axisName) { return 0f; }
+		public static bool GetButton(string buttonName) { return false; }
+		public static bool GetButtonDown(string buttonName) { return false; }
+	}
+
+	public static class Handheld
+	{
+		public static bool PlayFullScreenMovie(string path) { return false; }
+		public static void Vibrate() { }
+	}
+}
