@@ -17,18 +17,27 @@ public static class Scenes
 		{ BOOT, new[] {
 			new[] { "Init", "Init" },
 			new[] { "LogoSplash", "LogoSplash" },
+			new[] { "GameVersion", "GameVersion" },
 			new[] { "ObjectiveManager", "ObjectiveManager" } } },
 		{ "property_check", new[] {
 			new[] { "PropertyScreen", "PropertyScreen" } } },
 		{ "LoadScreen", new[] {
 			new[] { "LoadScreen", "LoadScreen" } } },
+		// GameVersion: Utils.GetGameVersion (LogoSplash; AboutScreen, AppRatingManager in the menu).
+		// Main Camera: Camera.main, under which SoundManager hangs its listener.
 		{ "MainMenu", new[] {
+			new[] { "Main Camera", "Camera" },
 			new[] { "InitMainMenu", "InitMainMenu" },
+			new[] { "GameVersion", "GameVersion" },
 			new[] { "SoundManager", "SoundManager" },
 			new[] { "FigureManager", "FigureManager" },
-			new[] { "StoreManager", "StoreManager" },
-			new[] { "InAppPurchaseManager", "InAppPurchaseManager", "InAppPurchaseAndroid", "InAppPurchaseAmazon", "InAppPurchaseiOS" },
-			new[] { "AchievementMgr", "AchievementMgr" },
+			// StoreManager is read in levels too (IngameStore) and rebuilt by PropertyScreen, so it
+			// sits on this DontDestroyOnLoad object, whose duplicate on a reload destroys itself.
+			new[] { "InAppPurchaseManager", "InAppPurchaseManager", "InAppPurchaseAndroid", "InAppPurchaseAmazon", "InAppPurchaseiOS", "StoreManager" },
+			// The achievements sit on the manager's object, where it looks them up by GetComponent.
+			new[] { "AchievementMgr", "AchievementMgr", "SurvivalGlory", "SurvivalMapsComplete", "SurvivalKills",
+				"SurvivalBossKills", "SurvivalWaves", "SurvivalSingleAttack", "SurvivalOrbitalStrike", "KotHGlory",
+				"KotHMapsComplete", "KotHKills", "KotHBossKills", "KotHWaves", "KotHSingleAttack", "KoTHStunWave" },
 			new[] { "FlurryManager", "FlurryManager" },
 			new[] { "PushNotificationManager", "PushNotificationManager" },
 			new[] { "SharingManager", "SharingManager" },
@@ -140,6 +149,12 @@ public static class Program
 			Console.WriteLine("Host: no object " + words[1]);
 			return;
 		}
+		// The store's answers (cb*) come from the platform store, not from a tap.
+		if (words[2].StartsWith("cb") && go.GetComponent("InAppPurchaseManager") != null)
+		{
+			Console.WriteLine("Host: " + words[2] + " is the store's own answer, not a tap");
+			return;
+		}
 		if (words.Length < 4)
 		{
 			go.SendMessage(words[2], SendMessageOptions.RequireReceiver);
@@ -147,7 +162,10 @@ public static class Program
 		}
 		int iArg;
 		float fArg;
-		if (int.TryParse(words[3], out iArg))
+		bool bArg;
+		if (bool.TryParse(words[3], out bArg))
+			go.SendMessage(words[2], bArg, SendMessageOptions.RequireReceiver);
+		else if (int.TryParse(words[3], out iArg))
 			go.SendMessage(words[2], iArg, SendMessageOptions.RequireReceiver);
 		else if (float.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out fArg))
 			go.SendMessage(words[2], fArg, SendMessageOptions.RequireReceiver);

@@ -74,6 +74,13 @@ public class AppRatingManager : MonoBehaviour
 		RateMe.setRemindMeDelay(new System.TimeSpan(0,0,0,30));
 	}
 
+	void OnDestroy()
+	{
+		RateMeListener.OnRateClickedEvent -= OnRateClicked;
+		RateMeListener.OnRemindMeClickedEvent -= OnRemindMeClicked;
+		RateMeListener.OnCancelClickedEvent -= OnCancelClicked;
+	}
+
 	public void MainMenuChecks()
 	{
 		if(m_bDebug)Debug.Log("AppRatingManager::MainMenuChecks Start");
@@ -183,8 +190,7 @@ public class AppRatingManager : MonoBehaviour
 	
 	private void OnRateClicked()
 	{
-		string sCurrentVersion = Utils.GetGameVersion();
-		PlayerPrefs.SetString(APP_RATED_VERSION, sCurrentVersion);
+		PlayerPrefs.SetString(APP_RATED_VERSION, APP_VERSION);
 		
 		//1.0r19: Analytics handling
 		if(!m_bSentStatUpdate)

@@ -10,7 +10,8 @@ public class ArenaManager : MonoBehaviour
 		KingOfTheHill,
 		TagTeam,
 		Playground,
-		Unknown
+		Unknown,
+		KNOCKOUT
 	}
 
 	public bool m_bDebug = false;
@@ -1233,9 +1234,12 @@ public class ArenaManager : MonoBehaviour
 			ApplyPower(mai, power);
 			ApplyWavePower(mai);
 			
-			// No bounds check here; this relies on the array sizing done in InitWave.
-			m_minions[m_iCurrMinion] = g;
-			m_iCurrMinion++;
+			// Kept in the wave's array, sized in InitWave; the stress arena spawns outside any wave.
+			if (m_minions != null)
+			{
+				m_minions[m_iCurrMinion] = g;
+				m_iCurrMinion++;
+			}
 			return true;
 		}
 		return false;

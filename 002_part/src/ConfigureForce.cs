@@ -31,9 +31,10 @@ public class ConfigureForce : MenuScreen {
 	void Start() {
 		m_addAlly.SetActive(false);
 		
-		// A fresh info object is used when InitData is never called; InitData replaces it when the
-		// screen is opened with existing data.
-		m_info = new StartGameInfo();
+		// A fresh info object is used when InitData was never called (it runs before Start).
+		if(m_info == null) {
+			m_info = new StartGameInfo();
+		}
 		
 		UpdateMainBuilds();
 		UpdateAllyBuilds();

@@ -50,7 +50,7 @@ public class DestroyObjectObj : CountObjective
                 return;
             }
 
-            if (pArena.GetArenaType() == ArenaManager.ArenaType.Survival && pArena.IsVictory)
+            if (pArena.GetArenaType() == ArenaManager.ArenaType.KNOCKOUT && pArena.IsVictory)
             {
                 Completed(false);
             }

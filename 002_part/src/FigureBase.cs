@@ -28,8 +28,8 @@ public class FigureBase : MonoBehaviour
 	public GameObject m_myGameObject;
 	public Animation m_myAnimation;
 	public NavMeshAgent m_NavAgent;
-	public ClickBase m_ClickBase;
-	public BuffManager m_buffManager;
+	[System.NonSerialized] public ClickBase m_ClickBase;
+	[System.NonSerialized] public BuffManager m_buffManager;
 
 	// Dial
 	public List<DialSettings> m_builds = new List<DialSettings>();
@@ -38,8 +38,7 @@ public class FigureBase : MonoBehaviour
 	public int m_iCurrentClick = 0;
 	public float m_iCurrentClickHp = 0;
 	public int m_iPermClickHp = 1;
-	private DialSettings.BuildType m_eDefaultBuild = DialSettings.BuildType.USE_DEFAULT;
-	private bool m_bInitialized = false;
+	[System.NonSerialized] private bool m_bInitialized = false;
 
 	// Look and presentation
 	public string m_portraitName = string.Empty;
@@ -61,8 +60,8 @@ public class FigureBase : MonoBehaviour
 	// Tile grid
 	public float m_fTileSize = Utils.TILE_SIZE;
 	public bool m_bUseHashMap = true;
-	private bool m_bHasTile = false;
-	private int m_iTileIndex = 0;
+	[System.NonSerialized] private bool m_bHasTile = false;
+	[System.NonSerialized] private int m_iTileIndex = 0;
 
 	// Movement and knockback
 	public Vector3 m_targetPosition = Vector3.zero;
@@ -89,8 +88,8 @@ public class FigureBase : MonoBehaviour
 	public int m_iMaxTokens = ActionTokenManager.MAX_TOKENS;
 	public PowerBase m_basicAttack;
 	public SpecialPowerBase m_queuedPower;
-	private ActionTokenManager m_actionTokens;
-	private List<SpecialPowerBase> m_effects = new List<SpecialPowerBase>();
+	[System.NonSerialized] private ActionTokenManager m_actionTokens;
+	[System.NonSerialized] private List<SpecialPowerBase> m_effects = new List<SpecialPowerBase>();
 	private bool m_bIgnoreAllDamage = false;
 	private bool m_bHasBeenHit = false;
 	private string m_sAttackAnim = null;
@@ -157,11 +156,9 @@ public class FigureBase : MonoBehaviour
 
 	public BuffManager GetBuffManager()
 	{
-		// Copies made by Instantiate still point at the original figure.
-		if (m_buffManager == null || m_buffManager.Unit != this)
+		if (m_buffManager == null)
 		{
 			m_buffManager = new BuffManager(this);
-			m_effects = new List<SpecialPowerBase>();
 		}
 		return m_buffManager;
 	}
@@ -467,10 +464,9 @@ public class FigureBase : MonoBehaviour
 		{
 			return;
 		}
-		m_eDefaultBuild = eType;
 		for (int i = 0; i < m_builds.Count; i++)
 		{
-			if (m_builds[i] != null && m_builds[i].m_buildType == m_eDefaultBuild)
+			if (m_builds[i] != null && m_builds[i].m_buildType == eType)
 			{
 				SetBuildByIndex(i);
 				return;
@@ -693,7 +689,7 @@ public class FigureBase : MonoBehaviour
 		return bKO;
 	}
 
-	// iDmgAmt is taken iDmgAmt seconds later (e.g. after being blown away).
+	// iDmgAmt is taken fTimeDelay seconds from now (e.g. once blown away by an explosion).
 	public virtual void SetDamageTimer(int iDmgAmt, float fTimeDelay)
 	{
 		if (m_iTimedDamage == 0)

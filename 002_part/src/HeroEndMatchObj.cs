@@ -51,10 +51,10 @@ public class HeroEndMatchObj : Objective {
         }
         else
         {
-            // Checked only at session end and needs a win in a survival arena. The saved validity
+            // Checked only at session end and needs a win in a knockout arena. The saved validity
             // from an earlier session carries over into a resumed one.
             if (m_bValid && 
-                m_arena.GetArenaType() == ArenaManager.ArenaType.Survival && 
+                m_arena.GetArenaType() == ArenaManager.ArenaType.KNOCKOUT && 
                 m_arena.IsVictory && 
                 m_state.PlayerChar.GetComponent<FigureBase>().GetClicksRemaining() >= int.Parse(Parameters[PARAM_CLICKS]))
             {

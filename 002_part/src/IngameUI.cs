@@ -983,7 +983,9 @@ public class IngameUI : UIBase
     // UpdateInventory
     public static void UpdateInventory()
     {
-        Instance.RedoInventory();
+        // A match set up or resumed from the menu has no HUD yet to redraw.
+        if (Instance != null)
+            Instance.RedoInventory();
     }
 
     // RedoInventory

@@ -15,6 +15,7 @@ public class ObjectiveCard : MonoBehaviour
 	public GameObject m_completedMark;
 
 	protected ObjectiveDesc m_desc;
+	protected Objective m_objective;
 
 	public ObjectiveDesc Description
 	{
@@ -32,6 +33,7 @@ public class ObjectiveCard : MonoBehaviour
 			return;
 		}
 		SetObjective(objective.Parameters, objective.IsCompleted);
+		m_objective = objective;
 		if (m_progressBar != null && !objective.IsCompleted)
 		{
 			m_progressBar.sliderValue = objective.GetProgress();
@@ -41,6 +43,7 @@ public class ObjectiveCard : MonoBehaviour
 	public void SetObjective(ObjectiveDesc desc, bool bCompleted)
 	{
 		m_desc = desc;
+		m_objective = null;
 		if (desc == null)
 		{
 			NGUITools.SetActive(gameObject, false);
@@ -72,10 +75,14 @@ public class ObjectiveCard : MonoBehaviour
 
 	/// <summary>
 	/// After a skip is bought (or for a completed objective) the skip button gives way to the
-	/// completed mark.
+	/// completed mark; a bought skip completes the card's live objective.
 	/// </summary>
 	public void PurchaseComplete(bool bComplete)
 	{
+		if (bComplete && m_objective != null && !m_objective.IsCompleted)
+		{
+			m_objective.AutoComplete();
+		}
 		if (m_skipButton != null)
 		{
 			NGUITools.SetActive(m_skipButton, !bComplete);

@@ -39,10 +39,9 @@ public static class PlayerIdentifier
                     if (int.TryParse(www.text, out iIdentifier))
                     {
                         m_iMyIdentifier = iIdentifier;
+                        PlayerPrefs.SetInt(PLAYER_ID, m_iMyIdentifier);
+                        PlayerPrefs.Save();
                     }
-
-                    PlayerPrefs.SetInt(PLAYER_ID, m_iMyIdentifier);
-                    PlayerPrefs.Save();
                 }
                 else
                 {

@@ -241,11 +241,11 @@ public class SelectMap : MenuScreen
 		// Reacts only to the press, not the release of the other radio button.
 		if(bDown == true)
 		{
-			if(UICheckbox.current == m_survivalButton)
+			if(UICheckbox.current.gameObject == m_survivalButton.gameObject)
 			{
 				SelectSurvival();
 			}
-			else if(UICheckbox.current == m_kothButton)
+			else if(UICheckbox.current.gameObject == m_kothButton.gameObject)
 			{
 				SelectKOTH();
 			}

@@ -119,9 +119,13 @@ public class SharingManager : MonoBehaviour
 			return;
 		}
 		
-		// OpenPopup does nothing without a prefab or target, which leaves m_activePopup null and
-		// makes the ShowMessage calls below throw.
+		// Without a result popup (no prefab or target), the screens listening to OnShareResponse
+		// show the answer instead.
 		OpenPopup( m_sharingResultPopup  );
+		if( m_activePopup == null && OnShareResponse != null )
+		{
+			OnShareResponse( res.returnType == ReturnType.Success , res.platformType );
+		}
 		
 		if( res.returnType == ReturnType.Success )
 		{
@@ -136,9 +140,12 @@ public class SharingManager : MonoBehaviour
 			
 			// Both the share result and the profile lookup arrive here, so a successful profile
 			// lookup also shows this message.
-			m_activePopup.ShowMessage( "Successfully shared to " + ( res.platformType == PlatformType.FaceBook ? "Facebook" : "Twitter" ) );
+			if( m_activePopup != null )
+			{
+				m_activePopup.ShowMessage( "Successfully shared to " + ( res.platformType == PlatformType.FaceBook ? "Facebook" : "Twitter" ) );
+			}
 		}
-		else
+		else if( m_activePopup != null )
 		{
 			m_activePopup.ShowMessage( "Unable to share. Please try again." );
 		}

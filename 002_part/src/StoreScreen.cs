@@ -367,7 +367,8 @@ public class StoreScreen : MenuScreen
 	 */
 	protected void RequestPurchase(StoreItemDetails item)
 	{
-		if(item.RealMoney)
+		// Token packs are paid for only through the platform store, even before it has priced them.
+		if(item.RealMoney || m_section == Page.TOKENS)
 		{
 			m_iapAttempt = item;
 			StoreManager.Instance.Purchase(item.Id, gameObject, "OnPurchaseSuccess", "OnPurchaseFailure");

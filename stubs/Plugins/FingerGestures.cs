@@ -1,4 +1,5 @@
-// Stand-in for the FingerGestures input plug-in (static gesture events), written for this build: one finger, read from Unity's mouse input.
+// Stand-in for the FingerGestures input plug-in (static gesture events), written for this build: gestures read from Unity's touch input (Input.touches).
+using System.Collections.Generic;
 using UnityEngine;
 
 public class FingerGestures : MonoBehaviour
@@ -15,68 +16,98 @@ public class FingerGestures : MonoBehaviour
 
 	public static event FingerTapEventHandler OnFingerTap;
 	public static event FingerTapEventHandler OnFingerDoubleTap;
-	public static event FingerSwipeEventHandler OnFingerSwipe;
+	public static event FingerSwipeEventHandler OnFingerSwipe; // swipes are not detected here
 	public static event FingerDragBeginEventHandler OnFingerDragBegin;
 	public static event FingerDragMoveEventHandler OnFingerDragMove;
 	public static event FingerDragEndEventHandler OnFingerDragEnd;
-	// Two-finger gestures; a mouse gives one finger, so these are not raised here.
 	public static event PinchEventHandler OnPinchBegin;
 	public static event PinchMoveEventHandler OnPinchMove;
 	public static event PinchEventHandler OnPinchEnd;
 
+	private class Finger
+	{
+		public Vector2 m_v2Start;
+		public Vector2 m_v2Last;
+		public bool m_bDragging;
+		public bool m_bPinched;
+	}
+
 	private const float DRAG_THRESHOLD = 5f;
-	private const float DOUBLE_TAP_TIME = 0.3f;
 
-	private bool m_bDown;
-	private bool m_bDragging;
-	private Vector2 m_v2Start;
-	private Vector2 m_v2Last;
-	private float m_fLastTapTime = -1f;
+	private readonly Dictionary<int, Finger> m_fingers = new Dictionary<int, Finger>();
+	private bool m_bPinching;
+	private Vector2 m_v2Pinch1;
+	private Vector2 m_v2Pinch2;
 
-	// Press, move past the threshold = drag (begin/move/end); press and release in place = tap.
+	// Two touches = pinch; one finger moved past the threshold = drag (begin/move/end); lifted in place = tap.
 	private void Update()
 	{
-		Vector2 pos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-		if (Input.GetMouseButtonDown(0))
+		int iCount = Input.touchCount;
+		if (iCount == 2)
 		{
-			m_bDown = true;
-			m_bDragging = false;
-			m_v2Start = m_v2Last = pos;
-			return;
-		}
-		if (!m_bDown)
-		{
-			return;
-		}
-		if (Input.GetMouseButton(0))
-		{
-			if (!m_bDragging && Vector2.Distance(pos, m_v2Start) > DRAG_THRESHOLD)
+			Vector2 p1 = Input.GetTouch(0).position;
+			Vector2 p2 = Input.GetTouch(1).position;
+			if (!m_bPinching)
 			{
-				m_bDragging = true;
-				if (OnFingerDragBegin != null) OnFingerDragBegin(0, pos, m_v2Start);
+				m_bPinching = true;
+				if (OnPinchBegin != null) OnPinchBegin(p1, p2);
 			}
-			if (m_bDragging && pos != m_v2Last)
+			else
 			{
-				if (OnFingerDragMove != null) OnFingerDragMove(0, pos, pos - m_v2Last);
+				float fDelta = Vector2.Distance(p1, p2) - Vector2.Distance(m_v2Pinch1, m_v2Pinch2);
+				if (fDelta != 0f && OnPinchMove != null) OnPinchMove(p1, p2, fDelta);
 			}
-			m_v2Last = pos;
-			return;
+			m_v2Pinch1 = p1;
+			m_v2Pinch2 = p2;
 		}
-		m_bDown = false;
-		if (m_bDragging)
+		else if (m_bPinching)
 		{
-			if (OnFingerDragEnd != null) OnFingerDragEnd(0, pos);
-			return;
+			m_bPinching = false;
+			if (OnPinchEnd != null) OnPinchEnd(m_v2Pinch1, m_v2Pinch2);
 		}
-		if (OnFingerTap != null) OnFingerTap(0, pos);
-		if (m_fLastTapTime >= 0f && Time.time - m_fLastTapTime < DOUBLE_TAP_TIME)
+
+		for (int i = 0; i < iCount; i++)
 		{
-			if (OnFingerDoubleTap != null) OnFingerDoubleTap(0, pos);
-			m_fLastTapTime = -1f;
-		}
-		else
-		{
-			m_fLastTapTime = Time.time;
+			Touch touch = Input.GetTouch(i);
+			int id = touch.fingerId;
+			Vector2 pos = touch.position;
+			Finger f;
+			if (touch.phase == TouchPhase.Began || !m_fingers.TryGetValue(id, out f))
+			{
+				f = new Finger();
+				f.m_v2Start = f.m_v2Last = pos;
+				m_fingers[id] = f;
+			}
+			if (m_bPinching) f.m_bPinched = true;
+
+			if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+			{
+				m_fingers.Remove(id);
+				if (f.m_bDragging)
+				{
+					if (OnFingerDragEnd != null) OnFingerDragEnd(id, pos);
+				}
+				else if (!f.m_bPinched && touch.phase == TouchPhase.Ended)
+				{
+					if (OnFingerTap != null) OnFingerTap(id, pos);
+					if (touch.tapCount >= 2 && OnFingerDoubleTap != null) OnFingerDoubleTap(id, pos);
+				}
+				continue;
+			}
+			if (f.m_bPinched)
+			{
+				continue;
+			}
+			if (!f.m_bDragging && Vector2.Distance(pos, f.m_v2Start) > DRAG_THRESHOLD)
+			{
+				f.m_bDragging = true;
+				if (OnFingerDragBegin != null) OnFingerDragBegin(id, pos, f.m_v2Start);
+			}
+			else if (f.m_bDragging && pos != f.m_v2Last)
+			{
+				if (OnFingerDragMove != null) OnFingerDragMove(id, pos, pos - f.m_v2Last);
+			}
+			f.m_v2Last = pos;
 		}
 	}
 }

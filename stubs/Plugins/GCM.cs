@@ -11,7 +11,18 @@ public static class GCM
 	private static Action<string> s_onUnregistered;
 	private static Action<int> s_onDeleteMessages;
 
-	public static void Initialize() { }
+	// As the plug-in does: the device's answers arrive by message to the GameObject "GCMReceiver".
+	public static void Initialize()
+	{
+		if (GameObject.Find("GCMReceiver") != null) return;
+		GameObject go = new GameObject("GCMReceiver");
+		go.AddComponent<GCMReceiver>();
+		UnityEngine.Object.DontDestroyOnLoad(go);
+	}
+
+	internal static void OnError(string sId) { if (s_onError != null) s_onError(sId); }
+	internal static void OnMessage(Dictionary<string, object> table) { if (s_onMessage != null) s_onMessage(table); }
+	internal static void OnRegistered(string sId) { if (s_onRegistered != null) s_onRegistered(sId); }
 
 	public static bool IsRegistered() { return false; }
 
@@ -35,4 +46,14 @@ public static class GCM
 	{
 		Debug.Log(sText);
 	}
+}
+
+// Receives what the device would send (here: typed commands): a message is its JSON payload.
+public class GCMReceiver : MonoBehaviour
+{
+	public void OnError(string sErrorId) { GCM.OnError(sErrorId); }
+
+	public void OnMessage(string sJson) { GCM.OnMessage(Json.JsonReader.Deserialize<Dictionary<string, object>>(sJson) ?? new Dictionary<string, object>()); }
+
+	public void OnRegistered(string sRegistrationId) { GCM.OnRegistered(sRegistrationId); }
 }

@@ -65,12 +65,30 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components) c.m_bDestroyed = true;
 			}
 			s_Objects.Clear(); s_Ticked.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroys.Clear(); s_Loads.Clear();
-			s_bInFrame = s_bLoading = false;
+			s_bInFrame = s_bLoading = s_bHolding = false;
+			s_Held.Clear(); s_HeldSet.Clear();
 			QuitRequested = false;
 			Time.ResetClock();
 			Application.s_sLoadedLevelName = "";
 			Application.s_iLoadedLevel = -1;
 			AudioListener.volume = 1f;
+			Prefabs.Clear(); Touches.Clear(); MicrophoneSound = null;
+		}
+
+		// ---- what a test lays in place of the built assets and the device ----
+		// Prefabs by Resources path, the touches on the screen, the sound the microphone hears (none: no microphone).
+		public static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
+		public static readonly List<Touch> Touches = new List<Touch>();
+		public static float[] MicrophoneSound;
+
+		// The object leaves the scene and becomes an asset under the path: not found, not ticked; Instantiate copies it active.
+		public static GameObject AddPrefab(string path, GameObject go)
+		{
+			var tree = go.m_Transform.SelfAndDescendants().Select(t => t.m_GameObject).ToList();
+			s_Objects.RemoveAll(tree.Contains); s_Ticked.RemoveAll(c => tree.Contains(c.m_GameObject));
+			go.m_bActiveSelf = true;
+			Prefabs[path] = go;
+			return go;
 		}
 
 		internal static void Safe(Action a, Object context)
@@ -171,7 +189,10 @@ namespace UnityEngine
 		}
 
 		// ---- instantiate ----
-		internal static Object CloneAsset(Object original) { return original.CopyAsset(); }
+		internal static Object CloneAsset(Object original)
+		{
+			return original is Material m ? new Material(m) { name = m.name + "(Clone)" } : original.CopyAsset();
+		}
 
 		internal static Object Clone(Object original, Vector3 position, Quaternion rotation)
 		{
@@ -429,11 +450,25 @@ namespace UnityEngine
 					Application.s_sLoadedLevelName = e.m_sName;
 					Application.s_iLoadedLevel = Array.IndexOf(LevelNames, e.m_sName);
 					Time.s_fLevelLoadTime = Time.time;
-					if (LevelLoader != null) Safe(() => LevelLoader(e.m_sName), null);
+					s_bHolding = true;
+					try { if (LevelLoader != null) Safe(() => LevelLoader(e.m_sName), null); }
+					finally { s_bHolding = false; }
+					foreach (Component c in s_Held.ToArray()) c.RefreshState();
 				}
-				finally { s_bLoading = false; }
+				finally { s_bLoading = s_bHolding = false; s_Held.Clear(); s_HeldSet.Clear(); }
 				if (e.m_Op != null) e.m_Op.m_bDone = true;
 			}
+		}
+
+		// While the host lays a scene, Awake/OnEnable wait until the whole scene is there, as Unity loads a scene before waking it.
+		static bool s_bHolding;
+		static readonly List<Component> s_Held = new List<Component>();
+		static readonly HashSet<Component> s_HeldSet = new HashSet<Component>(ReferenceEqualityComparer.Instance);
+		internal static bool Hold(Component c)
+		{
+			if (!s_bHolding) return false;
+			if (s_HeldSet.Add(c)) s_Held.Add(c);
+			return true;
 		}
 
 		// ---- PlayerPrefs access for the host ----

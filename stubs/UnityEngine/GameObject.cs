@@ -290,6 +290,7 @@ namespace UnityEngine
 		internal void RefreshState()
 		{
 			if (m_bDestroyed || m_GameObject == null) return;
+			if (!m_bAwoken && EngineHost.Hold(this)) return;
 			bool goActive = m_GameObject.activeInHierarchy;
 			if (goActive && !m_bAwoken)
 			{

@@ -52,7 +52,13 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception exception) { Write("Error: " + exception); }
+		public static void LogException(Exception exception)
+		{
+			if (exception == null) { Write("Error: Null"); return; }
+			// The engine's own reflection frames are left out of the trace, as Unity's player does.
+			var lines = exception.ToString().Split('\n').Where(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_") && !l.Contains("UnityEngine.EngineHost"));
+			Write("Error: " + string.Join("\n", lines).TrimEnd());
+		}
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -198,6 +204,10 @@ namespace UnityEngine
 		{
 			if (path == null) return null;
 			Type t = systemTypeInstance ?? typeof(Object);
+			GameObject prefab;
+			if ((t == typeof(Object) || t == typeof(GameObject)) && EngineHost.Prefabs.TryGetValue(path, out prefab)) return prefab;
+			// A component type loads that component of the prefab (an NGUI atlas or font prefab).
+			if (typeof(Component).IsAssignableFrom(t)) return EngineHost.Prefabs.TryGetValue(path, out prefab) ? prefab.GetComponent(t) : null;
 			if (t == typeof(Object) || t == typeof(TextAsset)) return LoadText(path);
 			if (IsArt(t) && !t.IsAbstract)
 			{
@@ -213,9 +223,11 @@ namespace UnityEngine
 		{
 			if (systemTypeInstance != typeof(Object) && systemTypeInstance != typeof(TextAsset)) return new Object[0];
 			string dir = Path.Combine(Root, path ?? "");
-			if (!Directory.Exists(dir)) return new Object[0];
+			Object[] prefabs = EngineHost.Prefabs.Where(kv => string.Equals(Path.GetDirectoryName(kv.Key), path, StringComparison.OrdinalIgnoreCase))
+				.OrderBy(kv => kv.Key, StringComparer.Ordinal).Select(kv => (Object)kv.Value).ToArray();
+			if (!Directory.Exists(dir)) return prefabs;
 			return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal)
-				.Select(f => LoadText(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(a => a != null).ToArray<Object>();
+				.Select(f => LoadText(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(a => a != null).Concat(prefabs).ToArray<Object>();
 		}
 		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_bDone = true }; }
@@ -346,9 +358,9 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { throw new IndexOutOfRangeException("Index out of bounds."); }
+		public static int touchCount { get { return EngineHost.Touches.Count; } }
+		public static Touch[] touches { get { return EngineHost.Touches.ToArray(); } }
+		public static Touch GetTouch(int index) { if (index < 0 || index >= EngineHost.Touches.Count) throw new IndexOutOfRangeException("Index out of bounds."); return EngineHost.Touches[index]; }
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
