@@ -252,6 +252,7 @@ namespace UnityEngine
 				&& !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && !typeof(Object).IsAssignableFrom(t);
 		}
 
+		static int s_iCopyDepth;
 		static object Remap(object v, Dictionary<object, object> map)
 		{
 			if (v == null) return null;
@@ -269,6 +270,17 @@ namespace UnityEngine
 				var list = (IList)Activator.CreateInstance(vt);
 				foreach (object e in (IList)v) list.Add(vt.GetGenericArguments()[0].IsValueType ? e : Remap(e, map));
 				return list;
+			}
+			// A [Serializable] class of the game's is copied by value, as Unity's serializer does.
+			if (vt.IsClass && vt.IsSerializable && vt.Assembly != typeof(object).Assembly && !(v is Delegate) && s_iCopyDepth < 8)
+			{
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt);
+				s_iCopyDepth++;
+				for (Type t = vt; t != null && t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						f.SetValue(copy, f.IsNotSerialized ? f.GetValue(v) : Remap(f.GetValue(v), map));
+				s_iCopyDepth--;
+				return copy;
 			}
 			return v;
 		}
