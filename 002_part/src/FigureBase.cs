@@ -56,6 +56,8 @@ public class FigureBase : MonoBehaviour
 	public bool m_bUseIdleRangedWeapon = false;
 	public bool m_bClickBaseRotating = false;
 	public bool m_bIsOnscreen = true;
+	private StatFloater m_statFloater;
+	private bool m_bPointerChecked = false;
 
 	// Tile grid
 	public float m_fTileSize = Utils.TILE_SIZE;
@@ -146,6 +148,10 @@ public class FigureBase : MonoBehaviour
 		{
 			SetupClickRing();
 		}
+		if (!m_bDontSpawnRing && IsFigure() && IngameUI.Instance != null)
+		{
+			m_statFloater = IngameUI.Instance.RequestStatFloater(this);
+		}
 		if (m_bNeedsTicket && IsFigure() && GetGameState())
 		{
 			m_iMyTurnTicket = GetGameState().ClaimNextAvailableTicket();
@@ -185,6 +191,23 @@ public class FigureBase : MonoBehaviour
 	{
 		RemoveTileCenterPosition();
 		RemoveClickRing();
+		if (m_statFloater)
+		{
+			Destroy(m_statFloater.gameObject);
+		}
+	}
+
+	// Marked as LootTable marks loot, once Start has settled m_bNoOffscreenPointer (player_ai sets it after Initialize).
+	private void AddOffscreenPointer()
+	{
+		if (m_bNoOffscreenPointer)
+		{
+			return;
+		}
+		OffscreenPointer pointer = ResourceManager.RequestResource("Items/Arena/OffscreenPointer").GetComponent<OffscreenPointer>();
+		pointer.m_myTarget = transform;
+		pointer.m_markerType = IsPlayer() ? OffscreenPointer.MarkerType.PLAYER : IsAlly() ? OffscreenPointer.MarkerType.ALLY
+			: IsBoss() ? OffscreenPointer.MarkerType.BOSS : IsFigure() ? OffscreenPointer.MarkerType.MINION : OffscreenPointer.MarkerType.OBJECT;
 	}
 
 #endregion
@@ -194,6 +217,11 @@ public class FigureBase : MonoBehaviour
 	public virtual void Update()
 	{
 		float fElapsed = Time.deltaTime;
+		if (!m_bPointerChecked && IngameUI.Instance != null)
+		{
+			m_bPointerChecked = true;
+			AddOffscreenPointer();
+		}
 		GetBuffManager().Update(fElapsed);
 		UpdateOnscreen();
 
@@ -596,6 +624,10 @@ public class FigureBase : MonoBehaviour
 		if (m_bDead || IsDead() || IgnoreDamage || iDmgAmt <= 0)
 		{
 			return false;
+		}
+		if (IngameUI.Instance != null)
+		{
+			IngameUI.Instance.CreateDamageFloater(this, iDmgAmt);
 		}
 		bool bFirstHit = !m_bHasBeenHit;
 		m_bHasBeenHit = true;
@@ -1170,7 +1202,17 @@ public class FigureBase : MonoBehaviour
 		{
 			return PowerBase.AttackResult.OUT_OF_RANGE;
 		}
+		// The player's power is one attack for the single-attack KO feat (as OrbitalPowerup's strike).
+		bool bSingleAttack = IsPlayer() && AchievementMgr.Instance;
+		if (bSingleAttack)
+		{
+			AchievementMgr.Instance.BeginAttack();
+		}
 		PowerBase.AttackResult eResult = power.Activate(GetGameObject(), goTarget);
+		if (bSingleAttack)
+		{
+			AchievementMgr.Instance.EndAttack();
+		}
 		if (PowerBase.IsPerformResult(eResult))
 		{
 			if (goTarget && goTarget != GetGameObject())

@@ -77,16 +77,17 @@ public class EffectsTests : GameTest
 		});
 	}
 
-	// On a level's HUD, seen by a camera 72 pixels to the unit: a thug's stat floater follows it;
-	// the power-up pointer, set up as LootTable sets up its prefab, keeps a green arrow at the
-	// screen's right edge turned toward loot off to the right, parks it off the HUD while the loot
-	// is on screen, and goes with its arrow once the loot is taken.
+	// On a level's HUD, seen by a camera 72 pixels to the unit, a thug (with its click ring, unlike a
+	// hologram) gets through FigureBase its stat
+	// floater, which follows it, a damage floater when hurt, and its off-screen pointer: a red arrow at
+	// the screen's right edge turned toward it while it is off to the right, parked off the HUD while
+	// it is on screen (the thug held still); floater, pointer and arrow go with the thug.
 	[Fact]
 	public void HudMarkersFollowTheirTargets()
 	{
 		LevelRig.Prefab("Items/Arena/OffscreenPointer", go => go.AddComponent<OffscreenPointer>());
 		LevelRig.Prefab("Atlases/UI Atlas Master", go => go.AddComponent<UIAtlas>().spriteList.Add(
-			new UIAtlas.Sprite { name = "arrow_green_small", outer = new Rect(0, 0, 32, 32) }));
+			new UIAtlas.Sprite { name = "arrow_red_small", outer = new Rect(0, 0, 32, 32) }));
 		Level.Load();
 		Camera.main.transform.position = Vector3.zero;
 		Camera.main.orthographicSize = 5;
@@ -94,36 +95,30 @@ public class EffectsTests : GameTest
 		ui.m_allyStats = LevelRig.Child<PlayerStatDisplay>(ui.gameObject, "Ally Stats");
 		ui.m_playerFloaterPrefab = FloaterPrefab();
 		minion_ai thug = Figures.Make<minion_ai>("Thug", new Vector3(1, 0, 10), Figures.Dial(4, 8, 10, 2));
+		thug.DontSpawnClickRing = false;
 		EngineHost.RunFrames(3);
 
-		StatFloater floater = ui.RequestStatFloater(thug);
-		EngineHost.RunFrame();
+		StatFloater floater = ui.m_floaters.GetComponentsInChildren<StatFloater>(true)[0];
+		Assert.Same(thug, floater.Unit);
 		Assert.Equal(new[] { "fist", "shield", "damage" }, new[] { floater.m_attackIcon.spriteName, floater.m_defenseIcon.spriteName, floater.m_damageIcon.spriteName });
 		Assert.Equal(new[] { "8", "10", "2" }, new[] { floater.m_attackLabel.text, floater.m_defenseLabel.text, floater.m_damageLabel.text });
 		Assert.Equal(thug.GetPosition().x * 72f, floater.transform.localPosition.x, 2);
-		thug.transform.position += Vector3.right;
-		EngineHost.RunFrame();
-		Assert.Equal(thug.GetPosition().x * 72f, floater.transform.localPosition.x, 2);
+		thug.TakeDamage(3, null);
+		Assert.Contains(ui.m_floaters.GetComponentsInChildren<UILabel>(), l => l.text == "3");
 
-		var loot = new GameObject("PowerupHealth");
-		loot.transform.position = new Vector3(20, 0, 10);
-		GameObject goPointer = ResourceManager.RequestResource("Items/Arena/OffscreenPointer");
-		OffscreenPointer pointer = goPointer.GetComponent<OffscreenPointer>();
-		pointer.m_myTarget = loot.transform;
-		pointer.m_markerType = OffscreenPointer.MarkerType.POWERUP;
-		pointer.Text = "POWERUP";
+		thug.enabled = false;
+		thug.transform.position = new Vector3(20, 0, 10);
 		EngineHost.RunFrames(60);
-		Transform arrow = ui.m_floaters.transform.Find("marker_2_arrow_green_small");
+		Assert.Equal(thug.GetPosition().x * 72f, floater.transform.localPosition.x, 2);
+		Transform arrow = System.Array.Find(ui.m_floaters.GetComponentsInChildren<Transform>(), t => t.name.EndsWith("arrow_red_small"));
 		Assert.Equal((0.999f - 0.5f) * 768f * Screen.width / Screen.height, arrow.localPosition.x, 2);
 		Assert.Equal(270f, arrow.localEulerAngles.z, 0);
-		Assert.Equal("POWERUP", goPointer.GetComponent<GUIText>().text);
-
-		loot.transform.position = new Vector3(0, 0, 10);
+		thug.transform.position = new Vector3(0, 0, 10);
 		EngineHost.RunFrame();
 		Assert.True(arrow.localPosition.x < -1000f);
-		Object.Destroy(loot);
+		Object.Destroy(thug.gameObject);
 		EngineHost.RunFrames(5);
-		Assert.True(goPointer == null);
+		Assert.True(floater == null);
 		Assert.True(arrow == null);
 	}
 }

@@ -98,6 +98,7 @@ public static class LevelRig
 		ui.m_clickDownButton = Child<UIButton>(cam, "Click Down");
 		ui.m_achievementPanel = Child<UIPanel>(cam, "Alerts");
 		ui.m_floaters = Child<UIAnchor>(cam, "Floaters");
+		ui.m_damageFloater = Prefab("UI Prefabs/Ingame/DamageFloater", go => Child<UILabel>(go, "Label"));
 		ui.m_inventoryPopupPrefab = EngineHost.Prefabs["UI Prefabs/InventoryPopup"];
 		// The stat panels stay closed: no figure is shown in them here.
 		ui.m_mainStats = Child<PlayerStatDisplay>(cam, "Main Stats");

@@ -4,13 +4,17 @@ using Xunit;
 public class PowerTests : GameTest
 {
 	// The hero as its prefab holds it (8 clicks of 1 hp), in a level whose HUD holds its two stat
-	// panels; the store's items are known from the main menu.
+	// panels and damage floaters; the store's items are known from the main menu.
 	static player_ai Hero()
 	{
 		StoreInventory.Initialize();
 		IngameUI ui = Add<IngameUI>();
 		ui.m_mainStats = LevelRig.Child<PlayerStatDisplay>(ui.gameObject, "Main Stats");
 		ui.m_allyStats = LevelRig.Child<PlayerStatDisplay>(ui.gameObject, "Ally Stats");
+		Add<ResourceManager>();
+		ui.gameObject.AddComponent<Camera>();
+		ui.m_floaters = LevelRig.Child<UIAnchor>(ui.gameObject, "Floaters");
+		ui.m_damageFloater = LevelRig.Prefab("UI Prefabs/Ingame/DamageFloater", go => LevelRig.Child<UILabel>(go, "Label"));
 		player_ai hero = Figures.Make<player_ai>("Hero", Figures.Tile(0, 0), Figures.Dial(8));
 		EngineHost.RunFrame();
 		return hero;
