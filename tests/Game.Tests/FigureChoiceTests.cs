@@ -164,18 +164,23 @@ public class FigureChoiceTests : GameTest
 		return ((DigitalUnitItem[])UnityEngine.Object.FindObjectsOfType(typeof(DigitalUnitItem))).First(d => d.Unit.Name == sName).gameObject;
 	}
 
-	[Fact]
-	public void HeroBuildAndABoughtAllyAreChosenOnTheEditScreens()
+	// A DC player in the main menu opens the hero's edit screen.
+	static void OpenEditMain()
 	{
 		FigureState.Reset(FigureInfo.UniverseType.DC);
 		Built.Figures();
 		Built.EditScreen();
 		MenuManager menu = Built.Menu();
 		EngineHost.RunFrame();
-		FigureManager figures = FigureManager.Instance;
-
-		figures.StartEditMain(menu);
+		FigureManager.Instance.StartEditMain(menu);
 		EngineHost.RunFrames(2);
+	}
+
+	[Fact]
+	public void HeroBuildAndABoughtAllyAreChosenOnTheEditScreens()
+	{
+		OpenEditMain();
+		FigureManager figures = FigureManager.Instance;
 		Tile("Batman").SendMessage("OnClick");
 		Built.Find<ConfigureUnit>().SendMessage("SelectBuild2", (GameObject)null);
 		Built.Find<ConfigureUnit>().Next();
@@ -240,13 +245,7 @@ public class FigureChoiceTests : GameTest
 	[Fact]
 	public void DockOnTheEditScreenPicksTheStickerBuildOrPointsToTheOtherApp()
 	{
-		FigureState.Reset(FigureInfo.UniverseType.DC);
-		Built.Figures();
-		Built.EditScreen();
-		MenuManager menu = Built.Menu();
-		EngineHost.RunFrame();
-		FigureManager.Instance.StartEditMain(menu);
-		EngineHost.RunFrames(2);
+		OpenEditMain();
 		ConfigureUnit screen = Built.Find<ConfigureUnit>();
 		DockAndTordeRioHandler dock = Built.Find<DockAndTordeRioHandler>();
 
@@ -267,13 +266,7 @@ public class FigureChoiceTests : GameTest
 	[Fact]
 	public void TooFewTokensLeaveADigitalFigureUnbought()
 	{
-		FigureState.Reset(FigureInfo.UniverseType.DC);
-		Built.Figures();
-		Built.EditScreen();
-		MenuManager menu = Built.Menu();
-		EngineHost.RunFrame();
-		FigureManager.Instance.StartEditMain(menu);
-		EngineHost.RunFrames(2);
+		OpenEditMain();
 		CurrencyManager.ChangeSoftMoney(100 - CurrencyManager.GetSoftMoney());
 
 		Tile("Green Lantern").SendMessage("OnClick");

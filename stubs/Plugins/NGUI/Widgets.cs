@@ -33,7 +33,9 @@ public abstract class UIWidget : MonoBehaviour
 		set { Material mat = material; if (mat != null) mat.mainTexture = value; }
 	}
 
-	public virtual void MakePixelPerfect()
+	public virtual void MakePixelPerfect() { RoundPosition(); }
+
+	protected void RoundPosition()
 	{
 		Vector3 pos = transform.localPosition;
 		pos.x = Mathf.Round(pos.x);
@@ -97,13 +99,7 @@ public class UISlicedSprite : UISprite
 	}
 
 	// A sliced sprite keeps its scale.
-	public override void MakePixelPerfect()
-	{
-		Vector3 pos = transform.localPosition;
-		pos.x = Mathf.Round(pos.x);
-		pos.y = Mathf.Round(pos.y);
-		transform.localPosition = pos;
-	}
+	public override void MakePixelPerfect() { RoundPosition(); }
 }
 
 public class UILabel : UIWidget
