@@ -149,10 +149,10 @@ public static class Program
 			Console.WriteLine("Host: no object " + words[1]);
 			return;
 		}
-		// The store's answers (cb*) come from the platform store, not from a tap.
-		if (words[2].StartsWith("cb") && go.GetComponent("InAppPurchaseManager") != null)
+		// Nothing on the store's object is a tap: its methods are the platform store's answers.
+		if (go.GetComponent("InAppPurchaseManager") != null || go.GetComponent("StoreManager") != null)
 		{
-			Console.WriteLine("Host: " + words[2] + " is the store's own answer, not a tap");
+			Console.WriteLine("Host: " + words[1] + " is the store; it answers for itself");
 			return;
 		}
 		if (words.Length < 4)

@@ -43,6 +43,8 @@ public class StartTests : GameTest
 		Program.Command("send PropertyScreen PlayDC");
 		Program.Command("send PropertyScreen GotoLoad");
 		Assert.Equal(new[] { "tokens02_500" }, Tokens());
+		Program.Command("send " + store.name + " OnPurchaseSuccess com.quanezo.torderio.elite.02r_robin");
+		Assert.DoesNotContain(EngineHost.AllPrefs(), p => p.Key.EndsWith("02r_robin"));
 		Assert.True(PlayerPrefs.HasKey("objective.DC.slot0"));
 		Program.Command("frames 2");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
