@@ -57,11 +57,6 @@ public class ActionTokenManager
 		}
 	}
 
-	public int TokenCount
-	{
-		get { return m_iTokens; }
-	}
-
 	public bool IsFull(int iMaxTokens)
 	{
 		return m_iTokens >= Mathf.Clamp(iMaxTokens, 1, MAX_TOKENS);

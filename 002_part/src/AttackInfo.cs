@@ -31,7 +31,6 @@ public class AttackInfo
 	public FigureBase Target
 	{
 		get { return m_target; }
-		set { m_target = value; }
 	}
 
 	public PowerBase Power
@@ -48,7 +47,6 @@ public class AttackInfo
 	public int Damage
 	{
 		get { return m_iDamage; }
-		set { m_iDamage = value; }
 	}
 
 	public bool Penetrating

@@ -10,7 +10,7 @@ public static class BasicAttack
 {
 	// Odds of a natural 12 (or 2) on two dice.
 	private const float NATURAL_CHANCE = 1f / 36f;
-	private const int LOS_IGNORE_MASK = 62982;
+	private const int LOS_IGNORE_MASK = (int)Layers.PLAYER_QUERY;
 	private static int m_iLastRoll = 7;
 
 	// The dice total of the last CalculateAttackValue, read by IsCrit and IsMiss.

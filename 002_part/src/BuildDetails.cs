@@ -16,25 +16,12 @@ public class BuildDetails : MonoBehaviour
 		{
 			return;
 		}
-		if (m_buildLabel != null)
-		{
-			m_buildLabel.text = build.m_buildType.ToString().Replace('_', ' ');
-		}
-		if (m_rangeLabel != null)
-		{
-			m_rangeLabel.text = build.m_range.ToString();
-		}
-		if (m_grid == null || m_clickLinePrefab == null)
-		{
-			return;
-		}
+		m_buildLabel.text = build.m_buildType.ToString().Replace('_', ' ');
+		m_rangeLabel.text = build.m_range.ToString();
 		foreach (ClickSetting click in build.m_Clicks)
 		{
 			ClickInfoLine line = NGUITools.AddChild(m_grid.gameObject, m_clickLinePrefab).GetComponent<ClickInfoLine>();
-			if (line != null)
-			{
-				line.SetClick(click);
-			}
+			line.SetClick(click);
 		}
 		m_grid.Reposition();
 	}

@@ -47,19 +47,16 @@ public class DialSettings
 	public AttackAbility m_attackAbility = AttackAbility.NORMAL;
 	public DefenseAbility m_defenseAbility = DefenseAbility.NORMAL;
 	public DamageAbility m_damageAbility = DamageAbility.NORMAL;
-	// Sprite names; empty means the name made from the build type.
-	public string m_sBuildIcon = string.Empty;
-	public string m_sBuildButtonIcon = string.Empty;
 
 	// e.g. HEAVY_ARMOR gives "build_heavy_armor".
 	public string GetBuildIconName()
 	{
-		return string.IsNullOrEmpty(m_sBuildIcon) ? "build_" + m_buildType.ToString().ToLowerInvariant() : m_sBuildIcon;
+		return "build_" + m_buildType.ToString().ToLowerInvariant();
 	}
 
 	// Prefix of the build button sprites; callers append "BTN_UP", "BTN_DOWN" or "TAG".
 	public string GetBuildButtonIconName()
 	{
-		return string.IsNullOrEmpty(m_sBuildButtonIcon) ? m_buildType.ToString() + "_" : m_sBuildButtonIcon;
+		return m_buildType.ToString() + "_";
 	}
 }

@@ -15,7 +15,7 @@ public class FigureBase : MonoBehaviour
 	private const float MIN_ATTACK_ANIM_TIME = 0.3f;
 	private const float HINDER_TIME = 1.0f;
 	private const float GRAVITY = 12.0f;
-	private const int WALL_IGNORE_MASK = 62982;
+	private const int WALL_IGNORE_MASK = (int)Layers.PLAYER_QUERY;
 
 	// Who stands on which tile (Utils.GetTileCenterIndex), for figures that use the map.
 	private static Dictionary<int, FigureBase> m_tileMap = new Dictionary<int, FigureBase>();
@@ -313,13 +313,11 @@ public class FigureBase : MonoBehaviour
 
 	public bool WaitingForDecision
 	{
-		get { return m_bWaitingForDecision; }
 		set { m_bWaitingForDecision = value; }
 	}
 
 	public bool WaitingForActionToComplete
 	{
-		get { return m_bWaitingForActionToComplete; }
 		set { m_bWaitingForActionToComplete = value; }
 	}
 
@@ -389,7 +387,6 @@ public class FigureBase : MonoBehaviour
 
 	public bool EnemyAware
 	{
-		get { return m_bEnemyAware; }
 		set { m_bEnemyAware = value; }
 	}
 
@@ -401,7 +398,6 @@ public class FigureBase : MonoBehaviour
 
 	public bool DontSpawnClickRing
 	{
-		get { return m_bDontSpawnRing; }
 		set { m_bDontSpawnRing = value; }
 	}
 
@@ -551,7 +547,6 @@ public class FigureBase : MonoBehaviour
 
 	public int StartingClick
 	{
-		get { return m_iStartingClick; }
 		set { m_iStartingClick = Mathf.Max(0, value); }
 	}
 
@@ -1262,7 +1257,7 @@ public class FigureBase : MonoBehaviour
 
 	public bool ActuallyFiring
 	{
-		get { return m_bIsFiring || m_bInAttackAnim; }
+		get { return IsAttacking; }
 	}
 
 	protected void IsFiring(bool bFiring)

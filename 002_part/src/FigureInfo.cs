@@ -14,7 +14,8 @@ public class FigureInfo
 		OTHERAPP,
 		TDK,
 		TDK_VILLAIN,
-		NONE, GALLENIA
+		NONE,
+		GALLENIA
 	};
 
 	/// <summary>

@@ -6,12 +6,6 @@ using UnityEngine;
 /// </summary>
 public class LeapClimb : SpecialPowerBase
 {
-	public void Awake()
-	{
-		m_bIgnoreHindering = true;
-		m_bAlwaysBreakaway = true;
-	}
-
 	public override bool IsPowerRuleApplicable(AttackInfo attack, PowerBase.Rule rule)
 	{
 		return rule == PowerBase.Rule.IGNORE_HINDERING || rule == PowerBase.Rule.IGNORE_BREAKAWAY;

@@ -2,5 +2,5 @@ using UnityEngine;
 
 public partial class MuzzleFlashAnimate
 {
-	private Transform myTransform;
+    private Transform myTransform;
 }

@@ -34,7 +34,7 @@ public class ObjectiveCard : MonoBehaviour
 		}
 		SetObjective(objective.Parameters, objective.IsCompleted);
 		m_objective = objective;
-		if (m_progressBar != null && !objective.IsCompleted)
+		if (!objective.IsCompleted)
 		{
 			m_progressBar.sliderValue = objective.GetProgress();
 		}
@@ -50,26 +50,14 @@ public class ObjectiveCard : MonoBehaviour
 			return;
 		}
 		NGUITools.SetActive(gameObject, true);
-		if (m_nameLabel != null)
-		{
-			m_nameLabel.text = desc.Name;
-		}
-		if (m_descriptionLabel != null)
-		{
-			m_descriptionLabel.text = desc.Description;
-		}
-		if (m_rewardLabel != null && desc.Reward != null)
+		m_nameLabel.text = desc.Name;
+		m_descriptionLabel.text = desc.Description;
+		if (desc.Reward != null)
 		{
 			m_rewardLabel.text = desc.Reward.DisplayName != string.Empty ? desc.Reward.DisplayName : desc.Reward.Amount + " " + desc.Reward.Type;
 		}
-		if (m_skipCostLabel != null)
-		{
-			m_skipCostLabel.text = desc.SkipCost.ToString();
-		}
-		if (m_progressBar != null)
-		{
-			m_progressBar.sliderValue = bCompleted ? 1f : 0f;
-		}
+		m_skipCostLabel.text = desc.SkipCost.ToString();
+		m_progressBar.sliderValue = bCompleted ? 1f : 0f;
 		PurchaseComplete(bCompleted);
 	}
 
@@ -83,13 +71,7 @@ public class ObjectiveCard : MonoBehaviour
 		{
 			m_objective.AutoComplete();
 		}
-		if (m_skipButton != null)
-		{
-			NGUITools.SetActive(m_skipButton, !bComplete);
-		}
-		if (m_completedMark != null)
-		{
-			NGUITools.SetActive(m_completedMark, bComplete);
-		}
+		NGUITools.SetActive(m_skipButton, !bComplete);
+		NGUITools.SetActive(m_completedMark, bComplete);
 	}
 }

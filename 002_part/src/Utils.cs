@@ -20,7 +20,7 @@ public struct AdjacentTile
 /// Shared helpers: the tile grid, scene look-ups, effects and the chosen universe.
 /// Tiles are TILE_SIZE squares from the world origin: tile (x, z) covers [x, x + 1) * TILE_SIZE on
 /// each axis and its centre is at (x + 0.5) * TILE_SIZE. Layer masks passed in name the layers to
-/// ignore (62982 is the usual one); the rays use the inverse.
+/// ignore (Layers.PLAYER_QUERY is the usual one); the rays use the inverse.
 /// </summary>
 public static class Utils
 {
@@ -34,12 +34,11 @@ public static class Utils
 		new AdjacentTile(0, -1), new AdjacentTile(-1, -1), new AdjacentTile(-1, 0), new AdjacentTile(-1, 1)
 	};
 
-	private const int GROUND_IGNORE_MASK = 62982;
+	private const int GROUND_IGNORE_MASK = (int)Layers.PLAYER_QUERY;
 
 	// DC is the universe whose keys carry no prefix (currency.soft, store and item keys), the one the
 	// game used before it had a choice of universe.
 	private static FigureInfo.UniverseType m_currentProperty = FigureInfo.UniverseType.DC;
-	private static bool m_bAllowSavedGames = true;
 	private static string m_sGameVersion = null;
 
 	public static AdjacentTile[] AdjacentTiles
@@ -55,7 +54,7 @@ public static class Utils
 
 	public static bool AllowSavedGames
 	{
-		get { return m_bAllowSavedGames; }
+		get { return true; }
 	}
 
 	//**********
@@ -185,16 +184,8 @@ public static class Utils
 		{
 			return null;
 		}
-		List<GameObject> units = new List<GameObject>();
 		Vector3 vCenter = goCenter.transform.position;
-		foreach (FigureBase fb in Object.FindObjectsOfType(typeof(FigureBase)))
-		{
-			if (fb != null && GridDistanceBetween(vCenter, fb.transform.position) <= iTiles)
-			{
-				units.Add(fb.gameObject);
-			}
-		}
-		return units.Count > 0 ? units.ToArray() : null;
+		return FindFigures(fb => GridDistanceBetween(vCenter, fb.transform.position) <= iTiles);
 	}
 
 	//**************

@@ -30,7 +30,7 @@ public class ViewBuildScreen : PauseScreen
 	public override void InitData(object data)
 	{
 		m_data = data as PassedData;
-		if (m_data == null || m_data.Dial == null || m_grid == null || m_clickLinePrefab == null)
+		if (m_data == null || m_data.Dial == null)
 		{
 			return;
 		}
@@ -38,11 +38,8 @@ public class ViewBuildScreen : PauseScreen
 		foreach (ClickSetting click in m_data.Dial.m_Clicks)
 		{
 			ClickInfoLine line = NGUITools.AddChild(m_grid.gameObject, m_clickLinePrefab).GetComponent<ClickInfoLine>();
-			if (line != null)
-			{
-				line.ViewScreen = this;
-				line.SetClick(click);
-			}
+			line.ViewScreen = this;
+			line.SetClick(click);
 		}
 		m_grid.Reposition();
 		DisplayPowerInfo(null);
@@ -50,22 +47,13 @@ public class ViewBuildScreen : PauseScreen
 
 	public void DisplayPowerInfo(SpecialPowerBase power)
 	{
-		if (m_powerPopup != null)
-		{
-			NGUITools.SetActive(m_powerPopup, power != null);
-		}
+		NGUITools.SetActive(m_powerPopup, power != null);
 		if (power == null)
 		{
 			return;
 		}
-		if (m_powerNameLabel != null)
-		{
-			m_powerNameLabel.text = power.DisplayName;
-		}
-		if (m_powerIcon != null)
-		{
-			m_powerIcon.spriteName = power.IconName;
-		}
+		m_powerNameLabel.text = power.DisplayName;
+		m_powerIcon.spriteName = power.IconName;
 	}
 
 	/// <summary>

@@ -64,15 +64,9 @@ public class VillainSetItem : MonoBehaviour
 		{
 			return;
 		}
-		if (m_nameLabel != null)
-		{
-			m_nameLabel.text = m_set.Name;
-		}
-		if (m_infoLabel != null)
-		{
-			m_infoLabel.text = m_set.GetCompletion(m_sMap, m_mode);
-		}
-		for (int i = 0; m_villainIcons != null && i < m_villainIcons.Length; ++i)
+		m_nameLabel.text = m_set.Name;
+		m_infoLabel.text = m_set.GetCompletion(m_sMap, m_mode);
+		for (int i = 0; i < m_villainIcons.Length; ++i)
 		{
 			bool bShow = m_set.VillanIcons != null && i < m_set.VillanIcons.Length;
 			NGUITools.SetActive(m_villainIcons[i].gameObject, bShow);
@@ -81,18 +75,12 @@ public class VillainSetItem : MonoBehaviour
 				m_villainIcons[i].spriteName = m_set.VillanIcons[i];
 			}
 		}
-		if (m_lockedIcon != null)
-		{
-			NGUITools.SetActive(m_lockedIcon, !IsAvailable());
-		}
+		NGUITools.SetActive(m_lockedIcon, !IsAvailable());
 	}
 
 	public void Selected(bool bSelected)
 	{
-		if (m_selectedIcon != null)
-		{
-			NGUITools.SetActive(m_selectedIcon, bSelected);
-		}
+		NGUITools.SetActive(m_selectedIcon, bSelected);
 	}
 
 	public bool IsAvailable()

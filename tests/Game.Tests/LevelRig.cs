@@ -140,9 +140,7 @@ public static class LevelRig
 			screen.m_completes = new UIPanel[3];
 			for (int i = 0; i < 3; i++)
 			{
-				screen.m_cards[i] = Child<ObjectiveCard>(go, "Card " + i);
-				screen.m_cards[i].m_nameLabel = Child<UILabel>(screen.m_cards[i].gameObject, "Name");
-				screen.m_cards[i].m_skipButton = Child(screen.m_cards[i].gameObject, "Skip");
+				screen.m_cards[i] = Built.Child<ObjectiveCard>(go, "Card " + i);
 				screen.m_completes[i] = Child<UIPanel>(go, "Complete " + i);
 			}
 			screen.m_confirmPopup = Child(go, "Confirm");

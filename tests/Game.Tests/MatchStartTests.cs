@@ -35,7 +35,11 @@ public class MatchStartTests : GameTest
 			go.m_mapInfo.gameObject.AddComponent<BoxCollider>();
 			Built.Child<UIGrid>(go.m_highScoreList, "Table");
 		}, typeof(UIDraggablePanel), typeof(GameOverview));
-		Built.Prefab("UI Prefabs/Menu/VillainItem", item => item.GetComponent<UICheckbox>().startsChecked = false, typeof(VillainSetItem), typeof(UICheckbox));
+		Built.Prefab("UI Prefabs/Menu/VillainItem", item =>
+		{
+			item.GetComponent<UICheckbox>().startsChecked = false;
+			item.GetComponent<VillainSetItem>().m_villainIcons = new[] { Built.Child<UISprite>(item, "Icon") };
+		}, typeof(VillainSetItem), typeof(UICheckbox));
 
 		VillainSetDescriptor first = Pack("Thugs", VillainSetDescriptor.Difficulty.EASY, FigureInfo.UniverseType.ALL);
 		Pack("Bosses", VillainSetDescriptor.Difficulty.EASY, FigureInfo.UniverseType.DC).m_setPrereqs = new[] { first };
