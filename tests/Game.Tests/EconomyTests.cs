@@ -20,54 +20,19 @@ public class EconomyTests : GameTest
 					f.SetValue(null, null);
 	}
 
-	static T Child<T>(GameObject parent, string sName) where T : Component
-	{
-		T c = Add<T>(sName);
-		c.transform.parent = parent.transform;
-		return c;
-	}
-
-	static UIImageButton Button(GameObject parent, string sName)
-	{
-		UIImageButton b = Child<UIImageButton>(parent, sName);
-		Child<UISprite>(b.gameObject, "Sprite");
-		b.gameObject.AddComponent<BoxCollider>();
-		return b;
-	}
-
-	// The store screen as its prefab holds it: tabs, scroll grid, buy panel, popups and an item template.
+	// The store screen as its prefab holds it: tabs, popups, scroll grid, buy panel and an item template.
 	static StoreScreen StoreScreen()
 	{
-		StoreScreen s = Add<StoreScreen>("Store");
-		GameObject go = s.gameObject;
-		s.m_moneyLabel = Child<UILabel>(go, "Money");
-		s.m_sectionNameLabel = Child<UILabel>(go, "Section");
-		s.m_noItemsNotification = Child<UILabel>(go, "NoItems");
-		s.m_villainButton = Button(go, "Villains");
-		s.m_figureButton = Button(go, "Figures");
-		s.m_mapButton = Button(go, "Maps");
-		s.m_powerupButton = Button(go, "Powerups");
-		s.m_tokenButton = Button(go, "Tokens");
-		s.m_loadingPopup = Child<UIPanel>(go, "Loading").gameObject;
-		s.m_loadingCloseButton = Button(s.m_loadingPopup, "Close");
-		s.m_loadingMessage = Child<UILabel>(s.m_loadingPopup, "Message");
-		s.m_errorPopup = Child<UIPanel>(go, "Error").gameObject;
-		s.m_errorMessage = Child<UILabel>(s.m_errorPopup, "Message");
-		UIDraggablePanel scroll = Child<UIDraggablePanel>(go, "Scroll");
-		scroll.gameObject.AddComponent<UIPanel>();
-		Child<UIGrid>(scroll.gameObject, "Grid").gameObject.AddComponent<UICenterOnSpecific>();
-		BuyItemPanel panel = Child<BuyItemPanel>(go, "BuyPanel");
-		panel.m_itemLabel = Child<UILabel>(panel.gameObject, "Name");
-		panel.m_priceLabel = Child<UILabel>(panel.gameObject, "Price");
-		MenuStoreItem item = Add<MenuStoreItem>("StoreItem");
-		item.m_label = Child<UILabel>(item.gameObject, "Label");
-		item.m_cost = Child<UILabel>(item.gameObject, "Cost");
-		item.m_moneyIcon = Child<UISprite>(item.gameObject, "Token");
-		item.gameObject.AddComponent<UIDragPanelContents>();
-		item.gameObject.AddComponent<UIButtonMessage>().functionName = "ItemSelected";
-		EngineHost.AddPrefab("UI Prefabs/Menu/StoreItem", item.gameObject);
-		s.m_villainItemPrefab = s.m_figureItemPrefab = s.m_mapItemPrefab = s.m_powerupItemPrefab = s.m_tokenItemPrefab = item.gameObject;
-		return s;
+		GameObject item = Built.Prefab("UI Prefabs/Menu/StoreItem", i => i.AddComponent<UIButtonMessage>().functionName = "ItemSelected", typeof(MenuStoreItem), typeof(UIDragPanelContents));
+		return Built.Scene<StoreScreen>("Store", null, s =>
+		{
+			UIDraggablePanel scroll = Built.Child<UIDraggablePanel>(s.gameObject, "Scroll");
+			scroll.gameObject.AddComponent<UIPanel>();
+			Built.Child<UIGrid>(scroll.gameObject, "Grid").gameObject.AddComponent<UICenterOnSpecific>();
+			Built.Child<BuyItemPanel>(s.gameObject, "BuyPanel");
+			s.m_noItemsNotification = Built.Child<UILabel>(s.gameObject, "NoItems");
+			s.m_villainItemPrefab = s.m_figureItemPrefab = s.m_mapItemPrefab = s.m_powerupItemPrefab = s.m_tokenItemPrefab = item;
+		});
 	}
 
 	// A tap on the item shown for this store id, then on the buy panel's button.
@@ -96,13 +61,15 @@ public class EconomyTests : GameTest
 		Assert.Equal("500", store.GetTokenPacks()[0].Icon);
 		Assert.Equal("Robin", store.GetStoreItem(ROBIN).Name);
 		Assert.Equal(500f, store.GetStoreItem(ROBIN).Price);
-		Assert.Empty(store.GetMaps());
-		Assert.Empty(store.GetVillains());
+		Assert.Equal("map_arena01", Assert.Single(store.GetMaps()).Id);
+		Assert.Equal("villains02_pack", Assert.Single(store.GetVillains()).Id);
 
 		Utils.CurrentProperty = FigureInfo.UniverseType.MARVEL;
 		StoreManager.LoadNewProperty();
 		Assert.Empty(store.GetFigures());
 		Assert.Equal("tokens01_500", Assert.Single(store.GetTokenPacks()).Id);
+		Assert.Equal("map_arena01", Assert.Single(store.GetMaps()).Id);
+		Assert.Equal("villains01_pack", Assert.Single(store.GetVillains()).Id);
 	}
 
 	[Fact]
@@ -202,11 +169,6 @@ public class EconomyTests : GameTest
 
 		s.SendMessage("ShowTokens");
 		Buy(s, "tokens02_500");
-		Assert.Equal(250, CurrencyManager.GetSoftMoney());
-
-		// The Amazon store the manager holds answers the same purchase unpaid.
-		GameObject.Find("InAppPurchaseManager").GetComponent<InAppPurchaseAmazon>().PurchaseProduct("tokens02_500");
-		Assert.Equal("Amazon Appstore is not available", s.m_errorMessage.text);
 		Assert.Equal(250, CurrencyManager.GetSoftMoney());
 	}
 

@@ -29,4 +29,20 @@ public abstract class GameTest : IDisposable
 	{
 		return new GameObject(sName ?? typeof(T).Name).AddComponent<T>();
 	}
+
+	protected static T Child<T>(GameObject parent, string sName) where T : Component
+	{
+		T c = Add<T>(sName);
+		c.transform.parent = parent.transform;
+		return c;
+	}
+
+	// An NGUI button as a prefab holds it: its sprite below it and a collider to take taps.
+	protected static UIImageButton Button(GameObject parent, string sName)
+	{
+		UIImageButton b = Child<UIImageButton>(parent, sName);
+		b.target = Child<UISprite>(b.gameObject, "Sprite");
+		b.gameObject.AddComponent<BoxCollider>();
+		return b;
+	}
 }

@@ -7,35 +7,18 @@ using Object = UnityEngine.Object;
 // MenuManager's inspector strings), and the hero's timed hints on the HUD.
 public class HintsTests : GameTest
 {
-	static T Child<T>(GameObject parent, string sName) where T : Component
-	{
-		T c = Add<T>(sName);
-		c.transform.parent = parent.transform;
-		return c;
-	}
-
-	static UIImageButton Button(GameObject parent, string sName)
-	{
-		UIImageButton b = Child<UIImageButton>(parent, sName);
-		b.target = Child<UISprite>(b.gameObject, "Sprite");
-		b.gameObject.AddComponent<BoxCollider>();
-		return b;
-	}
-
 	static void Atlas(string sPath) { EngineHost.AddPrefab(sPath, Add<UIAtlas>(sPath).gameObject); }
 
 	// The tutorial prefab: three pages, the page count, forward, back and home buttons.
 	static void TutorialPrefab()
 	{
-		TutorialScreen t = Add<TutorialScreen>("Tutorial");
-		t.m_tutorialPages = new GameObject[3];
-		for (int i = 0; i < 3; i++)
-			t.m_tutorialPages[i] = Child<UIPanel>(t.gameObject, "Page" + i).gameObject;
-		t.m_pageCount = Child<UILabel>(t.gameObject, "Count");
-		t.m_forwardButton = Button(t.gameObject, "Forward");
-		t.m_backButton = Button(t.gameObject, "Back");
-		t.m_homeButton = Button(t.gameObject, "Home");
-		EngineHost.AddPrefab("UI Prefabs/Menu/Tutorial", t.gameObject);
+		Built.Prefab("UI Prefabs/Menu/Tutorial", go =>
+		{
+			TutorialScreen t = go.GetComponent<TutorialScreen>();
+			t.m_tutorialPages = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+				t.m_tutorialPages[i] = Built.Child<UIPanel>(go, "Page" + i).gameObject;
+		}, typeof(TutorialScreen));
 		Atlas("Atlases/Tutorial Master");
 		Atlas("Atlases/SD/Tutorial SD");
 		Atlas("Atlases/HD/Tutorial HD");
@@ -44,26 +27,13 @@ public class HintsTests : GameTest
 	// The about prefab and the credit item it places.
 	static void AboutPrefab()
 	{
-		CreditItem item = Add<CreditItem>("CreditItem");
-		item.m_titleLabel = Child<UILabel>(item.gameObject, "Title");
-		item.m_nameLabel = Child<UILabel>(item.gameObject, "Names");
-		EngineHost.AddPrefab("UI Prefabs/Menu/CreditItem", item.gameObject);
-		AboutScreen a = Add<AboutScreen>("About");
-		a.m_creditsItem = item.gameObject;
-		a.m_sectionLabel = Child<UILabel>(a.gameObject, "Section");
-		a.m_copyrightLabel = Child<UILabel>(a.gameObject, "Copyright");
-		a.m_versionLabel = Child<UILabel>(a.gameObject, "Version");
-		a.m_dcLogo = Child<UITexture>(a.gameObject, "DCLogo");
-		a.m_marvelLogo = Child<UITexture>(a.gameObject, "MarvelLogo");
-		EngineHost.AddPrefab("UI Prefabs/Menu/About", a.gameObject);
+		GameObject item = Built.Prefab("UI Prefabs/Menu/CreditItem", null, typeof(CreditItem));
+		Built.Prefab("UI Prefabs/Menu/About", a => a.GetComponent<AboutScreen>().m_creditsItem = item, typeof(AboutScreen));
 	}
 
-	[Fact]
-	public void HelpPagesThroughTheTutorialAndAboutShowsTheUniversesCredits()
+	// The main menu as the host lays it, with the camera, button sound and screen names of its inspector.
+	static void MainMenu()
 	{
-		Utils.CurrentProperty = FigureInfo.UniverseType.MARVEL;
-		TutorialPrefab();
-		AboutPrefab();
 		Scenes.Lay("MainMenu");
 		MenuManager menu = (MenuManager)Object.FindObjectOfType(typeof(MenuManager));
 		menu.m_mainCamera = Camera.main;
@@ -71,7 +41,13 @@ public class HintsTests : GameTest
 		menu.m_help = "Tutorial";
 		menu.m_about = "About";
 		Program.Command("frames 2");
+	}
 
+	[Fact]
+	public void HelpPagesThroughTheTutorial()
+	{
+		TutorialPrefab();
+		MainMenu();
 		Program.Command("send MenuManager OpenHelp false");
 		TutorialScreen t = (TutorialScreen)Object.FindObjectOfType(typeof(TutorialScreen));
 		GameObject[] pages = t.m_tutorialPages;
@@ -100,10 +76,18 @@ public class HintsTests : GameTest
 		t.SendMessage("PreviousPage");
 		Program.Command("frames 1");
 		Assert.True(t == null);
+	}
 
+	[Fact]
+	public void AboutShowsTheVersionAndTheUniversesCredits()
+	{
+		Utils.CurrentProperty = FigureInfo.UniverseType.MARVEL;
+		PlayerPrefs.SetInt(PlayerIdentifier.PLAYER_ID, 7);
+		AboutPrefab();
+		MainMenu();
 		Program.Command("send MenuManager OpenAbout false");
 		AboutScreen a = (AboutScreen)Object.FindObjectOfType(typeof(AboutScreen));
-		Assert.Equal("Version " + BundleInfo.Version() + " (" + PlayerIdentifier.GetMyIdentifier() + ")", a.m_versionLabel.text);
+		Assert.Equal("Version 70041701 (7)", a.m_versionLabel.text);
 		Assert.False(a.m_dcLogo.gameObject.activeSelf);
 		Assert.True(a.m_marvelLogo.gameObject.activeSelf);
 		Assert.Equal("Copyright notice (MARVEL), about screen.", a.m_copyrightLabel.text);

@@ -34,6 +34,7 @@ public class MatchStartTests : GameTest
 			go.m_grid.gameObject.AddComponent<UICenterOnSpecific>();
 			go.m_mapInfo.gameObject.AddComponent<BoxCollider>();
 			Built.Child<UIGrid>(go.m_highScoreList, "Table");
+			Built.Child<BuyItemPanel>(overview, "Buy Panel");
 		}, typeof(UIDraggablePanel), typeof(GameOverview));
 		Built.Prefab("UI Prefabs/Menu/VillainItem", item => item.GetComponent<UICheckbox>().startsChecked = false, typeof(VillainSetItem), typeof(UICheckbox));
 
@@ -98,6 +99,16 @@ public class MatchStartTests : GameTest
 		return Built.Find<SelectMap>();
 	}
 
+	// The overview screen for a survival map, after the hero and ally were chosen.
+	static GameOverview OpenOverview(MenuManager menu)
+	{
+		EngineHost.RunFrame();
+		ChooseFigures();
+		menu.OpenGameOverview(new StartGameInfo { ScenarioDefine = Built.Find<Scenario>(), Mode = StartGameInfo.GameMode.SURVIVAL });
+		EngineHost.RunFrames(2);
+		return Built.Find<GameOverview>();
+	}
+
 	static void ChooseFigures()
 	{
 		FigureManager figures = FigureManager.Instance;
@@ -127,11 +138,13 @@ public class MatchStartTests : GameTest
 		Assert.Equal("Tower map", overview.m_mapDescription.text);
 		Assert.Equal(new[] { "Bosses", "Thugs" }, ((VillainSetItem[])Object.FindObjectsOfType(typeof(VillainSetItem))).Select(v => v.VillainSet.Name).OrderBy(n => n));
 		PackTile("Thugs").SendMessage("OnClick");
+		EngineHost.LevelLoader = Scenes.Lay;
 		overview.Play();
+		Assert.Equal("LoadScreen", Application.loadedLevelName);
+		EngineHost.RunFrames(2);
+		Assert.Equal("arena_tower", Application.loadedLevelName);
 
 		GameState state = Built.Find<GameState>();
-		Assert.Equal("LoadScreen", Application.loadedLevelName);
-		Assert.Equal("arena_tower", state.NextLevel);
 		Assert.Equal("Tower", state.CurrentScenario.m_sScenarioName);
 		Assert.Equal("VillainPacks/Thugs", state.CurrentScenario.LevelPackName);
 		Assert.Equal("Batman", state.PlayerCharName);
@@ -142,6 +155,55 @@ public class MatchStartTests : GameTest
 		Assert.Equal(8, state.AllyFigIndex);
 		Assert.Equal((int)StartGameInfo.GameMode.SURVIVAL, PlayerPrefs.GetInt("GameMode"));
 		Assert.Equal((int)VillainSetDescriptor.Difficulty.EASY, PlayerPrefs.GetInt("Difficulty"));
+	}
+
+	// A priced map and a priced pack are bought with tokens on their screens' buy panels, refused while too few.
+	[Fact]
+	public void AMapIsBoughtWithTokensOnTheMapScreen()
+	{
+		MenuManager menu = LayMenu();
+		Map("Arena", "Arena01", StartGameInfo.GameMode.SURVIVAL, FigureInfo.UniverseType.ALL, 4, 0).m_sStoreItemId = "map_arena01";
+		EngineHost.RunFrame();
+		SelectMap select = OpenSelectMap(menu);
+		BuyItemPanel panel = Built.Find<BuyItemPanel>();
+		CurrencyManager.ChangeSoftMoney(100 - CurrencyManager.GetSoftMoney());
+		GameObject tile = MapTile("Arena");
+		select.OnSelectMap(tile);
+		panel.SendMessage("Purchase");
+		Assert.Equal("You do not have enough tokens (100) to purchase this item.", select.m_buyErrorLabel.text);
+		Assert.False(tile.GetComponent<NewMapItem>().IsMapPurchased());
+
+		CurrencyManager.ChangeSoftMoney(400);
+		select.OnSelectMap(tile);
+		panel.SendMessage("Purchase");
+		Assert.Equal(100, CurrencyManager.GetSoftMoney());
+		select.OnSelectMap(tile);
+		EngineHost.RunFrames(60);
+		Assert.Equal("Arena map", Built.Find<GameOverview>().m_mapDescription.text);
+	}
+
+	[Fact]
+	public void APackIsBoughtWithTokensOnTheOverviewScreen()
+	{
+		MenuManager menu = LayMenu();
+		VillainSetDescriptor pack = Pack("TestVillainPack", VillainSetDescriptor.Difficulty.EASY, FigureInfo.UniverseType.DC);
+		pack.Price = 300;
+		pack.StoreId = "villains02_pack";
+		GameOverview overview = OpenOverview(menu);
+		BuyItemPanel panel = Built.Find<BuyItemPanel>();
+		CurrencyManager.ChangeSoftMoney(100 - CurrencyManager.GetSoftMoney());
+		PackTile("TestVillainPack").SendMessage("OnClick");
+		panel.SendMessage("Purchase");
+		Assert.Equal("You do not have enough tokens to purchase this villain pack.", overview.m_buyErrorLabel.text);
+		Assert.Equal(100, CurrencyManager.GetSoftMoney());
+		Assert.False(pack.IsBought());
+		Assert.False(overview.m_playButton.collider.enabled);
+
+		CurrencyManager.ChangeSoftMoney(300);
+		panel.SendMessage("Purchase");
+		Assert.Equal(100, CurrencyManager.GetSoftMoney());
+		Assert.True(pack.IsBought());
+		Assert.True(overview.m_playButton.collider.enabled);
 	}
 
 	[Fact]
@@ -167,13 +229,7 @@ public class MatchStartTests : GameTest
 	[Fact]
 	public void PackPrerequisiteGatesThePlayButtonAndDifficultyRelistsThePacks()
 	{
-		MenuManager menu = LayMenu();
-		EngineHost.RunFrame();
-		ChooseFigures();
-		Scenario tower = ((Scenario[])Object.FindObjectsOfType(typeof(Scenario))).First(s => s.m_sScenarioName == "Tower");
-		menu.OpenGameOverview(new StartGameInfo { ScenarioDefine = tower, Mode = StartGameInfo.GameMode.SURVIVAL });
-		EngineHost.RunFrames(2);
-		GameOverview overview = Built.Find<GameOverview>();
+		GameOverview overview = OpenOverview(LayMenu());
 		Assert.Equal("Bosses", PackTile("Bosses").VillainSet.Name);
 		Assert.False(overview.m_playButton.collider.enabled);	// first shown, but Thugs is not beaten yet
 
