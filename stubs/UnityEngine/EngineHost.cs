@@ -42,6 +42,7 @@ namespace UnityEngine
 				RunCoroutines();
 				Phase(c => c.m_bStarted, c => c.EngineLateUpdate());
 				Phase(c => c.m_bStarted, c => c.EngineOnGUI());
+				GUIClick = null;
 				RunDestroys();
 			}
 			finally { s_bInFrame = false; }
@@ -73,6 +74,7 @@ namespace UnityEngine
 			Application.s_iLoadedLevel = -1;
 			AudioListener.volume = 1f;
 			Prefabs.Clear(); Touches.Clear(); MicrophoneSound = null;
+			GUIClick = null;
 		}
 
 		// ---- what a test lays in place of the built assets and the device ----
@@ -80,6 +82,8 @@ namespace UnityEngine
 		public static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 		public static readonly List<Touch> Touches = new List<Touch>();
 		public static float[] MicrophoneSound;
+		// The label of the GUI button a tap presses: its GUI.Button answers true in the next frame's OnGUI.
+		public static string GUIClick;
 
 		// The object leaves the scene and becomes an asset under the path: not found, not ticked; Instantiate copies it active.
 		public static GameObject AddPrefab(string path, GameObject go)

@@ -5,9 +5,16 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // Job 27: a level scene whose InitLevel has the debug flag adds the dev menu and the FPS display by
-// class name; the display counts the frame rate, and DisableFPS hides it.
+// class name; the display counts the frame rate, and DisableFPS hides it. The menu opens on a tap
+// of "Dev Menu", folds away on "Hide", and "Main menu" leaves the match for the load screen.
 public class DebugToolsTests : GameTest
 {
+	static void Tap(string sLabel)
+	{
+		EngineHost.GUIClick = sLabel;
+		EngineHost.RunFrame();
+	}
+
 	[Fact]
 	public void ADebugLevelAddsTheDevMenuAndAnFpsDisplayThatCountsFrames()
 	{
@@ -16,7 +23,8 @@ public class DebugToolsTests : GameTest
 		Console.SetOut(log);
 		try
 		{
-			Scenes.Lay("Arena01");
+			EngineHost.LevelLoader = Scenes.Lay;
+			Application.LoadLevel("Arena01");
 			((InitLevel)Object.FindObjectOfType(typeof(InitLevel))).m_debug = true;
 			EngineHost.RunFrames(150);
 		}
@@ -34,5 +42,17 @@ public class DebugToolsTests : GameTest
 
 		fps.DisableFPS();
 		Assert.False(text.enabled);
+
+		// The match's game state, kept across loads, which the menu's buttons act on.
+		Object.DontDestroyOnLoad(new GameObject("GameState").AddComponent<GameState>());
+		Tap("Dev Menu");
+		Tap("Hide");
+		Tap("Main menu");
+		Assert.Equal("Arena01", Application.loadedLevelName);
+		Tap("Dev Menu");
+		Tap("Main menu");
+		Assert.Equal("LoadScreen", Application.loadedLevelName);
+		EngineHost.RunFrames(2);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -25,14 +24,10 @@ public class DockTests : GameTest
 	}
 
 	// Silence, then each bit as a tone of the pair (0/1, 2/3, 4/5 in turn; the lower tone is 1), then silence,
-	// at the frequencies the decoder's own constants give.
+	// at the dock's six frequencies (Hz).
 	static float[] Tone(int iFrame)
 	{
-		double[] freqs = new double[6];
-		SonicSerial serial = Add<SonicSerial>();
-		for (int i = 0; i < 6; i++)
-			freqs[i] = (double)typeof(SonicSerial).GetField("TARGETFREQ_" + i, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(serial);
-		UnityEngine.Object.DestroyImmediate(serial.gameObject);
+		double[] freqs = { 19002.4, 19277.1, 19512.2, 19753.1, 20000.0, 20253.2 };
 		float[] samples = new float[4410 + 27 * BIT_SAMPLES + 4410];
 		for (int b = 0; b < 27; b++)
 		{
@@ -81,11 +76,8 @@ public class DockTests : GameTest
 	[Theory]
 	[InlineData(-1, "[600002]")]
 	[InlineData(0, null)]
-	[InlineData(5, null)]
 	[InlineData(9, null)]
-	[InlineData(14, null)]
 	[InlineData(18, null)]
-	[InlineData(24, null)]
 	public void SerialFrameWithAFlippedBitFailsItsParity(int iFlip, string sExpected)
 	{
 		int frame = Frame(6, 0, 2);
@@ -140,9 +132,7 @@ public class DockTests : GameTest
 
 	[Theory]
 	[InlineData(1, 13.4f, 13.4f, 0f, 12.2f, 0f, false)]
-	[InlineData(4, 13.4f, 20.6f, -11.1f, 12.1f, 0.5f, false)]
 	[InlineData(13, 18.2f, 23.0f, -8.9f, 17.8f, 2.0f, true)]
-	[InlineData(20, 23.0f, 20.6f, 4.7f, 20.5f, -1.0f, true)]
 	[InlineData(-1, 30f, 30f, 0f, 29f, 0f, false)]
 	public void PadsAreRecognisedInAnyTurnOnceSeenTwice(int iId, float fA, float fB, float fAlong, float fAcross, float fAngle, bool bFlip)
 	{

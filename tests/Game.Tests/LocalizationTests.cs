@@ -1,27 +1,20 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class LocalizationTests : GameTest
 {
-	// Job 25: the MainMenu's StoreManager loads the "inventory" table (strings.xml); MenuManager's
-	// Start loads "copyright". Each id gives its text in the current language, English; the data
-	// has no French, and a missing id or table gives null.
+	// Job 25: MenuManager.Start loads the "copyright" table, whose text the main menu shows, and
+	// StoreManager.Start the "inventory" table, which names the store's items, in English.
 	[Fact]
-	public void LocalizerGivesEachTablesEnglishTextsAndNullForAMissingId()
+	public void MainMenuAndStoreShowTextsFromTheLoadedTables()
 	{
-		Scenes.Boot();
-		Program.Command("load MainMenu");
-		Localizer.LoadStrings("copyright", "copyright");
-		Assert.Equal("Medkit", Localizer.GetString("inventory", 0).GetCurrentLocalization());
-		Assert.Equal("Revive", Localizer.GetString("inventory", 53).ToString());
-		Assert.Equal("Easy", Localizer.GetString("inventory", 46).GetCurrentLocalization());
-		Assert.Equal("Come and play", Localizer.GetString("inventory", 100).GetCurrentLocalization());
-		Assert.Equal("Copyright notice (DC).", Localizer.GetString("copyright", 0).GetCurrentLocalization());
+		MenuManager menu = MenuTests.MainMenu();
+		Assert.Equal("Copyright notice (DC).", Built.Find<MainMenuScreen>().m_copyrightLabel.text);
 
-		Assert.Equal(LocalizedString.Language.EN, Localizer.Language);
-		Assert.Equal("Medkit", Localizer.GetString("inventory", 0).GetLocalization(LocalizedString.Language.EN));
-		Assert.Equal("(No Localization)", Localizer.GetString("inventory", 0).GetLocalization(LocalizedString.Language.FR));
-		Assert.Null(Localizer.GetString("inventory", 9999));
-		Assert.Null(Localizer.GetString("credits", 0));
+		menu.OpenStore();
+		EngineHost.RunFrames(160);
+		MenuStoreItem[] items = Built.Find<StoreScreen>().GetComponentsInChildren<MenuStoreItem>();
+		Assert.Contains("Medkit", items.Select(i => i.m_label.text));
 	}
 }

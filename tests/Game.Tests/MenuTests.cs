@@ -3,61 +3,54 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-	// Job 2: the MainMenu scene as the host lays it; typed taps reach MenuManager's Open* calls.
-	// No menu prefab is written, so each screen loads as null and no page is ever placed.
-	[Fact]
-	public void OpenCallsSwapToNullScreensAndHideOrShowTheFigureStands()
+	// The MainMenu scene's MenuManager with the camera, figure stands and screen names the scene
+	// gives it, the main menu prefab and the store page prefab (tabs, scroll grid, an item tile).
+	internal static MenuManager MainMenu()
 	{
-		Scenes.Boot();
-		Program.Command("load MainMenu");
-		Program.Command("frames 2");
-		MenuManager menu = (MenuManager)Object.FindObjectOfType(typeof(MenuManager));
+		FigureState.Reset(FigureInfo.UniverseType.DC);
+		Built.Figures();
+		Built.Prefab("UI Prefabs/Menu/MainMenu", null, typeof(MainMenuScreen));
+		Built.Prefab("UI Prefabs/Menu/StoreItem", null, typeof(MenuStoreItem), typeof(UIDragPanelContents), typeof(UIButtonMessage));
+		Built.Prefab("UI Prefabs/Menu/Store", store =>
+		{
+			StoreScreen s = store.GetComponent<StoreScreen>();
+			s.m_powerupItemPrefab = EngineHost.Prefabs["UI Prefabs/Menu/StoreItem"];
+			s.m_noItemsNotification = Built.Child<UILabel>(store, "No Items");
+			Built.Child<UIGrid>(Built.Child<UIDraggablePanel>(store, "Scroll").gameObject, "Grid").gameObject.AddComponent<UICenterOnSpecific>();
+		}, typeof(StoreScreen));
+		MenuManager menu = Built.Menu();
+		menu.m_mainMenu = "MainMenu";
+		menu.m_store = "Store";
+		EngineHost.RunFrames(2);
+		return menu;
+	}
+
+	// Job 2: the menu opens on the main menu; its store button closes the button bar, whose spring
+	// then swipes the store page in and hides the figure stands; the store's Back returns.
+	[Fact]
+	public void StoreButtonSwipesToTheStoreAndBackReturnsToTheMainMenu()
+	{
+		MenuManager menu = MainMenu();
+		MainMenuScreen main = Built.Find<MainMenuScreen>();
+		Assert.Same(menu.transform, main.transform.parent);
 		GameObject stands = FigureManager.Instance.gameObject;
 
-		Program.Command("send MenuManager OpenStore false");
-		Assert.False(menu.HasScreen());
+		main.SendMessage("OpenStore", new GameObject("Store Button"));
+		Assert.Null(Built.Find<StoreScreen>());
+		EngineHost.RunFrame();
+		StoreScreen store = Built.Find<StoreScreen>();
+		Assert.Same(menu, store.Menu);
+		Assert.True(store.transform.localPosition.x > 0f);
+		Assert.Equal(Vector3.zero, main.transform.localPosition);
 		Assert.False(stands.activeSelf);
+		EngineHost.RunFrames(30);
+		Assert.True(main == null);
+		Assert.Equal(Vector3.zero, store.transform.localPosition);
 
-		Program.Command("send MenuManager OpenAbout true");
-		Assert.False(menu.HasScreen());
+		store.Back();
+		EngineHost.RunFrame();
+		Assert.True(store == null);
+		Assert.NotNull(Built.Find<MainMenuScreen>());
 		Assert.True(stands.activeSelf);
-		Assert.Equal("MainMenu", Application.loadedLevelName);
-	}
-
-	sealed class Pages : ScreenManager
-	{
-		public GameObject Set(GameObject prefab) { return SetCurrent(prefab); }
-		public GameObject Swipe(GameObject prefab, bool bReverse) { return SwipeCurrent(prefab, bReverse ? Direction.Reverse : Direction.Normal); }
-	}
-
-	// The paging MenuManager rests on: the first page appears in place, a swipe brings the next in
-	// from one side while the old one leaves the other way and is destroyed once the new one settles.
-	[Theory]
-	[InlineData(false, 1f)]
-	[InlineData(true, -1f)]
-	public void SwipeSlidesTheNewPageInAndDropsTheOldOneWhenItSettles(bool bReverse, float fSide)
-	{
-		Pages pages = Add<Pages>();
-		GameObject prefab = new GameObject("Page");
-		prefab.AddComponent<ScreenPage>();
-
-		GameObject first = pages.Swipe(prefab, bReverse);
-		Assert.Same(pages, first.GetComponent<ScreenPage>().Menu);
-		Assert.Same(pages.transform, first.transform.parent);
-		Assert.Equal(Vector3.zero, first.transform.localPosition);
-
-		GameObject second = pages.Swipe(prefab, bReverse);
-		float fWidth = 768f * Screen.width / Screen.height;
-		Assert.Equal(fSide * fWidth, second.transform.localPosition.x, 3);
-		EngineHost.RunFrame();
-		Assert.True(first != null);
-		EngineHost.RunFrames(120);
-		Assert.True(first == null);
-		Assert.Equal(Vector3.zero, second.transform.localPosition);
-
-		Assert.Null(pages.Set(null));
-		EngineHost.RunFrame();
-		Assert.True(second == null);
-		Assert.False(pages.HasScreen());
 	}
 }

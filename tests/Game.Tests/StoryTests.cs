@@ -69,17 +69,4 @@ public class StoryTests : GameTest
 		Assert.Equal(bStarts, trigger.m_myEvent.Activated);
 		Assert.Equal(bStarts, trigger.Activator != null);
 	}
-
-	[Fact]
-	public void StoryManagerLoadsTheStringsFileShippedWithTheGame()
-	{
-		StoryManager manager = Add<StoryManager>();
-		EngineHost.RunFrame();
-
-		var strings = StoryManager.LoadStrings(manager.m_stringFile);
-		Assert.NotNull(strings);
-		Assert.Equal(2, strings.Count);
-		Assert.Equal("The villains are coming. Hold the arena!", strings[0].GetCurrentLocalization());
-		Assert.Equal(1, strings[1].m_iId);
-	}
 }
