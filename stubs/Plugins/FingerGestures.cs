@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class FingerGestures : MonoBehaviour
 {
-	public enum SwipeDirection { Right, Left, Up, Down }
+	public enum SwipeDirection { Right }
 
 	public delegate void FingerTapEventHandler(int fingerIndex, Vector2 fingerPos);
 	public delegate void FingerSwipeEventHandler(int fingerIndex, Vector2 startPos, SwipeDirection direction, float velocity);

@@ -34,7 +34,5 @@ public class RateMeListener : MonoBehaviour
 
 	public void OnRateClicked(string sMessage) { if (OnRateClickedEvent != null) OnRateClickedEvent(); }
 
-	public void OnRemindMeClicked(string sMessage) { if (OnRemindMeClickedEvent != null) OnRemindMeClickedEvent(); }
 
-	public void OnCancelClicked(string sMessage) { if (OnCancelClickedEvent != null) OnCancelClickedEvent(); }
 }

@@ -46,7 +46,6 @@ public class XMLNode : Hashtable
 {
 	public XMLNodeList GetNodeList(string path) { return GetObject(path) as XMLNodeList; }
 
-	public XMLNode GetNode(string path) { return GetObject(path) as XMLNode; }
 
 	public string GetValue(string path) { return GetObject(path) as string; }
 

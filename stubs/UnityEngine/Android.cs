@@ -8,14 +8,8 @@ namespace UnityEngine
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-		public void CallStatic(string methodName, params object[] args) { }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-		public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
-		public void Set<FieldType>(string fieldName, FieldType val) { }
 		public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
-		public void SetStatic<FieldType>(string fieldName, FieldType val) { }
-		public IntPtr GetRawObject() { return IntPtr.Zero; }
-		public IntPtr GetRawClass() { return IntPtr.Zero; }
 		public void Dispose() { }
 	}
 
@@ -27,6 +21,5 @@ namespace UnityEngine
 	public static class AndroidJNI
 	{
 		public static int AttachCurrentThread() { return 0; }
-		public static int DetachCurrentThread() { return 0; }
 	}
 }

@@ -3,15 +3,13 @@ using System;
 
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+	public enum AudioRolloffMode { Linear = 1 }
 
 	public sealed class AudioClip : Object
 	{
 		public float length { get; internal set; }
 		public int samples { get; internal set; }
-		public int channels { get; internal set; } = 1;
 		public int frequency { get; internal set; } = 44100;
-		public bool isReadyToPlay { get { return true; } }
 		internal float[] m_Data;
 		public bool GetData(float[] data, int offsetSamples)
 		{
@@ -21,40 +19,27 @@ namespace UnityEngine
 			for (int i = 0; i < data.Length && i < m_Data.Length; i++) data[i] = m_Data[(offsetSamples + i) % m_Data.Length];
 			return true;
 		}
-		public bool SetData(float[] data, int offsetSamples) { return true; }
 	}
 
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
-		public float panLevel { get; set; } = 1f;
-		public float time { get; set; }
-		public float priority { get; set; }
-		public bool ignoreListenerVolume { get; set; }
-		public bool ignoreListenerPause { get; set; }
 		public AudioRolloffMode rolloffMode { get; set; }
 		public bool isPlaying { get { return false; } }
 		public void Play() { }
 		public void Play(ulong delay) { }
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { }
-		public void Pause() { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 
 	public sealed class AudioListener : Behaviour
 	{
 		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public static class Microphone
@@ -63,7 +48,6 @@ namespace UnityEngine
 		static float s_fStart;
 		static int s_iHeard;
 		// A microphone is there only while a test lays the sound it hears (EngineHost.MicrophoneSound).
-		public static string[] devices { get { return EngineHost.MicrophoneSound == null ? new string[0] : new[] { "stand-in" }; } }
 		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
 		{
 			if (EngineHost.MicrophoneSound == null) return null;

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static Action<string> LevelLoader;
 		public static string[] LevelNames = new string[0];
 		public static bool QuitRequested;
-		public static bool InFrame { get { return s_bInFrame; } }
 
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<Component> s_Ticked = new List<Component>();
@@ -326,18 +325,6 @@ namespace UnityEngine
 		}
 
 		// ---- invoke ----
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			s_Invokes.Add(new InvokeEntry { m_Owner = owner, m_sMethod = method, m_fTime = Time.time + time, m_fRepeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			s_Invokes.RemoveAll(e => e.m_Owner == (object)owner && (method == null || e.m_sMethod == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_Invokes.Any(e => e.m_Owner == (object)owner && (method == null || e.m_sMethod == method));
-		}
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in s_Invokes.ToArray())

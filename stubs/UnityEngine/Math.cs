@@ -8,24 +8,15 @@ namespace UnityEngine
 	{
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
-		public float this[int i] { get { return i == 0 ? x : i == 1 ? y : throw new IndexOutOfRangeException(); } set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); } }
 		public void Set(float nx, float ny) { x = nx; y = ny; }
 		public static Vector2 zero { get { return new Vector2(0, 0); } }
 		public static Vector2 one { get { return new Vector2(1, 1); } }
-		public static Vector2 up { get { return new Vector2(0, 1); } }
-		public static Vector2 right { get { return new Vector2(1, 0); } }
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public void Normalize() { this = normalized; }
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
@@ -47,7 +38,6 @@ namespace UnityEngine
 			get { return i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException(); }
 			set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException(); }
 		}
-		public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
 
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
@@ -68,10 +58,6 @@ namespace UnityEngine
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
-		public static float Angle(Vector3 from, Vector3 to)
-		{
-			return (float)Math.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
-		}
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
 		{
@@ -90,18 +76,6 @@ namespace UnityEngine
 			}
 			return dir * (ma + (mb - ma) * t);
 		}
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
-		{
-			Vector3 d = target - current;
-			float m = d.magnitude;
-			return (m <= maxDelta || m == 0f) ? target : current + d / m * maxDelta;
-		}
-		public static Vector3 Project(Vector3 v, Vector3 n)
-		{
-			float s = Dot(n, n);
-			return s < 1e-15f ? zero : n * Dot(v, n) / s;
-		}
-		public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
@@ -122,19 +96,8 @@ namespace UnityEngine
 	{
 		public float x, y, z, w;
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public Vector4(float x, float y, float z) : this(x, y, z, 0) { }
 		public static Vector4 zero { get { return new Vector4(0, 0, 0, 0); } }
-		public static Vector4 one { get { return new Vector4(1, 1, 1, 1); } }
-		public float sqrMagnitude { get { return x * x + y * y + z * z + w * w; } }
-		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
-		public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
-		public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
 		public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
-		public static Vector4 operator /(Vector4 a, float d) { return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d); }
-		public static bool operator ==(Vector4 a, Vector4 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
-		public static bool operator !=(Vector4 a, Vector4 b) { return !(a == b); }
-		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0); }
-		public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
 		public override bool Equals(object o) { return o is Vector4 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z) && w.Equals(v.w); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
 		public override string ToString() { return "(" + Mathf.F1(x) + ", " + Mathf.F1(y) + ", " + Mathf.F1(z) + ", " + Mathf.F1(w) + ")"; }
@@ -145,7 +108,6 @@ namespace UnityEngine
 		public float x, y, z, w;
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
-		public void Set(float nx, float ny, float nz, float nw) { x = nx; y = ny; z = nz; w = nw; }
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{
@@ -308,11 +270,8 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
-		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = (float)Math.PI / 180f;
 		public const float Rad2Deg = 180f / (float)Math.PI;
-		public static readonly float Epsilon = float.Epsilon;
 
 		internal static string F1(float f) { return f.ToString("F1", CultureInfo.InvariantCulture); }
 
@@ -320,60 +279,23 @@ namespace UnityEngine
 		public static int Abs(int v) { return Math.Abs(v); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static float Min(params float[] v) { float m = v.Length > 0 ? v[0] : 0; foreach (float f in v) if (f < m) m = f; return m; }
-		public static int Min(params int[] v) { int m = v.Length > 0 ? v[0] : 0; foreach (int f in v) if (f < m) m = f; return m; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static float Max(params float[] v) { float m = v.Length > 0 ? v[0] : 0; foreach (float f in v) if (f > m) m = f; return m; }
-		public static int Max(params int[] v) { int m = v.Length > 0 ? v[0] : 0; foreach (int f in v) if (f > m) m = f; return m; }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
-		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Exp(float p) { return (float)Math.Exp(p); }
-		public static float Log(float f) { return (float)Math.Log(f); }
-		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
-		public static float Log10(float f) { return (float)Math.Log10(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return v < 0f ? 0f : v > 1f ? 1f : v; }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float d = Repeat(b - a, 360f);
-			if (d > 180f) d -= 360f;
-			return a + d * Clamp01(t);
-		}
-		public static float MoveTowards(float current, float target, float maxDelta)
-		{
-			return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-		}
-		public static float Repeat(float t, float length) { return t - Floor(t / length) * length; }
-		public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Math.Abs(t - length); }
-		public static float DeltaAngle(float current, float target)
-		{
-			float d = Repeat(target - current, 360f);
-			return d > 180f ? d - 360f : d;
-		}
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
 		public static bool Approximately(float a, float b)
 		{
 			return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
@@ -388,34 +310,6 @@ namespace UnityEngine
 		public static float value { get { return (float)(s_Rng.Next(0, 16777217) / 16777216.0); } }
 		public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }
 		public static float Range(float min, float max) { return min + (max - min) * value; }
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do v = insideUnitSphere; while (v.sqrMagnitude < 1e-6f);
-				return v.normalized;
-			}
-		}
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				Vector2 v;
-				do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
-		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
 	}
 
 	public struct Color
@@ -429,26 +323,14 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0, 1); } }
 		public static Color yellow { get { return new Color(1, 0.921568632f, 0.0156862754f, 1); } }
-		public static Color cyan { get { return new Color(0, 1, 1, 1); } }
-		public static Color magenta { get { return new Color(1, 0, 1, 1); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public static Color Lerp(Color a, Color b, float t)
 		{
 			t = Mathf.Clamp01(t);
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
-		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-		public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
-		public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-		public static Color operator *(Color a, float f) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
-		public static Color operator *(float f, Color a) { return a * f; }
-		public static Color operator /(Color a, float f) { return new Color(a.r / f, a.g / f, a.b / f, a.a / f); }
-		public static bool operator ==(Color a, Color b) { return (Vector4)a == (Vector4)b; }
-		public static bool operator !=(Color a, Color b) { return !(a == b); }
 		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
-		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
 		public override bool Equals(object o) { return o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
 		public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
 		public override string ToString()
@@ -469,12 +351,7 @@ namespace UnityEngine
 		public float yMin { get { return m_y; } set { float ym = yMax; m_y = value; m_h = ym - m_y; } }
 		public float xMax { get { return m_x + m_w; } set { m_w = value - m_x; } }
 		public float yMax { get { return m_y + m_h; } set { m_h = value - m_y; } }
-		public Vector2 center { get { return new Vector2(m_x + m_w / 2f, m_y + m_h / 2f); } }
 		public void Set(float x, float y, float width, float height) { m_x = x; m_y = y; m_w = width; m_h = height; }
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
-		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
-		public bool Overlaps(Rect o) { return o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax; }
 		public static bool operator ==(Rect a, Rect b) { return a.m_x == b.m_x && a.m_y == b.m_y && a.m_w == b.m_w && a.m_h == b.m_h; }
 		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Rect r && r == this; }
@@ -490,7 +367,6 @@ namespace UnityEngine
 		Vector3 m_Center, m_Extents;
 		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
 		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
 		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
 		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
@@ -500,14 +376,8 @@ namespace UnityEngine
 			Vector3 a = min, b = max;
 			return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
 		}
-		public bool Intersects(Bounds o)
-		{
-			Vector3 a = min, b = max, oa = o.min, ob = o.max;
-			return a.x <= ob.x && b.x >= oa.x && a.y <= ob.y && b.y >= oa.y && a.z <= ob.z && b.z >= oa.z;
-		}
 		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
 		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
 		public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
 	}
 
@@ -515,26 +385,13 @@ namespace UnityEngine
 	{
 		Vector3 m_Origin, m_Direction;
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
 	}
 
 	public struct LayerMask
 	{
 		int m_Mask;
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
 		public static implicit operator int(LayerMask m) { return m.m_Mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { m_Mask = i }; }
-		static readonly string[] s_Builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-		public static int NameToLayer(string name) { return Array.IndexOf(s_Builtin, name) is int i && i >= 0 && name != "" ? i : -1; }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Builtin.Length ? s_Builtin[layer] : ""; }
-		public static int GetMask(params string[] names)
-		{
-			int m = 0;
-			foreach (string n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
-		}
 	}
 }

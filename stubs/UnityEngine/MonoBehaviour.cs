@@ -22,7 +22,6 @@ namespace UnityEngine
 		internal bool m_bAllow = true;
 		public bool isDone { get { return m_bDone; } }
 		public float progress { get { return m_bDone ? 1f : 0.9f; } }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get { return m_bAllow; } set { m_bAllow = value; } }
 	}
 
@@ -91,7 +90,6 @@ namespace UnityEngine
 		internal override void EngineOnEnable() { Call(Msg.OnEnable); }
 		internal override void EngineOnDisable() { Call(Msg.OnDisable); }
 		internal override void EngineOnDestroy() { Call(Msg.OnDestroy); }
-		internal override bool HasStart { get { return Msg.Start != null; } }
 		internal override void EngineStart()
 		{
 			if (Call(Msg.Start) is IEnumerator e) StartCoroutine(e);
@@ -102,30 +100,10 @@ namespace UnityEngine
 		internal override void EngineOnGUI() { Call(Msg.OnGUI); }
 		internal bool HasUpdateLike { get { Messages m = Msg; return m.Update != null || m.LateUpdate != null || m.FixedUpdate != null || m.OnGUI != null || m.Start != null; } }
 
-		public bool useGUILayout { get; set; } = true;
 
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = EngineHost.FindMethod(GetType(), methodName, value);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			IEnumerator e = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }) as IEnumerator;
-			return e == null ? null : EngineHost.StartCoroutine(this, e, methodName);
-		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.m_sMethod == methodName); }
-		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c.m_Root == routine); }
-		public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(this, c => c == routine); }
 		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
 
-		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
 	}
 }

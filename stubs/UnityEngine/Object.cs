@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		internal Object CopyAsset() { Object o = (Object)MemberwiseClone(); o.m_iId = ++s_iNextId; o.m_sName = m_sName + "(Clone)"; return o; }
 		public virtual string name { get { return m_sName; } set { m_sName = value ?? ""; } }
-		public int GetInstanceID() { return m_iId; }
 		public override int GetHashCode() { return m_iId; }
 		public override bool Equals(object o) { return o is Object ob ? this == ob : (o == null && IsNull(this)); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -36,7 +35,6 @@ namespace UnityEngine
 		public static void DestroyObject(Object obj) { EngineHost.QueueDestroy(obj, 0f); }
 		public static void DestroyObject(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj, true); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj, true); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{

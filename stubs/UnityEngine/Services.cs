@@ -15,13 +15,7 @@ namespace UnityEngine
 		internal static float s_fLevelLoadTime;
 		public static float time { get { return s_fTime; } }
 		public static float deltaTime { get { return s_fDelta; } }
-		public static float smoothDeltaTime { get { return s_fDelta; } }
-		public static float unscaledTime { get { return s_fUnscaled; } }
-		public static float unscaledDeltaTime { get { return s_fUnscaledDelta; } }
 		public static float realtimeSinceStartup { get { return s_fReal; } }
-		public static float timeSinceLevelLoad { get { return s_fTime - s_fLevelLoadTime; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return s_fTime; } }
 		public static int frameCount { get { return s_iFrame; } }
 		public static float timeScale { get { return s_fScale; } set { s_fScale = Math.Max(0f, value); } }
 
@@ -47,11 +41,8 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return false; } }
 		static void Write(string s) { lock (Console.Out) Console.Out.WriteLine(s); }
 		public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Write("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception)
 		{
 			if (exception == null) { Write("Error: Null"); return; }
@@ -60,13 +51,6 @@ namespace UnityEngine
 			Write("Error: " + string.Join("\n", lines).TrimEnd());
 		}
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	// Kept in <persistentDataPath>/PlayerPrefs.txt, one key a line: type(i|f|s) TAB key TAB value, with \\ \t \n \r escaped.
@@ -142,7 +126,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { return TryGet(key, 's', out string v) ? v : defaultValue; }
 		public static bool HasKey(string key) { return key != null && Prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (key != null && Prefs.Remove(key)) Write(); }
-		public static void DeleteAll() { Prefs.Clear(); Write(); }
 		public static void Save() { Write(); }
 
 		internal static IEnumerable<KeyValuePair<string, string>> All()
@@ -156,7 +139,6 @@ namespace UnityEngine
 	{
 		internal byte[] m_Bytes = new byte[0];
 		public string text { get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); } }
-		public byte[] bytes { get { return m_Bytes; } }
 		public override string ToString() { return text; }
 	}
 
@@ -230,13 +212,11 @@ namespace UnityEngine
 				.Select(f => LoadText(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(a => a != null).Concat(prefabs).ToArray<Object>();
 		}
 		public static void UnloadAsset(Object assetToUnload) { }
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_bDone = true }; }
 	}
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-		WindowsEditor = 7, IPhonePlayer = 8, PS3 = 9, XBOX360 = 10, Android = 11, LinuxPlayer = 13
+		OSXEditor = 0, Android = 11
 	}
 
 	public static class Application
@@ -244,15 +224,7 @@ namespace UnityEngine
 		internal static string s_sLoadedLevelName = "";
 		internal static int s_iLoadedLevel = -1;
 		public static string loadedLevelName { get { return s_sLoadedLevelName; } }
-		public static int loadedLevel { get { return s_iLoadedLevel; } }
-		public static int levelCount { get { return EngineHost.LevelNames.Length; } }
-		public static bool isLoadingLevel { get { return false; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static string unityVersion { get { return "4.6.9f1"; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static string persistentDataPath
 		{
@@ -264,7 +236,6 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static string temporaryCachePath { get { return persistentDataPath; } }
 		public static string dataPath
 		{
 			get
@@ -273,29 +244,14 @@ namespace UnityEngine
 				return string.IsNullOrEmpty(p) ? AppContext.BaseDirectory : p;
 			}
 		}
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
 		public static void LoadLevel(string name) { EngineHost.RequestLoad(name, null, false); }
-		public static void LoadLevel(int index) { LoadLevel(LevelName(index)); }
 		public static AsyncOperation LoadLevelAsync(string levelName)
 		{
 			var op = new AsyncOperation();
 			EngineHost.RequestLoad(levelName, op, false);
 			return op;
 		}
-		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(LevelName(index)); }
-		public static void LoadLevelAdditive(string name) { EngineHost.RequestLoad(name, null, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
-		{
-			var op = new AsyncOperation();
-			EngineHost.RequestLoad(levelName, op, true);
-			return op;
-		}
-		static string LevelName(int index)
-		{
-			return index >= 0 && index < EngineHost.LevelNames.Length ? EngineHost.LevelNames[index] : index.ToString(CultureInfo.InvariantCulture);
-		}
-		public static void Quit() { EngineHost.QuitRequested = true; }
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 	}
 
@@ -305,7 +261,6 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
 
 	public static class Screen
 	{
@@ -313,78 +268,42 @@ namespace UnityEngine
 		public static int height { get { return 720; } }
 		public static float dpi { get { return 160f; } }
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static bool fullScreen { get; set; } = true;
-		public static bool showCursor { get; set; }
 	}
 
-	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
-	public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
+	public enum DeviceType { Handheld = 1 }
+	public enum DeviceOrientation { Unknown = 0, LandscapeLeft = 3, FaceUp = 5, FaceDown = 6 }
 
 	public static class SystemInfo
 	{
 		public static string operatingSystem { get { return "Android OS (stand-in)"; } }
 		public static string deviceModel { get { return "Stand-in Device"; } }
-		public static string deviceName { get { return "stand-in"; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
-		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef"; } }
-		public static int systemMemorySize { get { return 2048; } }
-		public static int graphicsMemorySize { get { return 512; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Moved = 1, Ended = 3, Canceled = 4 }
 
 	public struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-		A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
-		N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Menu = 319,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+		None = 0
 	}
 
 	public static class Input
 	{
 		public static int touchCount { get { return EngineHost.Touches.Count; } }
-		public static Touch[] touches { get { return EngineHost.Touches.ToArray(); } }
 		public static Touch GetTouch(int index) { if (index < 0 || index >= EngineHost.Touches.Count) throw new IndexOutOfRangeException("Index out of bounds."); return EngineHost.Touches[index]; }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
-		public static string inputString { get { return ""; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetKeyUp(string name) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
 	}
 
 	public static class Handheld
 	{
 		public static bool PlayFullScreenMovie(string path) { return false; }
-		public static void Vibrate() { }
 	}
 }

@@ -20,8 +20,6 @@ public class BetterList<T>
 		buffer = newList;
 	}
 
-	public void Clear() { size = 0; }
-	public void Release() { size = 0; buffer = null; }
 
 	public void Add(T item)
 	{
@@ -29,14 +27,6 @@ public class BetterList<T>
 		buffer[size++] = item;
 	}
 
-	public void Insert(int index, T item)
-	{
-		if (buffer == null || size == buffer.Length) AllocateMore();
-		if (index < 0 || index >= size) { Add(item); return; }
-		System.Array.Copy(buffer, index, buffer, index + 1, size - index);
-		buffer[index] = item;
-		++size;
-	}
 
 	public int IndexOf(T item)
 	{
@@ -48,13 +38,6 @@ public class BetterList<T>
 
 	public bool Contains(T item) { return IndexOf(item) != -1; }
 
-	public bool Remove(T item)
-	{
-		int i = IndexOf(item);
-		if (i < 0) return false;
-		RemoveAt(i);
-		return true;
-	}
 
 	public void RemoveAt(int index)
 	{
@@ -64,23 +47,6 @@ public class BetterList<T>
 		buffer[size] = default(T);
 	}
 
-	public T Pop()
-	{
-		if (buffer == null || size == 0) return default(T);
-		T val = buffer[--size];
-		buffer[size] = default(T);
-		return val;
-	}
 
-	public T[] ToArray()
-	{
-		T[] list = new T[size];
-		if (size > 0) System.Array.Copy(buffer, list, size);
-		return list;
-	}
 
-	public void Sort(System.Comparison<T> comparer)
-	{
-		if (size > 0) System.Array.Sort(buffer, 0, size, Comparer<T>.Create(comparer));
-	}
 }

@@ -5,7 +5,6 @@ public class UIButtonColor : MonoBehaviour
 {
 	public GameObject tweenTarget;
 	public Color hover = new Color(0.6f, 1f, 0.2f, 1f);
-	public Color pressed = Color.grey;
 	public float duration = 0.2f;
 
 	protected Color mColor = Color.white;
@@ -34,12 +33,6 @@ public class UIButtonColor : MonoBehaviour
 		if (widget != null) mColor = widget.color;
 	}
 
-	public virtual void OnPress(bool isPressed)
-	{
-		if (!enabled) return;
-		if (!mInitDone) Init();
-		if (tweenTarget != null) TweenColor.Begin(tweenTarget, duration, isPressed ? pressed : (UICamera.IsHighlighted(gameObject) ? hover : mColor));
-	}
 
 	public virtual void OnHover(bool isOver)
 	{
@@ -57,7 +50,6 @@ public class UIButton : UIButtonColor
 
 	protected override void OnEnable() { if (isEnabled) base.OnEnable(); else UpdateColor(false, true); }
 	public override void OnHover(bool isOver) { if (isEnabled) base.OnHover(isOver); }
-	public override void OnPress(bool isPressed) { if (isEnabled) base.OnPress(isPressed); }
 
 	// Enabled = the collider is on (clicks reach it); without a collider the state is kept here.
 	public bool isEnabled
@@ -97,39 +89,22 @@ public class UIImageButton : MonoBehaviour
 		if (target != null) target.spriteName = UICamera.IsHighlighted(gameObject) ? hoverSprite : normalSprite;
 	}
 
-	void OnHover(bool isOver)
-	{
-		if (enabled && target != null) { target.spriteName = isOver ? hoverSprite : normalSprite; target.MakePixelPerfect(); }
-	}
 
-	void OnPress(bool pressed)
-	{
-		if (enabled && target != null) { target.spriteName = pressed ? pressedSprite : normalSprite; target.MakePixelPerfect(); }
-	}
 }
 
 // Sends functionName to target (default: this object) with this object as the argument.
 public class UIButtonMessage : MonoBehaviour
 {
-	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+	public enum Trigger { OnClick }
 
 	public GameObject target;
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
 	public bool includeChildren = false;
 
-	void OnHover(bool isOver)
-	{
-		if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))) Send();
-	}
 
-	void OnPress(bool isPressed)
-	{
-		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send();
-	}
 
 	void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
-	void OnDoubleClick() { if (enabled && trigger == Trigger.OnDoubleClick) Send(); }
 
 	public void Send()
 	{
@@ -198,7 +173,7 @@ public class UICheckbox : MonoBehaviour
 
 public class UISlider : IgnoreTimeScale
 {
-	public enum Direction { Horizontal, Vertical }
+	public enum Direction { Horizontal }
 	public delegate void OnValueChange(float val);
 
 	public static UISlider current;

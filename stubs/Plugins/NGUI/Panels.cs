@@ -22,12 +22,10 @@ public class UIPanel : MonoBehaviour
 public class UIScrollBar : MonoBehaviour
 {
 	public delegate void OnScrollBarChange(UIScrollBar sb);
-	public delegate void OnDragFinished();
 
 	[SerializeField] float mScroll = 0f;
 	[SerializeField] float mSize = 1f;
 	public OnScrollBarChange onChange;
-	public OnDragFinished onDragFinished;
 
 	public float scrollValue
 	{
@@ -45,7 +43,7 @@ public class UIScrollBar : MonoBehaviour
 // Moves a clipped UIPanel's contents by dragging; the panel's transform and clipRange move together.
 public class UIDraggablePanel : IgnoreTimeScale
 {
-	public enum DragEffect { None, Momentum, MomentumAndSpring }
+	public enum DragEffect { None, MomentumAndSpring }
 	public delegate void OnDragFinished();
 
 	public bool restrictWithinPanel = true;
@@ -53,7 +51,6 @@ public class UIDraggablePanel : IgnoreTimeScale
 	public Vector3 scale = Vector3.one;
 	public float momentumAmount = 35f;
 	public Vector2 relativePositionOnReset = Vector2.zero;
-	public bool repositionClipping = false;
 	public UIScrollBar horizontalScrollBar;
 	public UIScrollBar verticalScrollBar;
 	public OnDragFinished onDragFinished;
@@ -160,10 +157,6 @@ public class UIDraggablePanel : IgnoreTimeScale
 		UpdateScrollbars(false);
 	}
 
-	public void MoveAbsolute(Vector3 absolute)
-	{
-		MoveRelative(transform.InverseTransformPoint(absolute) - transform.InverseTransformPoint(Vector3.zero));
-	}
 
 	public virtual void Press(bool pressed)
 	{
@@ -176,7 +169,6 @@ public class UIDraggablePanel : IgnoreTimeScale
 	}
 
 	// The later NGUI 2 form: the delta of UICamera.currentTouch.
-	public void Drag() { if (UICamera.currentTouch != null) Drag(UICamera.currentTouch.delta); }
 
 	// delta is in screen pixels, taken 1:1 as panel units.
 	public virtual void Drag(Vector2 delta)
@@ -199,15 +191,7 @@ public class UIDragPanelContents : MonoBehaviour
 		if (draggablePanel == null) draggablePanel = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
 	}
 
-	protected virtual void OnPress(bool pressed)
-	{
-		if (enabled && NGUITools.GetActive(gameObject) && draggablePanel != null) draggablePanel.Press(pressed);
-	}
 
-	protected virtual void OnDrag(Vector2 delta)
-	{
-		if (enabled && NGUITools.GetActive(gameObject) && draggablePanel != null) draggablePanel.Drag(delta);
-	}
 }
 
 // Lays the children out in cells, by name if sorted; before Start it waits for Start.
@@ -370,10 +354,6 @@ public class SpringPanel : IgnoreTimeScale
 // Used by the game only as a container object.
 public class UIAnchor : MonoBehaviour
 {
-	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
-	public Camera uiCamera;
-	public Side side = Side.Center;
-	public Vector2 relativeOffset = Vector2.zero;
 }
 
 // Scales the object to the UI camera's pixel rect times relativeSize (a field, written per axis by the game).
@@ -405,29 +385,10 @@ public class UIStretch : MonoBehaviour
 // Event routing state. Notify sends an event to an object and a copy to genericEventHandler.
 public class UICamera : MonoBehaviour
 {
-	public class MouseOrTouch
-	{
-		public Vector2 pos;
-		public Vector2 delta;
-		public Vector2 totalDelta;
-		public GameObject current;
-		public GameObject pressed;
-	}
 
 	public static GameObject genericEventHandler;
-	public static UICamera current;
-	public static MouseOrTouch currentTouch;
 	public static GameObject hoveredObject;
-	public static GameObject selectedObject;
-	public static Vector2 lastTouchPosition = Vector2.zero;
 
 	public static bool IsHighlighted(GameObject go) { return go != null && hoveredObject == go; }
 
-	public static void Notify(GameObject go, string funcName, object obj)
-	{
-		if (go == null) return;
-		go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
-		if (genericEventHandler != null && genericEventHandler != go)
-			genericEventHandler.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
-	}
 }

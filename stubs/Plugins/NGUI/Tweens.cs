@@ -10,7 +10,6 @@ public class IgnoreTimeScale : MonoBehaviour
 	bool mTimeStarted = false;
 
 	public float realTime { get { return mRt; } }
-	public float realTimeDelta { get { return mTimeDelta; } }
 
 	protected virtual void OnEnable()
 	{
@@ -41,7 +40,6 @@ public abstract class UITweener : IgnoreTimeScale
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public int tweenGroup = 0;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;
@@ -61,7 +59,6 @@ public abstract class UITweener : IgnoreTimeScale
 		}
 	}
 
-	public float tweenFactor { get { return mFactor; } }
 
 	protected virtual void Start() { Update(); }
 
@@ -118,26 +115,8 @@ public abstract class UITweener : IgnoreTimeScale
 		return val;
 	}
 
-	public void Play(bool forward)
-	{
-		mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		if (!forward) mAmountPerDelta = -mAmountPerDelta;
-		enabled = true;
-	}
 
-	public void Reset()
-	{
-		mStarted = false;
-		mFactor = (mAmountPerDelta < 0f) ? 1f : 0f;
-		Sample(mFactor, false);
-	}
 
-	public void Toggle()
-	{
-		if (mFactor > 0f) mAmountPerDelta = -amountPerDelta;
-		else mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		enabled = true;
-	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 

@@ -107,7 +107,6 @@ public class UILabel : UIWidget
 	[SerializeField] UIFont mFont;
 	[SerializeField] string mText = "";
 
-	public UIFont font { get { return mFont; } set { mFont = value; } }
 
 	// As in NGUI 2, a null text is ignored.
 	public string text { get { return mText; } set { if (value != null) mText = value; } }
@@ -182,7 +181,6 @@ public class UIAtlas : MonoBehaviour
 		set { if (mReplacement != null) mReplacement.spriteMaterial = value; else material = value; }
 	}
 
-	public Texture texture { get { Material m = spriteMaterial; return (m != null) ? m.mainTexture : null; } }
 
 	public List<Sprite> spriteList
 	{
@@ -229,9 +227,4 @@ public class UIFont : MonoBehaviour
 		set { if (mReplacement != null) mReplacement.material = value; else mMat = value; }
 	}
 
-	public UIFont replacement
-	{
-		get { return mReplacement; }
-		set { UIFont rep = value; if (rep == this) rep = null; if (rep != null && rep.replacement == this) rep.replacement = null; mReplacement = rep; }
-	}
 }
