@@ -8,8 +8,6 @@ public static class GCM
 	private static Action<string> s_onError;
 	private static Action<Dictionary<string, object>> s_onMessage;
 	private static Action<string> s_onRegistered;
-	private static Action<string> s_onUnregistered;
-	private static Action<int> s_onDeleteMessages;
 
 	// As the plug-in does: the device's answers arrive by message to the GameObject "GCMReceiver".
 	public static void Initialize()
@@ -37,9 +35,9 @@ public static class GCM
 
 	public static void SetRegisteredCallback(Action<string> callback) { s_onRegistered = callback; }
 
-	public static void SetUnregisteredCallback(Action<string> callback) { s_onUnregistered = callback; }
+	public static void SetUnregisteredCallback(Action<string> callback) { }
 
-	public static void SetDeleteMessagesCallback(Action<int> callback) { s_onDeleteMessages = callback; }
+	public static void SetDeleteMessagesCallback(Action<int> callback) { }
 
 	// The customised plug-in showed the text on the device; here it goes to the log.
 	public static void HandleMessage(string sText)

@@ -5,9 +5,8 @@ using UnityEngine;
 public static class RateMe
 {
 	private const string FUTURE_ASK_DATE = "rateme-plugin-futureaskdate";
-	private static TimeSpan s_remindMeDelay;
 
-	public static void setRemindMeDelay(TimeSpan delay) { s_remindMeDelay = delay; }
+	public static void setRemindMeDelay(TimeSpan delay) { }
 
 	public static int getUnixTime()
 	{
@@ -33,6 +32,4 @@ public class RateMeListener : MonoBehaviour
 	public static event Action OnCancelClickedEvent;
 
 	public void OnRateClicked(string sMessage) { if (OnRateClickedEvent != null) OnRateClickedEvent(); }
-
-
 }

@@ -46,7 +46,6 @@ public class XMLNode : Hashtable
 {
 	public XMLNodeList GetNodeList(string path) { return GetObject(path) as XMLNodeList; }
 
-
 	public string GetValue(string path) { return GetObject(path) as string; }
 
 	// Path "a>0>b": a tag name, then an index into its list, alternating; null where a key is missing.

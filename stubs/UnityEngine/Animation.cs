@@ -9,7 +9,6 @@ namespace UnityEngine
 	public enum PlayMode { StopAll = 4 }
 	public enum AnimationCullingType { BasedOnRenderers = 1 }
 
-
 	public sealed class AnimationState : TrackedReference
 	{
 		public string name { get; set; }

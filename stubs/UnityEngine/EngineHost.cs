@@ -11,14 +11,11 @@ namespace UnityEngine
 	{
 		public static float FrameStep = 1f / 30f;
 		public static Action<string> LevelLoader;
-		public static string[] LevelNames = new string[0];
 		public static bool QuitRequested;
 
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<Component> s_Ticked = new List<Component>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-		sealed class InvokeEntry { public MonoBehaviour m_Owner; public string m_sMethod; public float m_fTime, m_fRepeat; }
-		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		sealed class DestroyEntry { public Object m_Obj; public float m_fTime; }
 		static readonly List<DestroyEntry> s_Destroys = new List<DestroyEntry>();
 		sealed class LoadEntry { public string m_sName; public AsyncOperation m_Op; public bool m_bAdditive; }
@@ -35,9 +32,7 @@ namespace UnityEngine
 			{
 				Time.Advance(FrameStep);
 				Phase(c => !c.m_bStarted, c => { c.m_bStarted = true; c.EngineStart(); });
-				Phase(c => c.m_bStarted, c => c.EngineFixedUpdate());
 				Phase(c => c.m_bStarted, c => c.EngineUpdate());
-				RunInvokes();
 				RunCoroutines();
 				Phase(c => c.m_bStarted, c => c.EngineLateUpdate());
 				Phase(c => c.m_bStarted, c => c.EngineOnGUI());
@@ -63,13 +58,12 @@ namespace UnityEngine
 				go.m_bDestroyed = true;
 				foreach (Component c in go.m_Components) c.m_bDestroyed = true;
 			}
-			s_Objects.Clear(); s_Ticked.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroys.Clear(); s_Loads.Clear();
+			s_Objects.Clear(); s_Ticked.Clear(); s_Coroutines.Clear(); s_Destroys.Clear(); s_Loads.Clear();
 			s_bInFrame = s_bLoading = s_bHolding = false;
 			s_Held.Clear(); s_HeldSet.Clear();
 			QuitRequested = false;
 			Time.ResetClock();
 			Application.s_sLoadedLevelName = "";
-			Application.s_iLoadedLevel = -1;
 			AudioListener.volume = 1f;
 			Prefabs.Clear(); Touches.Clear(); MicrophoneSound = null;
 		}
@@ -324,22 +318,8 @@ namespace UnityEngine
 			return any;
 		}
 
-		// ---- invoke ----
-		static void RunInvokes()
-		{
-			foreach (InvokeEntry e in s_Invokes.ToArray())
-			{
-				if (e.m_Owner.m_bDestroyed) { s_Invokes.Remove(e); continue; }
-				if (e.m_fTime > Time.time || !e.m_Owner.gameObject.activeInHierarchy) continue;
-				if (e.m_fRepeat > 0f) e.m_fTime += e.m_fRepeat; else s_Invokes.Remove(e);
-				MethodInfo m = FindMethod(e.m_Owner.GetType(), e.m_sMethod, null);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + e.m_Owner.GetType().Name + "." + e.m_sMethod + " couldn't be called.");
-				else e.m_Owner.Call(m, m.GetParameters().Length == 0 ? new object[0] : new object[] { null });
-			}
-		}
-
 		// ---- coroutines ----
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (owner.m_bDestroyed || owner.gameObject == null || !owner.gameObject.activeInHierarchy)
@@ -347,7 +327,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { m_Owner = owner, m_Root = routine, m_sMethod = method };
+			var co = new Coroutine { m_Owner = owner };
 			co.m_Stack.Push(routine);
 			Step(co);
 			if (!co.m_bDone) s_Coroutines.Add(co);
@@ -415,10 +395,6 @@ namespace UnityEngine
 				}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
-		{
-			foreach (Coroutine c in s_Coroutines) if (c.m_Owner == (object)owner && which(c)) c.m_bDone = true;
-		}
 		internal static void StopCoroutinesOf(Component owner)
 		{
 			if (s_Coroutines.Count == 0 || !(owner is MonoBehaviour)) return;
@@ -447,8 +423,6 @@ namespace UnityEngine
 							if (!go.m_bKeepOnLoad) DestroyNow(go, true);
 					s_Destroys.RemoveAll(d => Object.IsNull(d.m_Obj));
 					Application.s_sLoadedLevelName = e.m_sName;
-					Application.s_iLoadedLevel = Array.IndexOf(LevelNames, e.m_sName);
-					Time.s_fLevelLoadTime = Time.time;
 					s_bHolding = true;
 					try { if (LevelLoader != null) Safe(() => LevelLoader(e.m_sName), null); }
 					finally { s_bHolding = false; }

@@ -77,8 +77,7 @@ namespace UnityEngine
 			if (m_bDestroyed) return null;
 			if (componentType == typeof(Transform)) return m_Transform;
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
+				if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			Component c = AttachComponent(componentType);
 			c.RefreshState();
 			return c;
@@ -227,7 +226,6 @@ namespace UnityEngine
 		internal virtual void EngineStart() { }
 		internal virtual void EngineUpdate() { }
 		internal virtual void EngineLateUpdate() { }
-		internal virtual void EngineFixedUpdate() { }
 		internal virtual void EngineOnGUI() { }
 		internal virtual bool NeedsTick { get { return false; } }
 

@@ -33,8 +33,6 @@ namespace UnityEngine
 		internal int m_iWaitFrame;
 		internal float m_fWaitUntil;
 		internal bool m_bDone;
-		internal IEnumerator m_Root;
-		internal string m_sMethod;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -42,7 +40,7 @@ namespace UnityEngine
 		// Engine messages found by name on the runtime type, public or not, most-derived first.
 		internal sealed class Messages
 		{
-			public MethodInfo Awake, OnEnable, OnDisable, OnDestroy, Start, Update, LateUpdate, FixedUpdate, OnGUI, OnApplicationQuit, OnApplicationPause;
+			public MethodInfo Awake, OnEnable, OnDisable, OnDestroy, Start, Update, LateUpdate, OnGUI;
 		}
 		static readonly Dictionary<Type, Messages> s_Messages = new Dictionary<Type, Messages>();
 		Messages m_Msg;
@@ -61,8 +59,7 @@ namespace UnityEngine
 						{
 							Awake = Find(t, "Awake"), OnEnable = Find(t, "OnEnable"), OnDisable = Find(t, "OnDisable"),
 							OnDestroy = Find(t, "OnDestroy"), Start = Find(t, "Start"), Update = Find(t, "Update"),
-							LateUpdate = Find(t, "LateUpdate"), FixedUpdate = Find(t, "FixedUpdate"), OnGUI = Find(t, "OnGUI"),
-							OnApplicationQuit = Find(t, "OnApplicationQuit"), OnApplicationPause = Find(t, "OnApplicationPause", typeof(bool)),
+							LateUpdate = Find(t, "LateUpdate"), OnGUI = Find(t, "OnGUI"),
 						};
 						s_Messages[t] = m_Msg;
 					}
@@ -96,14 +93,10 @@ namespace UnityEngine
 		}
 		internal override void EngineUpdate() { Call(Msg.Update); }
 		internal override void EngineLateUpdate() { Call(Msg.LateUpdate); }
-		internal override void EngineFixedUpdate() { Call(Msg.FixedUpdate); }
 		internal override void EngineOnGUI() { Call(Msg.OnGUI); }
-		internal bool HasUpdateLike { get { Messages m = Msg; return m.Update != null || m.LateUpdate != null || m.FixedUpdate != null || m.OnGUI != null || m.Start != null; } }
+		internal bool HasUpdateLike { get { Messages m = Msg; return m.Update != null || m.LateUpdate != null || m.OnGUI != null || m.Start != null; } }
 
-
-
-		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine, null); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
-
+		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
+		public void StopAllCoroutines() { EngineHost.StopCoroutinesOf(this); }
 	}
 }

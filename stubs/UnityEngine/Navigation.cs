@@ -5,8 +5,6 @@ namespace UnityEngine
 {
 	public enum NavMeshPathStatus { PathComplete = 0, PathInvalid = 2 }
 
-
-
 	public static class NavMesh
 	{
 		static readonly string[] s_Layers = { "Default", "Not Walkable", "Jump" };

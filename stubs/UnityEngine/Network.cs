@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-
 	public sealed class WWW : IDisposable
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(3) };
@@ -83,5 +82,4 @@ namespace UnityEngine
 	{
 		public static AssetBundle CreateFromFile(string path) { return null; }
 	}
-
 }

@@ -10,9 +10,8 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float s_fTime, s_fDelta, s_fUnscaled, s_fUnscaledDelta, s_fReal, s_fScale = 1f;
+		static float s_fTime, s_fDelta, s_fReal, s_fScale = 1f;
 		static int s_iFrame;
-		internal static float s_fLevelLoadTime;
 		public static float time { get { return s_fTime; } }
 		public static float deltaTime { get { return s_fDelta; } }
 		public static float realtimeSinceStartup { get { return s_fReal; } }
@@ -22,15 +21,13 @@ namespace UnityEngine
 		internal static void Advance(float step)
 		{
 			s_iFrame++;
-			s_fUnscaledDelta = step;
-			s_fUnscaled += step;
 			s_fReal += step;
 			s_fDelta = step * s_fScale;
 			s_fTime += s_fDelta;
 		}
 		internal static void ResetClock()
 		{
-			s_fTime = s_fDelta = s_fUnscaled = s_fUnscaledDelta = s_fReal = s_fLevelLoadTime = 0f;
+			s_fTime = s_fDelta = s_fReal = 0f;
 			s_fScale = 1f;
 			s_iFrame = 0;
 		}
@@ -175,12 +172,6 @@ namespace UnityEngine
 				string.Equals(Path.GetFileNameWithoutExtension(x), leaf, StringComparison.OrdinalIgnoreCase) && s_Ext.Contains(Path.GetExtension(x).ToLowerInvariant()));
 		}
 
-		static bool IsArt(Type t)
-		{
-			return typeof(Texture).IsAssignableFrom(t) || typeof(AudioClip).IsAssignableFrom(t) || typeof(Font).IsAssignableFrom(t)
-				|| typeof(Material).IsAssignableFrom(t) || typeof(Shader).IsAssignableFrom(t) || typeof(Mesh).IsAssignableFrom(t);
-		}
-
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
@@ -191,12 +182,6 @@ namespace UnityEngine
 			// A component type loads that component of the prefab (an NGUI atlas or font prefab).
 			if (typeof(Component).IsAssignableFrom(t)) return EngineHost.Prefabs.TryGetValue(path, out prefab) ? prefab.GetComponent(t) : null;
 			if (t == typeof(Object) || t == typeof(TextAsset)) return LoadText(path);
-			if (IsArt(t) && !t.IsAbstract)
-			{
-				var o = (Object)Activator.CreateInstance(t, true);
-				o.m_sName = Path.GetFileName(path);
-				return o;
-			}
 			return null;
 		}
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -216,13 +201,12 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, Android = 11
+		Android = 11
 	}
 
 	public static class Application
 	{
 		internal static string s_sLoadedLevelName = "";
-		internal static int s_iLoadedLevel = -1;
 		public static string loadedLevelName { get { return s_sLoadedLevelName; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
@@ -261,7 +245,6 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-
 	public static class Screen
 	{
 		public static int width { get { return 1280; } }
@@ -271,7 +254,7 @@ namespace UnityEngine
 	}
 
 	public enum DeviceType { Handheld = 1 }
-	public enum DeviceOrientation { Unknown = 0, LandscapeLeft = 3, FaceUp = 5, FaceDown = 6 }
+	public enum DeviceOrientation { LandscapeLeft = 3, FaceUp = 5, FaceDown = 6 }
 
 	public static class SystemInfo
 	{
@@ -292,7 +275,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0
 	}
 
 	public static class Input

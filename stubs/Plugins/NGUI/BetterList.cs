@@ -20,13 +20,11 @@ public class BetterList<T>
 		buffer = newList;
 	}
 
-
 	public void Add(T item)
 	{
 		if (buffer == null || size == buffer.Length) AllocateMore();
 		buffer[size++] = item;
 	}
-
 
 	public int IndexOf(T item)
 	{
@@ -38,7 +36,6 @@ public class BetterList<T>
 
 	public bool Contains(T item) { return IndexOf(item) != -1; }
 
-
 	public void RemoveAt(int index)
 	{
 		if (buffer == null || index < 0 || index >= size) return;
@@ -46,7 +43,4 @@ public class BetterList<T>
 		System.Array.Copy(buffer, index + 1, buffer, index, size - index);
 		buffer[size] = default(T);
 	}
-
-
-
 }

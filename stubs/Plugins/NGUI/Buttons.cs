@@ -33,7 +33,6 @@ public class UIButtonColor : MonoBehaviour
 		if (widget != null) mColor = widget.color;
 	}
 
-
 	public virtual void OnHover(bool isOver)
 	{
 		if (!enabled) return;
@@ -88,8 +87,6 @@ public class UIImageButton : MonoBehaviour
 	{
 		if (target != null) target.spriteName = UICamera.IsHighlighted(gameObject) ? hoverSprite : normalSprite;
 	}
-
-
 }
 
 // Sends functionName to target (default: this object) with this object as the argument.
@@ -101,8 +98,6 @@ public class UIButtonMessage : MonoBehaviour
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
 	public bool includeChildren = false;
-
-
 
 	void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
 
@@ -176,8 +171,6 @@ public class UISlider : IgnoreTimeScale
 	public enum Direction { Horizontal }
 	public delegate void OnValueChange(float val);
 
-	public static UISlider current;
-
 	public Transform foreground;
 	public Direction direction = Direction.Horizontal;
 	public GameObject eventReceiver;
@@ -224,10 +217,8 @@ public class UISlider : IgnoreTimeScale
 			if (direction == Direction.Horizontal) scale.x *= nextStep; else scale.y *= nextStep;
 			foreground.localScale = scale;
 		}
-		current = this;
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 			eventReceiver.SendMessage(functionName, nextStep, SendMessageOptions.DontRequireReceiver);
 		if (onValueChange != null) onValueChange(nextStep);
-		current = null;
 	}
 }

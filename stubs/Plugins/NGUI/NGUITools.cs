@@ -108,7 +108,6 @@ public static class NGUITools
 
 	public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }
 
-
 	// Activates the object, and its children too when none of them is active (Unity 3.5 style);
 	// deactivates only the object. A null object is ignored.
 	public static void SetActive(GameObject go, bool state)

@@ -56,7 +56,6 @@ public class UIDraggablePanel : IgnoreTimeScale
 	public OnDragFinished onDragFinished;
 
 	protected Vector3 mMomentum = Vector3.zero;
-	protected bool mPressed = false;
 	Bounds mBounds;
 	bool mCalculatedBounds = false;
 
@@ -157,18 +156,14 @@ public class UIDraggablePanel : IgnoreTimeScale
 		UpdateScrollbars(false);
 	}
 
-
 	public virtual void Press(bool pressed)
 	{
 		if (!enabled || !NGUITools.GetActive(gameObject)) return;
 		mCalculatedBounds = false;
-		mPressed = pressed;
 		if (pressed) { mMomentum = Vector3.zero; DisableSpring(); return; }
 		if (restrictWithinPanel && dragEffect == DragEffect.MomentumAndSpring) RestrictWithinBounds(false);
 		if (onDragFinished != null) onDragFinished();
 	}
-
-	// The later NGUI 2 form: the delta of UICamera.currentTouch.
 
 	// delta is in screen pixels, taken 1:1 as panel units.
 	public virtual void Drag(Vector2 delta)
@@ -190,8 +185,6 @@ public class UIDragPanelContents : MonoBehaviour
 	{
 		if (draggablePanel == null) draggablePanel = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
 	}
-
-
 }
 
 // Lays the children out in cells, by name if sorted; before Start it waits for Start.
@@ -382,13 +375,11 @@ public class UIStretch : MonoBehaviour
 	}
 }
 
-// Event routing state. Notify sends an event to an object and a copy to genericEventHandler.
+// Event routing state: the hovered object, and genericEventHandler the game sets.
 public class UICamera : MonoBehaviour
 {
-
 	public static GameObject genericEventHandler;
 	public static GameObject hoveredObject;
 
 	public static bool IsHighlighted(GameObject go) { return go != null && hoveredObject == go; }
-
 }

@@ -59,7 +59,6 @@ public abstract class UITweener : IgnoreTimeScale
 		}
 	}
 
-
 	protected virtual void Start() { Update(); }
 
 	// Advances by the (real or game) time step, applies the value, and when done tells the receiver.
@@ -114,9 +113,6 @@ public abstract class UITweener : IgnoreTimeScale
 		else { val -= 0.9545454f; val = 7.5625f * val * val + 0.984375f; }
 		return val;
 	}
-
-
-
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 

@@ -107,7 +107,6 @@ public class UILabel : UIWidget
 	[SerializeField] UIFont mFont;
 	[SerializeField] string mText = "";
 
-
 	// As in NGUI 2, a null text is ignored.
 	public string text { get { return mText; } set { if (value != null) mText = value; } }
 
@@ -181,7 +180,6 @@ public class UIAtlas : MonoBehaviour
 		set { if (mReplacement != null) mReplacement.spriteMaterial = value; else material = value; }
 	}
 
-
 	public List<Sprite> spriteList
 	{
 		get { return (mReplacement != null) ? mReplacement.spriteList : sprites; }
@@ -226,5 +224,4 @@ public class UIFont : MonoBehaviour
 		get { return (mReplacement != null) ? mReplacement.material : mMat; }
 		set { if (mReplacement != null) mReplacement.material = value; else mMat = value; }
 	}
-
 }
