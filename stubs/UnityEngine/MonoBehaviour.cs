@@ -22,7 +22,6 @@ namespace UnityEngine
 		internal bool m_bAllow = true;
 		public bool isDone { get { return m_bDone; } }
 		public float progress { get { return m_bDone ? 1f : 0.9f; } }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get { return m_bAllow; } set { m_bAllow = value; } }
 	}
 
@@ -34,8 +33,6 @@ namespace UnityEngine
 		internal int m_iWaitFrame;
 		internal float m_fWaitUntil;
 		internal bool m_bDone;
-		internal IEnumerator m_Root;
-		internal string m_sMethod;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -43,7 +40,7 @@ namespace UnityEngine
 		// Engine messages found by name on the runtime type, public or not, most-derived first.
 		internal sealed class Messages
 		{
-			public MethodInfo Awake, OnEnable, OnDisable, OnDestroy, Start, Update, LateUpdate, FixedUpdate, OnGUI, OnApplicationQuit, OnApplicationPause;
+			public MethodInfo Awake, OnEnable, OnDisable, OnDestroy, Start, Update, LateUpdate, OnGUI;
 		}
 		static readonly Dictionary<Type, Messages> s_Messages = new Dictionary<Type, Messages>();
 		Messages m_Msg;
@@ -62,8 +59,7 @@ namespace UnityEngine
 						{
 							Awake = Find(t, "Awake"), OnEnable = Find(t, "OnEnable"), OnDisable = Find(t, "OnDisable"),
 							OnDestroy = Find(t, "OnDestroy"), Start = Find(t, "Start"), Update = Find(t, "Update"),
-							LateUpdate = Find(t, "LateUpdate"), FixedUpdate = Find(t, "FixedUpdate"), OnGUI = Find(t, "OnGUI"),
-							OnApplicationQuit = Find(t, "OnApplicationQuit"), OnApplicationPause = Find(t, "OnApplicationPause", typeof(bool)),
+							LateUpdate = Find(t, "LateUpdate"), OnGUI = Find(t, "OnGUI"),
 						};
 						s_Messages[t] = m_Msg;
 					}
@@ -91,41 +87,16 @@ namespace UnityEngine
 		internal override void EngineOnEnable() { Call(Msg.OnEnable); }
 		internal override void EngineOnDisable() { Call(Msg.OnDisable); }
 		internal override void EngineOnDestroy() { Call(Msg.OnDestroy); }
-		internal override bool HasStart { get { return Msg.Start != null; } }
 		internal override void EngineStart()
 		{
 			if (Call(Msg.Start) is IEnumerator e) StartCoroutine(e);
 		}
 		internal override void EngineUpdate() { Call(Msg.Update); }
 		internal override void EngineLateUpdate() { Call(Msg.LateUpdate); }
-		internal override void EngineFixedUpdate() { Call(Msg.FixedUpdate); }
 		internal override void EngineOnGUI() { Call(Msg.OnGUI); }
-		internal bool HasUpdateLike { get { Messages m = Msg; return m.Update != null || m.LateUpdate != null || m.FixedUpdate != null || m.OnGUI != null || m.Start != null; } }
+		internal bool HasUpdateLike { get { Messages m = Msg; return m.Update != null || m.LateUpdate != null || m.OnGUI != null || m.Start != null; } }
 
-		public bool useGUILayout { get; set; } = true;
-
-		public static void print(object message) { Debug.Log(message); }
-
-		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = EngineHost.FindMethod(GetType(), methodName, value);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			IEnumerator e = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }) as IEnumerator;
-			return e == null ? null : EngineHost.StartCoroutine(this, e, methodName);
-		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.m_sMethod == methodName); }
-		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c.m_Root == routine); }
-		public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(this, c => c == routine); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
-
-		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
+		public void StopAllCoroutines() { EngineHost.StopCoroutinesOf(this); }
 	}
 }

@@ -10,7 +10,6 @@ public class IgnoreTimeScale : MonoBehaviour
 	bool mTimeStarted = false;
 
 	public float realTime { get { return mRt; } }
-	public float realTimeDelta { get { return mTimeDelta; } }
 
 	protected virtual void OnEnable()
 	{
@@ -41,7 +40,6 @@ public abstract class UITweener : IgnoreTimeScale
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public int tweenGroup = 0;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;
@@ -60,8 +58,6 @@ public abstract class UITweener : IgnoreTimeScale
 			return mAmountPerDelta;
 		}
 	}
-
-	public float tweenFactor { get { return mFactor; } }
 
 	protected virtual void Start() { Update(); }
 
@@ -116,27 +112,6 @@ public abstract class UITweener : IgnoreTimeScale
 		else if (val < 0.909090f) { val -= 0.818181f; val = 7.5625f * val * val + 0.9375f; }
 		else { val -= 0.9545454f; val = 7.5625f * val * val + 0.984375f; }
 		return val;
-	}
-
-	public void Play(bool forward)
-	{
-		mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		if (!forward) mAmountPerDelta = -mAmountPerDelta;
-		enabled = true;
-	}
-
-	public void Reset()
-	{
-		mStarted = false;
-		mFactor = (mAmountPerDelta < 0f) ? 1f : 0f;
-		Sample(mFactor, false);
-	}
-
-	public void Toggle()
-	{
-		if (mFactor > 0f) mAmountPerDelta = -amountPerDelta;
-		else mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		enabled = true;
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
