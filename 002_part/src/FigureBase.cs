@@ -1522,6 +1522,7 @@ public class FigureBase : MonoBehaviour
 			if (projectile)
 			{
 				projectile.Reset();
+				projectile.IsMoving = true;
 				if (info != null)
 				{
 					projectile.Initialize(info, DoProjectilesFollowTarget(), tHand);

@@ -110,4 +110,32 @@ public class CombatTests : GameTest
 		p.PlayerAttackTargetAt(m.gameObject, IsometricController.GestureType.TAP);
 		Assert.Equal(iClicksLost, m.CurrentClick());
 	}
+
+	// A hero with range 4 fires twice at a thug 3 tiles away; each time the bolt (pooled once, as
+	// InitLevel pools a power's projectile) flies to the thug and goes back to its pool.
+	[Fact]
+	public void EachShotsBoltFliesToTheTargetAndBackToItsPool()
+	{
+		Add<ResourceManager>();
+		LevelRig.Prefab("Projectiles/Bolt", go => go.AddComponent<Projectile_ai>());
+		ResourceManager.RegisterPool("Projectiles/Bolt", 1);
+		Add<GameState>();
+		DialSettings dial = Figures.Dial(4);
+		dial.m_range = 4;
+		player_ai p = Figures.Make<player_ai>("Hero", Figures.Tile(0, 0), dial);
+		minion_ai m = Figures.Make<minion_ai>("Thug", Figures.Tile(3, 0));
+		m.enabled = false;
+		(p.m_basicAttack = p.gameObject.AddComponent<PowerBase>()).m_sProjectile = "Projectiles/Bolt";
+		EngineHost.RunFrame();
+
+		p.PlayerAttackTargetAt(m.gameObject, IsometricController.GestureType.TAP);
+		EngineHost.RunFrame();
+		GameObject bolt = Level.Find<Projectile_ai>().gameObject;
+		for (int i = 0; i < 2; i++)
+		{
+			Level.Until(() => !bolt.activeSelf, 60);
+			Assert.Equal(0, Utils.GridDistanceBetween(m.GetPosition(), bolt.transform.position));
+			Level.Until(() => bolt.activeSelf, 60);
+		}
+	}
 }

@@ -85,9 +85,6 @@ public class EffectsTests : GameTest
 	[Fact]
 	public void HudMarkersFollowTheirTargets()
 	{
-		LevelRig.Prefab("Items/Arena/OffscreenPointer", go => go.AddComponent<OffscreenPointer>());
-		LevelRig.Prefab("Atlases/UI Atlas Master", go => go.AddComponent<UIAtlas>().spriteList.Add(
-			new UIAtlas.Sprite { name = "arrow_red_small", outer = new Rect(0, 0, 32, 32) }));
 		Level.Load();
 		Camera.main.transform.position = Vector3.zero;
 		Camera.main.orthographicSize = 5;

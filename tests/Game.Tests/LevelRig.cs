@@ -84,6 +84,10 @@ public static class LevelRig
 	public static IngameUI Hud()
 	{
 		Prefab("UI Prefabs/InventoryPopup", go => go.AddComponent<InventoryPopup>().m_tapCollectCollider = go.AddComponent<BoxCollider>());
+		// The off-screen pointer and the atlas of its arrows.
+		Prefab("Items/Arena/OffscreenPointer", go => go.AddComponent<OffscreenPointer>());
+		Prefab("Atlases/UI Atlas Master", go => go.AddComponent<UIAtlas>().spriteList.AddRange(
+			Array.ConvertAll(new[] { "arrow_red_small", "arrow_green_small", "sat_icon" }, s => new UIAtlas.Sprite { name = s, outer = new Rect(0, 0, 32, 32) })));
 		GameObject root = new GameObject("UI Root");
 		root.SetActive(false);
 		Child(root, "3d Camera");

@@ -5,7 +5,7 @@ using Object = UnityEngine.Object;
 
 // A level as the game reaches it: what the menus leave (GameState, achievements), the assets it
 // loads (figures, villain pack, game-over screen) and the level scene laid by the host, with the
-// scene data the code finds in it (start points, the HUD's widgets).
+// scene data the code finds in it (start points, floor tiles, touch input, the HUD's widgets).
 public static class Level
 {
 	public const string PACK = "VillainPacks/TestPack";
@@ -90,6 +90,15 @@ public static class Level
 		Start("FriendlyStart", Figures.Tile(-4, -3));
 		Start("VillainStart", Figures.Tile(-3, -9));
 		Start("VillainStart", Figures.Tile(-6, -9));
+		// The floor's tiles (their tops at y = 0) and the touch input.
+		for (int x = -9; x < 1; x++)
+			for (int z = -12; z < 0; z++)
+			{
+				BoxCollider tile = new GameObject("tile").AddComponent<BoxCollider>();
+				tile.transform.position = Figures.Tile(x, z) + Vector3.down * 0.5f;
+				tile.size = new Vector3(Utils.TILE_SIZE, 1, Utils.TILE_SIZE);
+			}
+		new GameObject("FingerGestures").AddComponent<FingerGestures>();
 
 		// The scene's HUD holds its widgets (LevelRig.Hud) where the host lays bare components.
 		Object.DestroyImmediate(GameObject.Find("IngameUI"));
@@ -111,16 +120,12 @@ public static class Level
 
 	public static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
 
-	// What a tap on the object's collider gives the game once the camera's ray has hit it.
-	public static void Tap(Component target, Vector3 vPoint)
+	// A finger lifted where the main camera sees vPoint.
+	public static void Tap(Vector3 vPoint)
 	{
-		Find<GameState>().HandleUserInput(new RaycastHit { point = vPoint, collider = target.GetComponent<Collider>() }, IsometricController.GestureType.TAP);
-	}
-
-	// A floor tile (named "tile...") under the tap.
-	public static BoxCollider Floor()
-	{
-		return new GameObject("tile_floor").AddComponent<BoxCollider>();
+		EngineHost.Touches.Add(new Touch { position = Camera.main.WorldToScreenPoint(vPoint), phase = TouchPhase.Ended, tapCount = 1 });
+		EngineHost.RunFrame();
+		EngineHost.Touches.Clear();
 	}
 
 	// Runs frames until the condition holds (at most iMax).
@@ -134,7 +139,8 @@ public static class Level
 
 public class LevelTests : GameTest
 {
-	// Two levels (a thug, then a boss): the hero walks the tiles and fights, the thug comes for him,
+	// Two levels (a thug, then a boss): the hero walks to a tapped tile and attacks a tapped thug
+	// (touches through FingerGestures and IsometricController), the thug comes for him,
 	// the ally takes the hero's target, each KO moves the arena on and the last level is a victory.
 	[Fact]
 	public void ALevelSpawnsWavesTheHeroFightsThemAndTheLastLevelIsAVictory()
@@ -142,14 +148,14 @@ public class LevelTests : GameTest
 		GameState gs = Level.Menus();
 		Level.Assets(new[] { Level.Wave(Level.Enemy("Thug")) }, new[] { Level.Wave(Level.Enemy("Boss", 1, true)) });
 		ArenaManager arena = Level.Load();
-		EngineHost.RunFrames(2);
+		EngineHost.RunFrames(8);
 		player_ai hero = gs.PlayerChar.GetComponent<player_ai>();
 		friendly_ai ally = gs.AllyChar.GetComponent<friendly_ai>();
 		Assert.Equal(Figures.Tile(-3, -3), hero.GetPosition());
 		Assert.Equal(Figures.Tile(-4, -3), ally.GetPosition());
 
 		Vector3 vTile = Figures.Tile(-5, -4);
-		Level.Tap(Level.Floor(), vTile + new Vector3(0.3f, 0, -0.4f));
+		Level.Tap(vTile + new Vector3(0.3f, 0, -0.4f));
 		Level.Until(() => hero.GetPosition() == vTile, 100);
 		Assert.True(arena.IsIntermission);
 
@@ -158,7 +164,9 @@ public class LevelTests : GameTest
 		minion_ai thug = arena.GetMinions()[0].GetComponent<minion_ai>();
 		Assert.Equal(Figures.Tile(-3, -9), thug.GetPosition());
 		Level.Until(() => Utils.GridDistanceBetween(thug.GetPosition(), hero.GetPosition()) == 1, 300);
-		Level.Tap(thug, thug.GetPosition());
+		Assert.Null(hero.GetAttackTarget());
+		Level.Tap(thug.GetPosition());
+		Assert.Same(thug.gameObject, hero.GetAttackTarget());
 		Level.Until(() => ally.GetAttackTarget() == thug.gameObject || thug.IsDead(), 100);
 		Assert.Same(thug.gameObject, ally.GetAttackTarget());
 		Level.Until(() => thug.IsDead(), 300);
@@ -167,7 +175,7 @@ public class LevelTests : GameTest
 		Level.Until(() => arena.CurrentLevel == 1 && arena.LiveEnemies() == 1, 300);
 		minion_ai boss = arena.GetMinions()[0].GetComponent<minion_ai>();
 		Assert.True(boss.IsBoss());
-		Level.Tap(boss, boss.GetPosition());
+		Level.Tap(boss.GetPosition());
 		Level.Until(() => arena.InVictoryState(), 900);
 		Assert.Equal(1, arena.GetBossKOCount());
 		Level.Until(() => Level.Find<GameOverScreen>() != null, 300);

@@ -112,4 +112,22 @@ public class TrapTests : GameTest
 		table.m_iLootChance = 0;
 		Assert.Null(table.SpawnLootAtLoc(Figures.Tile(1, 1)));
 	}
+
+	// On a level, an explosion hurts the figures within its range (a hero and a thug 2.5 units off)
+	// and not one further off (a thug 5 units off).
+	[Fact]
+	public void AnExplosionHurtsTheFiguresInItsRangeOnly()
+	{
+		Level.Load();
+		player_ai hero = Figures.Make<player_ai>("Hero", new Vector3(2.5f, 0, 0));
+		hero.gameObject.AddComponent<CapsuleCollider>();
+		minion_ai near = Figures.Make<minion_ai>("Thug", new Vector3(0, 0, 2.5f)), far = Figures.Make<minion_ai>("Thug", new Vector3(0, 0, -5));
+		near.gameObject.AddComponent<BoxCollider>();
+		far.gameObject.AddComponent<BoxCollider>();
+		EngineHost.RunFrame();
+		ExplosionEvent bomb = Add<ExplosionEvent>();
+		bomb.m_effects = new EffectManager();
+		bomb.Activate();
+		Assert.Equal(new[] { 2, 2, 0 }, new[] { hero.CurrentClick(), near.CurrentClick(), far.CurrentClick() });
+	}
 }
