@@ -95,7 +95,7 @@ public static class Program
 		Scenes.Boot();
 		EngineHost.RunFrame();
 		string sLine;
-		while (!EngineHost.QuitRequested && (sLine = Console.ReadLine()) != null)
+		while ((sLine = Console.ReadLine()) != null)
 		{
 			if (!Command(sLine.Trim()))
 				break;

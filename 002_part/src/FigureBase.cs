@@ -1517,6 +1517,7 @@ public class FigureBase : MonoBehaviour
 			if (projectile)
 			{
 				projectile.Reset();
+				projectile.IsMoving = true;
 				if (info != null)
 				{
 					projectile.Initialize(info, DoProjectilesFollowTarget(), tHand);

@@ -26,13 +26,13 @@ public static class AmazonIAP
 public static class AmazonIAPManager
 {
 	public static event Action itemDataRequestFailedEvent;
-	public static event Action<List<string>, List<AmazonItem>> itemDataRequestFinishedEvent;
+	public static event Action<List<string>, List<AmazonItem>> itemDataRequestFinishedEvent { add { } remove { } }
 	public static event Action<string> purchaseFailedEvent;
 	public static event Action<AmazonReceipt> purchaseSuccessfulEvent;
-	public static event Action purchaseUpdatesRequestFailedEvent;
-	public static event Action<List<string>, List<AmazonReceipt>> purchaseUpdatesRequestSuccessfulEvent;
-	public static event Action<bool> onSdkAvailableEvent;
-	public static event Action<string> onGetUserIdResponseEvent;
+	public static event Action purchaseUpdatesRequestFailedEvent { add { } remove { } }
+	public static event Action<List<string>, List<AmazonReceipt>> purchaseUpdatesRequestSuccessfulEvent { add { } remove { } }
+	public static event Action<bool> onSdkAvailableEvent { add { } remove { } }
+	public static event Action<string> onGetUserIdResponseEvent { add { } remove { } }
 
 	internal static void RaiseItemDataRequestFailed()
 	{

@@ -32,4 +32,8 @@ public class RateMeListener : MonoBehaviour
 	public static event Action OnCancelClickedEvent;
 
 	public void OnRateClicked(string sMessage) { if (OnRateClickedEvent != null) OnRateClickedEvent(); }
+
+	public void OnRemindMeClicked(string sMessage) { if (OnRemindMeClickedEvent != null) OnRemindMeClickedEvent(); }
+
+	public void OnCancelClicked(string sMessage) { if (OnCancelClickedEvent != null) OnCancelClickedEvent(); }
 }

@@ -20,7 +20,7 @@ namespace UniShare
 	// Shared part of Facebook and Twitter: answers are raised in the next Update, as a network reply would be.
 	public abstract class UniShareService : MonoBehaviour
 	{
-		public event Action OnOauthCallBack;
+		public event Action OnOauthCallBack { add { } remove { } }
 		public event Action<ResponseResult> OnCallBack;
 
 		private readonly List<ResponseResult> m_pending = new List<ResponseResult>();

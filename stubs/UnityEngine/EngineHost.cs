@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		public static float FrameStep = 1f / 30f;
 		public static Action<string> LevelLoader;
-		public static bool QuitRequested;
 
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<Component> s_Ticked = new List<Component>();
@@ -62,7 +61,6 @@ namespace UnityEngine
 			s_Objects.Clear(); s_Ticked.Clear(); s_Coroutines.Clear(); s_Destroys.Clear(); s_Loads.Clear();
 			s_bInFrame = s_bLoading = s_bHolding = false;
 			s_Held.Clear(); s_HeldSet.Clear();
-			QuitRequested = false;
 			Time.ResetClock();
 			Application.s_sLoadedLevelName = "";
 			AudioListener.volume = 1f;
@@ -237,7 +235,7 @@ namespace UnityEngine
 			for (Type t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType) || IsUnserializedCollection(f.FieldType)) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType) || IsUnserializedCollection(f.FieldType)) continue;
 					f.SetValue(dst, Remap(f.GetValue(src), map));
 				}
 		}
@@ -269,13 +267,13 @@ namespace UnityEngine
 				return list;
 			}
 			// A [Serializable] class of the game's is copied by value, as Unity's serializer does.
-			if (vt.IsClass && vt.IsSerializable && vt.Assembly != typeof(object).Assembly && !(v is Delegate) && s_iCopyDepth < 8)
+			if (vt.IsClass && vt.IsDefined(typeof(SerializableAttribute), false) && vt.Assembly != typeof(object).Assembly && !(v is Delegate) && s_iCopyDepth < 8)
 			{
 				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt);
 				s_iCopyDepth++;
 				for (Type t = vt; t != null && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						f.SetValue(copy, f.IsNotSerialized ? f.GetValue(v) : Remap(f.GetValue(v), map));
+						f.SetValue(copy, f.IsDefined(typeof(NonSerializedAttribute)) ? f.GetValue(v) : Remap(f.GetValue(v), map));
 				s_iCopyDepth--;
 				return copy;
 			}

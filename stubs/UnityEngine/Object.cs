@@ -85,17 +85,7 @@ namespace UnityEngine
 
 	public class TrackedReference
 	{
-		internal bool m_bDead;
-		public static bool operator ==(TrackedReference a, TrackedReference b)
-		{
-			bool an = (object)a == null || a.m_bDead, bn = (object)b == null || b.m_bDead;
-			if (an || bn) return an && bn;
-			return ReferenceEquals(a, b);
-		}
-		public static bool operator !=(TrackedReference a, TrackedReference b) { return !(a == b); }
-		public static implicit operator bool(TrackedReference r) { return (object)r != null && !r.m_bDead; }
-		public override bool Equals(object o) { return o is TrackedReference t ? this == t : (o == null && !this); }
-		public override int GetHashCode() { return base.GetHashCode(); }
+		public static implicit operator bool(TrackedReference r) { return (object)r != null; }
 	}
 
 	public class ScriptableObject : Object

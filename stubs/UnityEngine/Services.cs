@@ -273,10 +273,6 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	public enum KeyCode
-	{
-	}
-
 	public static class Input
 	{
 		public static int touchCount { get { return EngineHost.Touches.Count; } }

@@ -9,8 +9,6 @@ public class IngameTests : GameTest
 		Utils.CurrentProperty = FigureInfo.UniverseType.DC;
 	}
 
-	static T Child<T>(GameObject parent, string sName) where T : Component { return LevelRig.Child<T>(parent, sName); }
-
 	// The pause menu's options page: three sliders that report to the page as they move.
 	static void OptionsScreen()
 	{

@@ -104,13 +104,10 @@ public class UISlicedSprite : UISprite
 
 public class UILabel : UIWidget
 {
-	[SerializeField] UIFont mFont;
 	[SerializeField] string mText = "";
 
 	// As in NGUI 2, a null text is ignored.
 	public string text { get { return mText; } set { if (value != null) mText = value; } }
-
-	public override Material material { get { return (mFont != null) ? mFont.material : null; } }
 
 	// Printed size relative to the font size: no glyph data here, so half a line height per character.
 	public override Vector2 relativeSize
@@ -216,12 +213,4 @@ public class UIAtlas : MonoBehaviour
 
 public class UIFont : MonoBehaviour
 {
-	[SerializeField] Material mMat;
-	[SerializeField] UIFont mReplacement;
-
-	public Material material
-	{
-		get { return (mReplacement != null) ? mReplacement.material : mMat; }
-		set { if (mReplacement != null) mReplacement.material = value; else mMat = value; }
-	}
 }
