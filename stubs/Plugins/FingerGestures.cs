@@ -16,7 +16,7 @@ public class FingerGestures : MonoBehaviour
 
 	public static event FingerTapEventHandler OnFingerTap;
 	public static event FingerTapEventHandler OnFingerDoubleTap;
-	public static event FingerSwipeEventHandler OnFingerSwipe; // swipes are not detected here
+	public static event FingerSwipeEventHandler OnFingerSwipe { add { } remove { } } // swipes are not detected here
 	public static event FingerDragBeginEventHandler OnFingerDragBegin;
 	public static event FingerDragMoveEventHandler OnFingerDragMove;
 	public static event FingerDragEndEventHandler OnFingerDragEnd;
