@@ -1,4 +1,5 @@
 // Stand-in for the NGUI UI library's tweens and springs (NGUI 2.x), written for this build.
+using System;
 using UnityEngine;
 
 // Real-time step for UI that runs while the game is paused by timeScale.
@@ -116,8 +117,9 @@ public abstract class UITweener : IgnoreTimeScale
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
-	// Gets or adds the tween and restarts it forward; receiver and callback are cleared.
-	public static T Begin<T>(GameObject go, float duration) where T : UITweener
+	// Gets or adds the tween and restarts it forward, receiver and callback cleared; fromTo sets from
+	// and to; a zero duration lands at once.
+	protected static T Begin<T>(GameObject go, float duration, Action<T> fromTo) where T : UITweener
 	{
 		T comp = go.GetComponent<T>();
 		if (comp == null) comp = go.AddComponent<T>();
@@ -130,12 +132,9 @@ public abstract class UITweener : IgnoreTimeScale
 		comp.callWhenFinished = null;
 		comp.onFinished = null;
 		comp.enabled = true;
-		return comp;
-	}
-
-	protected static void BeginDone(UITweener comp, float duration)
-	{
+		fromTo(comp);
 		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
+		return comp;
 	}
 }
 
@@ -164,11 +163,7 @@ public class TweenAlpha : UITweener
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
-		TweenAlpha comp = Begin<TweenAlpha>(go, duration);
-		comp.from = comp.alpha;
-		comp.to = alpha;
-		BeginDone(comp, duration);
-		return comp;
+		return Begin<TweenAlpha>(go, duration, comp => { comp.from = comp.alpha; comp.to = alpha; });
 	}
 }
 
@@ -188,11 +183,7 @@ public class TweenColor : UITweener
 
 	public static TweenColor Begin(GameObject go, float duration, Color color)
 	{
-		TweenColor comp = Begin<TweenColor>(go, duration);
-		comp.from = comp.color;
-		comp.to = color;
-		BeginDone(comp, duration);
-		return comp;
+		return Begin<TweenColor>(go, duration, comp => { comp.from = comp.color; comp.to = color; });
 	}
 }
 
@@ -207,11 +198,7 @@ public class TweenPosition : UITweener
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
 	{
-		TweenPosition comp = Begin<TweenPosition>(go, duration);
-		comp.from = comp.position;
-		comp.to = pos;
-		BeginDone(comp, duration);
-		return comp;
+		return Begin<TweenPosition>(go, duration, comp => { comp.from = comp.position; comp.to = pos; });
 	}
 }
 
@@ -226,11 +213,7 @@ public class TweenScale : UITweener
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
-		TweenScale comp = Begin<TweenScale>(go, duration);
-		comp.from = comp.scale;
-		comp.to = scale;
-		BeginDone(comp, duration);
-		return comp;
+		return Begin<TweenScale>(go, duration, comp => { comp.from = comp.scale; comp.to = scale; });
 	}
 }
 
@@ -246,11 +229,7 @@ public class TweenRotation : UITweener
 
 	public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
 	{
-		TweenRotation comp = Begin<TweenRotation>(go, duration);
-		comp.from = comp.rotation.eulerAngles;
-		comp.to = rot.eulerAngles;
-		BeginDone(comp, duration);
-		return comp;
+		return Begin<TweenRotation>(go, duration, comp => { comp.from = comp.rotation.eulerAngles; comp.to = rot.eulerAngles; });
 	}
 }
 
