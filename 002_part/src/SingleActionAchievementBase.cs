@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Best-in-one-action feat. The count restarts with each action, and the count is saved as the best
-/// whenever it is at or past the first goal.
+/// Best-in-one-action feat. The count restarts with each action; whenever it is at or past the
+/// first goal, the larger of it and the saved best is saved.
 /// </summary>
 public class SingleActionAchievementBase : AchievementBase
 {
@@ -56,8 +56,8 @@ public class SingleActionAchievementBase : AchievementBase
 			// 3,5, best 4, count 5 gives goal 5, and 4 < 5 reports.
 			bool bFirstTime = m_iMaxCount < m_Goals[i];
 			
-			m_iMaxCount = m_iCount;
-			m_iSessionCount = m_iMaxCount;
+			m_iMaxCount = Mathf.Max(m_iMaxCount, m_iCount);
+			m_iSessionCount = m_iCount;
 			
 			Save();
 			

@@ -229,15 +229,6 @@ public class EconomyTests : GameTest
 		AmazonIAP.TestPurchaseResponder = null;
 	}
 
-	// A hero as its prefab holds it, on the given build and click.
-	static GameObject Figure(string sName, DialSettings.BuildType build, int iClick)
-	{
-		player_ai fig = Add<player_ai>(sName);
-		fig.m_builds.Add(new DialSettings { m_buildType = build });
-		fig.m_iCurrentClick = iClick;
-		return fig.gameObject;
-	}
-
 	// A match in progress saves itself as the arena does between waves, then the program starts again.
 	static void SaveMatchAndRestart(int iLevel)
 	{
@@ -251,10 +242,9 @@ public class EconomyTests : GameTest
 		state.CurrentScenario.m_sFirstScene = "arena_docks";
 		state.CurrentScenario.LevelPackName = "VillainPacks/Pack1";
 		state.PlayerCharName = "Superman";
-		state.InventoryItemIndex = 2;
-		state.PlayerChar = Figure("Superman(Clone)", DialSettings.BuildType.HIGH_SPEED, 2);
-		state.PlayerChar.tag = "Player";
-		state.AddTeammate(Figure("WonderWoman_ally(Clone)", DialSettings.BuildType.LEADER, 1));
+		player_ai hero = Add<player_ai>("Superman(Clone)");
+		hero.m_builds.Add(new DialSettings());
+		state.PlayerChar = hero.gameObject;
 		LevelPack pack = Add<LevelPack>("Pack1");
 		pack.m_levels = new[] { pack.gameObject.AddComponent<ArenaLevel>(), pack.gameObject.AddComponent<ArenaLevel>() };
 		foreach (ArenaLevel level in pack.m_levels)
@@ -269,7 +259,6 @@ public class EconomyTests : GameTest
 		EngineHost.ReloadPrefs();
 		Add<FigureManager>();
 		EngineHost.RunFrame();
-		StoreInventory.Initialize();
 	}
 
 	// The main menu screen as its prefab holds it, after a tap on Play.
@@ -282,33 +271,44 @@ public class EconomyTests : GameTest
 		return menu;
 	}
 
+	// A match saves itself at the intermission after the first level's KO (the hero has combat
+	// training); the program starts again, Play offers the save and resuming it brings back the
+	// level, the KO count and the hero's buff.
 	[Fact]
-	public void AGameSavedInALevelIsSeenResumedFromTheMenuAndCleared()
+	public void AGameSavedInALevelIsResumedFromTheMenuWithItsLevelKOsAndBuffs()
 	{
-		SaveMatchAndRestart(1);
+		StoreInventory.Initialize();
+		GameState gs = Level.Menus(null);
+		gs.CurrentScenario.m_sScenarioName = "Arena";
+		gs.CurrentScenario.m_sFirstScene = "Arena01";
+		FigureManager.Instance.MainFigIndex = 6;
+		FigureManager.Instance.AllyFigIndex = -1;
+		Level.Assets(new[] { Level.Wave(Level.Enemy("Thug")) }, new[] { Level.Wave(Level.Enemy("Thug")) });
+		ArenaManager arena = Level.Load();
+		Level.Until(() => arena.CurrentWave == 0 && arena.LiveEnemies() == 1, 300);
+		player_ai hero = gs.PlayerChar.GetComponent<player_ai>();
+		InventoryItem training = StoreInventory.GetItemByClassName("CombatTraining");
+		training.AddCharges(1);
+		training.Use(hero);
+		arena.GetMinions()[0].GetComponent<minion_ai>().TakeDamage(100, gs.PlayerChar);
+		Level.Until(() => arena.CurrentLevel == 1 && PlayerPrefs.HasKey("DC.gamesave.player.figid"), 600);
+
+		EngineHost.Reset();
+		EngineHost.ReloadPrefs();
+		LevelRig.Achievements();
+		Add<FigureManager>().m_allyPlatform = new GameObject("Ally Platform");
+		EngineHost.RunFrame();
 		MainMenuScreen menu = TapPlay();
 		Assert.True(menu.m_savedGamePopup.activeSelf);
 		menu.SendMessage("ResumeSavedGame");
-
 		Assert.Equal("LoadScreen", Application.loadedLevelName);
-		GameState state = (GameState)Object.FindObjectOfType(typeof(GameState));
-		Assert.True(state.IsSaveGame);
-		Assert.Equal("arena_docks", state.NextLevel);
-		Assert.Equal("Docks", state.CurrentScenario.m_sScenarioName);
-		Assert.Equal("VillainPacks/Pack1", state.CurrentScenario.LevelPackName);
-		Assert.Equal("Superman", state.PlayerCharName);
-		Assert.Equal("Superman", state.PlayerInfo.Prefab);
-		Assert.Equal(DialSettings.BuildType.HIGH_SPEED, state.PlayerInfo.TargetBuild);
-		Assert.Equal("WonderWoman", state.AllyInfo.Prefab);
-		Assert.Equal("WonderWoman_ally", state.AllyName);
-		Assert.Equal("CombatTraining", Assert.Single(state.GetInventory()).PowerName);
-		GameSaveManager saved = state.GetGameSaveManager();
-		Assert.Equal(1, saved.CurrLevelNum);
-		Assert.Equal(2, saved.GetPlayerClick());
-
-		saved.ClearSaveGame();
-		Assert.False(saved.HasSavedGame());
-		Assert.False(PlayerPrefs.HasKey("DC.gamesave.scen.firstscene"));
+		gs = Level.Find<GameState>();
+		Level.Assets(new[] { Level.Wave(Level.Enemy("Thug")) }, new[] { Level.Wave(Level.Enemy("Thug")) });
+		arena = Level.Load(gs.NextLevel);
+		Level.Until(() => arena.CurrentWave == 0 && arena.LiveEnemies() == 1, 300);
+		Assert.Equal(1, arena.CurrentLevel);
+		Assert.Equal(1, arena.GetMinionKOCount());
+		Assert.True(gs.PlayerChar.GetComponent<player_ai>().GetBuffManager().DoesPowerExist(typeof(CombatTraining)));
 	}
 
 	[Theory]

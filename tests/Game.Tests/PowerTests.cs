@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,25 +21,13 @@ public class PowerTests : GameTest
 		return hero;
 	}
 
-	// Job 7: items used as the in-game inventory uses them. A medkit heals and spends a (saved)
-	// charge, on an unhurt hero neither;
-	// heroic fortitude (equipment) becomes a buff that turns one KO into a heal, then expires and
-	// leaves the match inventory.
+	// Job 7: heroic fortitude (equipment) becomes a buff that turns one KO into a heal, then
+	// expires and leaves the match inventory.
 	[Fact]
-	public void AMedkitHealsForAChargeAndHeroicFortitudeSavesOneKOThenLeavesTheInventory()
+	public void HeroicFortitudeSavesOneKOThenLeavesTheInventory()
 	{
 		GameState state = Add<GameState>();
 		player_ai hero = Hero();
-		InventoryItem medkit = StoreInventory.GetInventoryItemByClassName("MedkitItem");
-		medkit.AddCharges(2);
-
-		Assert.Null(medkit.Use(hero));
-		Assert.Equal(2, medkit.Charges);
-		hero.TakeDamage(5, null);
-		Assert.IsType<MedkitItem>(medkit.Use(hero));
-		Assert.Equal(0, hero.CurrentClick());
-		Assert.Equal(1, StoreInventory.GetItemByClassName("MedkitItem").Charges);
-
 		InventoryItem fortitude = StoreInventory.GetInventoryItemByClassName("HeroicFortitude");
 		fortitude.AddCharges(1);
 		state.AddInventory(fortitude);
@@ -55,6 +44,75 @@ public class PowerTests : GameTest
 		Assert.False(hero.GetBuffManager().DoesPowerExist(typeof(HeroicFortitude)));
 		Assert.Empty(state.GetInventory());
 		Assert.True(hero.TakeDamage(2, null));
+	}
+
+	// Job 7: the HUD's inventory popup (a button per item: count and icon) as the hero uses it. A
+	// medkit does nothing for an unhurt hero, heals a hurt one for a (saved) charge, and with none
+	// left sends the player to the store (its page here holds no widgets).
+	[Fact]
+	public void TheInventoryPopupUsesAMedkitForAChargeAndSendsToTheStoreWithout()
+	{
+		StoreInventory.Initialize();
+		LevelRig.Achievements();
+		LevelRig.Match();
+		Add<FigureManager>().MainFigIndex = 6;
+		IngameUI hud = LevelRig.Hud();
+		LevelRig.Prefab("UI Prefabs/Ingame/Store", go => go.AddComponent<IngameStore>());
+		InventoryPopup popup = EngineHost.Prefabs["UI Prefabs/InventoryPopup"].GetComponent<InventoryPopup>();
+		popup.m_titleLabel = LevelRig.Child<UILabel>(popup.gameObject, "Title");
+		foreach (FieldInfo field in typeof(InventoryPopup).GetFields())
+		{
+			if (field.FieldType != typeof(GameObject))
+				continue;
+			GameObject button = LevelRig.Child(popup.gameObject, field.Name);
+			LevelRig.Child<UILabel>(button, "Count");
+			LevelRig.Child<UISprite>(button, "Icon");
+			field.SetValue(popup, button);
+		}
+		player_ai hero = Figures.Make<player_ai>("Hero", Figures.Tile(0, 0), Figures.Dial(8));
+		EngineHost.RunFrames(2);
+		InventoryItem medkit = StoreInventory.GetInventoryItemByClassName("MedkitItem");
+		medkit.AddCharges(1);
+		hud.OpenInventoryPopup();
+		popup = (InventoryPopup)Object.FindObjectOfType(typeof(InventoryPopup));
+
+		popup.SendMessage("SelectInventory", popup.m_medkit);
+		Assert.Equal(1, medkit.Charges);
+		hero.TakeDamage(2, null);
+		popup.SendMessage("SelectInventory", popup.m_medkit);
+		Assert.Equal(0, hero.CurrentClick());
+		Assert.Equal(0, StoreInventory.GetItemByClassName("MedkitItem").Charges);
+		Assert.Null(Object.FindObjectOfType(typeof(IngameStore)));
+		popup.SendMessage("SelectInventory", popup.m_medkit);
+		Assert.NotNull(Object.FindObjectOfType(typeof(IngameStore)));
+	}
+
+	// Job 6: a thug's dial as the assets hold it ("Dials/Dial_3Clicks": a segment per click and a
+	// blob shadow). Spent clicks go black, the last left red; a heal gives them back; a KO takes
+	// the dial away.
+	[Fact]
+	public void TheClickRingFollowsDamageHealAndKO()
+	{
+		LevelRig.Prefab("Dials/Dial_3Clicks", go =>
+		{
+			for (int i = 1; i <= 3; i++)
+				LevelRig.Child<MeshRenderer>(go, "Click_" + i);
+			LevelRig.Child<MeshRenderer>(go, "blob_shadow");
+		});
+		player_ai hero = Hero();
+		minion_ai thug = Figures.Make<minion_ai>("Thug", Figures.Tile(1, 0), Figures.Dial(3));
+		thug.DontSpawnClickRing = false;
+		EngineHost.RunFrame();
+		Transform ring = thug.m_ClickBase.GetMyTransform();
+		Color Segment(int i) => ring.Find("Click_" + i).renderer.material.color;
+
+		thug.TakeDamage(2, hero.gameObject);
+		Assert.Equal(new[] { Color.black, Color.black, Color.red }, new[] { Segment(1), Segment(2), Segment(3) });
+		thug.ApplyRegen(2, hero.gameObject, true);
+		Assert.Equal(Segment(3), Segment(1));
+		Assert.NotEqual(Color.black, Segment(1));
+		thug.TakeDamage(3, hero.gameObject);
+		Assert.False(ring.gameObject.activeSelf);
 	}
 
 	// Issue 6: rocket boots give the figure leap/climb for 30 s: hindering terrain and breakaway
