@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's legacy animation (Animation, AnimationState, AnimationClip), written for this build: no clips play.
+// Stand-in for the Unity engine's legacy animation (Animation, AnimationState), written for this build: no clips play.
 using System;
 using System.Collections;
 using System.Collections.Generic;

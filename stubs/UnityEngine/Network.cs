@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's WWW, WWWForm and AssetBundle (UnityEngine), written for this build: WWW does a real HTTP request with a short timeout.
+// Stand-in for the Unity engine's WWW and AssetBundle (UnityEngine), written for this build: WWW does a real HTTP request with a short timeout.
 using System;
 using System.Collections.Generic;
 using System.IO;
