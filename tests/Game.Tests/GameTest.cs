@@ -32,9 +32,7 @@ public abstract class GameTest : IDisposable
 
 	protected static T Child<T>(GameObject parent, string sName) where T : Component
 	{
-		T c = Add<T>(sName);
-		c.transform.parent = parent.transform;
-		return c;
+		return LevelRig.Child<T>(parent, sName);
 	}
 
 	// An NGUI button as a prefab holds it: its sprite below it and a collider to take taps.
