@@ -1127,11 +1127,12 @@ public class AI_Base : FigureBase
 		
 		this.IsMoving = true;
 		
-		TakeTilePositionIfAvailable(m_vKnockBackLocation);
+		Vector3 vLandingPos = bHaveKnockBackAnim ? m_vKnockBackLocation : m_targetPosition;
+		TakeTilePositionIfAvailable(vLandingPos);
 
 		// This flag lets the KBS_MID height check drop the figure when the landing spot has no
 		// ground.
-		m_bKnockBackLocOverNothing = Utils.IsNothingAt(m_vKnockBackLocation, true);
+		m_bKnockBackLocOverNothing = Utils.IsNothingAt(vLandingPos, true);
 	}
 	
 	protected override float GetKnockBackSpeed()
@@ -1981,9 +1982,9 @@ public class AI_Base : FigureBase
 							Debug.Log(e.Message + ": " + vAdjTilePos.x + "," + vAdjTilePos.y + "," + vAdjTilePos.z);
 						}
 					}
+					
+					bSuccess = true;
 				}
-				
-				bSuccess = true;
 			}
 		}
 		
