@@ -26,7 +26,7 @@ public class Activatable : MonoBehaviour
     public virtual bool Deactivate()
     {
         m_bIsActive = false;
-        return m_bIsActive;
+        return !m_bIsActive;
     }
 
     public bool Activated { get { return m_bIsActive; } set { m_bIsActive = value; } }
