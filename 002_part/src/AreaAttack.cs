@@ -28,7 +28,7 @@ public class AreaAttack : SpecialPowerBase {
 		int iLayer = GetLayerToUse(goSource.layer, true);
 		string sTag = GetTagToUse(goSource.tag, true);
 		
-		Collider[] targetsHit = Physics.OverlapSphere(goSource.transform.position, fStrikeRadius, iLayer);
+		Collider[] targetsHit = Physics.OverlapSphere(goSource.transform.position, fStrikeRadius, 1 << iLayer);
 		foreach(Collider target in targetsHit) {
 
             // The layer mask is narrowed further by tag, so colliders on the target layer with
@@ -110,7 +110,7 @@ public class AreaAttack : SpecialPowerBase {
 	
 	/// <summary>
 	/// Players hit the enemy layer, enemies hit the player layer, anything else hits enemies. The
-	/// layer number is passed to OverlapSphere as its mask.
+	/// layer number is shifted into a bitmask before it is passed to OverlapSphere.
 	/// </summary>
 	private int GetLayerToUse(int iSourceLayer, bool bTargetEnemy = true) {
 		switch(iSourceLayer) {

@@ -138,4 +138,17 @@ public class CombatTests : GameTest
 			Level.Until(() => bolt.activeSelf, 60);
 		}
 	}
+
+	// An area attack finds the figures on the other side's layer around its source.
+	[Fact]
+	public void AnAreaAttackReachesTheEnemyBesideTheHero()
+	{
+		player_ai hero = Figures.Make<player_ai>("Hero", Figures.Tile(0, 0), Figures.Dial(8, 30, 10, 1));
+		minion_ai thug = Figures.Make<minion_ai>("Thug", Figures.Tile(1, 0), Figures.Dial(4, 7, 0, 1));
+		thug.gameObject.AddComponent<BoxCollider>();
+		EngineHost.RunFrame();
+
+		hero.gameObject.AddComponent<AreaAttack>().Activate(hero.gameObject, null);
+		Assert.True(thug.CurrentClick() > 0);
+	}
 }
