@@ -324,6 +324,7 @@ public class ArenaManager : MonoBehaviour
 		m_iPowerupsNeededInWave = m_currLevel.CurrentWave.PowerupsInWave;
 		m_bPlayedBossFanfare = false;
 		m_bWaveSpawnComplete = false;
+		m_iRandomSpawnChance = 100;
 		
 		if (m_iPowerupsNeededInWave > 0)
 		{

@@ -135,4 +135,21 @@ public class GameModeTests : GameTest
 		Assert.Equal("Enemies on the map: 5", shown());
 		Assert.Equal(5, Object.FindObjectsOfType(typeof(minion_ai)).Length);
 	}
+
+	// A weighted enemy that spawned in one wave may spawn again in the next.
+	[Fact]
+	public void AWeightedEnemySpawnsAgainInTheNextWave()
+	{
+		Level.Menus(null);
+		ArenaEnemy first = Level.Enemy("Thug");
+		first.m_Weight = 100;
+		ArenaEnemy second = Level.Enemy("Thug");
+		second.m_Weight = 100;
+		Level.Assets(new[] { Level.Wave(first), Level.Wave(second) });
+		ArenaManager arena = Level.Load();
+		Level.Until(() => arena.CurrentWave == 0 && arena.LiveEnemies() == 1, 300);
+
+		Assert.True(arena.GetMinions()[0].GetComponent<minion_ai>().TakeDamage(100, null));
+		Level.Until(() => arena.CurrentWave == 1 && arena.LiveEnemies() == 1, 300);
+	}
 }
