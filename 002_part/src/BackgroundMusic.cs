@@ -95,6 +95,11 @@ public class BackgroundMusic : MonoBehaviour
 			if (m_audioSource)
 			{
 				m_audioSource.volume = m_fMusicVolume;
+				// Load the stored track once the music is audible again.
+				if (m_fMusicVolume > 0f && !m_audioSource.clip && m_sBgMusic != null && SetBgMusic(m_sBgMusic) && m_bMusicPlaying)
+				{
+					m_audioSource.Play();
+				}
 			}
 		}
 	}
