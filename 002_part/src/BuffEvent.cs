@@ -96,6 +96,11 @@ public class BuffEvent : Activatable
                 Debug.Log("FigureBase not found for " + target.name);
             }
 
+            if (figure == null)
+            {
+                continue;
+            }
+
             // An existing buff of the same name is reset and reused rather than stacked, so repeat
             // pickups refresh the duration.
             SpecialPowerBase powerScript = target.GetComponent(m_sBuffName) as SpecialPowerBase;
@@ -109,8 +114,8 @@ public class BuffEvent : Activatable
             }
 
             powerScript.Duration = m_fDuration;
-            // figure comes from a GetComponent that can return null; the debug log above only
-            // reports it.
+            // figure comes from a GetComponent that can return null; targets without one are
+            // skipped above.
             figure.AddEffect(powerScript);
 
             DoVisualEffect(target, powerScript);
