@@ -48,10 +48,16 @@ public class BuildObj : Objective {
         {
             // Allies spawn named "X_ally(Clone)". GetCharacter strips that suffix, so a character
             // gets the same entry whether it is the player or the ally.
-            CharDef def = GetCharacter(m_state.PlayerInfo.Prefab);
-            def.BuildsUsed[m_state.PlayerChar.GetComponent<FigureBase>().GetCurrentBuildIndex()] = true;
-            def = GetCharacter(m_state.AllyInfo.Prefab);
-            def.BuildsUsed[m_state.AllyChar.GetComponent<FigureBase>().GetCurrentBuildIndex()] = true;
+            if (IsTracked(m_state.PlayerInfo.Prefab))
+            {
+                CharDef def = GetCharacter(m_state.PlayerInfo.Prefab);
+                def.BuildsUsed[m_state.PlayerChar.GetComponent<FigureBase>().GetCurrentBuildIndex()] = true;
+            }
+            if (IsTracked(m_state.AllyInfo.Prefab))
+            {
+                CharDef def = GetCharacter(m_state.AllyInfo.Prefab);
+                def.BuildsUsed[m_state.AllyChar.GetComponent<FigureBase>().GetCurrentBuildIndex()] = true;
+            }
             m_bInit = true;
         }
     }
@@ -168,6 +174,24 @@ public class BuildObj : Objective {
         CharDef def = GetCharacter(data[0]);
         // The slot must be 0 to 2, or the array index throws.
         def.BuildsUsed[int.Parse(data[1])] = true;
+    }
+
+    /// <summary>
+    /// True when the character parameter is empty or matches the name with the ally suffix removed.
+    /// </summary>
+    private bool IsTracked(string sName)
+    {
+        string sTracked = Parameters[PARAM_CHARACTER];
+        if (string.IsNullOrEmpty(sTracked))
+        {
+            return true;
+        }
+        int iIndex = sName.IndexOf("_ally(Clone)");
+        if (iIndex > -1)
+        {
+            sName = sName.Remove(iIndex);
+        }
+        return sName == sTracked;
     }
 
     /// <summary>
