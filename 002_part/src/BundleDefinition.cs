@@ -47,9 +47,16 @@ public class BundleDefinition
         string sURL = "http://www.nasa.gov/images/content/701376main_pia16236-full_full.jpg";
         Debug.Log("Downloading: " + sURL);
         m_www = new WWW(sURL);
-        // Execution resumes only after the request finishes; the byte write below assumes it
-        // succeeded.
+        // Execution resumes only after the request finishes; a failed request is not written.
         yield return m_www; // wait until download is complete
+
+        if (!string.IsNullOrEmpty(m_www.error))
+        {
+            Debug.LogError("Download failed: " + m_www.error);
+            m_www.Dispose();
+            m_www = null;
+            yield break;
+        }
 
         Debug.Log("Saving to disk...");
 
