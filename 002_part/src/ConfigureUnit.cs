@@ -227,10 +227,11 @@ public class ConfigureUnit : MenuScreen {
 				m_digitalGrid.GetComponent<UICenterOnSpecific>().CenterOn(m_selected.gameObject);
 			}
 			else if(m_bEditAlly) {
-				// Ally editing with nothing selected checks the first entry, which is assumed to
-				// exist.
-				m_digitalGrid.transform.GetChild(0).GetComponent<UICheckbox>().isChecked = true;
-				m_digitalGrid.GetComponent<UICenterOnSpecific>().CenterOn(0);
+				// Ally editing with nothing selected checks the first entry, if there is one.
+				if(m_digitalGrid.transform.childCount > 0) {
+					m_digitalGrid.transform.GetChild(0).GetComponent<UICheckbox>().isChecked = true;
+					m_digitalGrid.GetComponent<UICenterOnSpecific>().CenterOn(0);
+				}
 			}
 			// Hacky way to prevent scrolling off to under Required for Objective figures
 			else if(m_digitalGrid.transform.childCount > 1) {
