@@ -21,7 +21,7 @@ public class DeadmanController : MonoBehaviour
 		{
 			Display();
 		}
-		else if (!animation.isPlaying)
+		else if (!m_bInit && !animation.isPlaying)
 		{
 			// The listener is told before the object is destroyed, since SendMessage needs both
 			// alive.
