@@ -42,6 +42,10 @@ public class DestroyObjectObj : CountObjective
         {
             base.SetSession(bStart, bGameOver, bSave);
         }
+        else if (bStart)
+        {
+            m_bCalled = false;
+        }
         else if (!m_bCalled)
         {
             ArenaManager pArena = GameObject.FindObjectOfType(typeof(ArenaManager)) as ArenaManager;
