@@ -99,9 +99,9 @@ public class EnemyKOObj : CountObjective {
                 break;
             case ObjectiveType.Total_Quick_Minion_KO:
                 // Counts only if neither the player nor a present ally has taken damage. Matches
-                // without an ally never count.
+                // without an ally check the player alone.
                 if (!m_state.PlayerChar.GetComponent<AI_Base>().HasTakenDamage &&
-                    m_state.AllyChar != null && !m_state.AllyChar.GetComponent<AI_Base>().HasTakenDamage)
+                    (m_state.AllyChar == null || !m_state.AllyChar.GetComponent<AI_Base>().HasTakenDamage))
                 {
                     UpdateCount(1);
                 }
