@@ -274,14 +274,14 @@ public class GameSaveManager : MonoBehaviour
 		
 		state.PlayerInfo = FigureManager.Instance.MainFigure;
 		
-		if (m_bDebug)
+		if (m_bDebug && state.PlayerInfo != null)
 		{
 			Debug.Log("GameSaveManager::LoadGame player info name is now " + state.PlayerInfo.Name );
 		}
 		
 		// USE_DEFAULT is also what a missing or unrecognised build name converts to. In that case
 		// the figure keeps whatever TargetBuild it already has.
-		if (PlayerBuild != DialSettings.BuildType.USE_DEFAULT)
+		if (state.PlayerInfo != null && PlayerBuild != DialSettings.BuildType.USE_DEFAULT)
 		{
 			state.PlayerInfo.TargetBuild = PlayerBuild;
 		}
