@@ -397,8 +397,11 @@ public class GameState : MonoBehaviour {
 		if( !IsTurnBased ) {
 			return -1;
 		}
+		while( m_tickets.Contains( m_iTicketCount ) ) {
+			m_iTicketCount++;
+		}
 		m_tickets.AddLast( m_iTicketCount );
-		if( m_iTicketCount == 0 ) {
+		if( m_tickets.Count == 1 ) {
 			m_ticketNode = m_tickets.First;
 		}
 		m_iTicketCount++;
@@ -435,8 +438,8 @@ public class GameState : MonoBehaviour {
 		if( m_ticketNode.Value == iTicketId ) {
 			TurnCompleteForTicket(iTicketId);
 		}
-		// Lowering the count lets the next claim reuse an id, which can then match a ticket still
-		// in the list.
+		// Lowering the count lets the next claim reuse an id; ids still in the list are skipped
+		// when claiming.
 		m_iTicketCount--;
 		m_tickets.Remove(iTicketId);
 	}
@@ -455,9 +458,9 @@ public class GameState : MonoBehaviour {
 		m_tickets.Clear();
 		m_iTicketCount = 0;
 		
-		// Only resumes timing if paused; the paused flag itself is left unchanged.
+		// Only resumes timing if paused; this also clears the paused flag.
 		if( m_bIsGamePaused ) {
-			PauseUnityToggle();
+			PauseGame(false);
 		}
 		m_friendlyStartLocs = null;
 		m_iAllyIndex = 0;
@@ -906,9 +909,11 @@ public class GameState : MonoBehaviour {
 	public void CommitInventory()
 	{
 		// save the new inventory to player prefs
-		foreach( InventoryItem item in m_inventory )
-		{
-			item.Save(false);
+		if( m_inventory != null ) {
+			foreach( InventoryItem item in m_inventory )
+			{
+				item.Save(false);
+			}
 		}
 		PlayerPrefs.Save();
 	}
