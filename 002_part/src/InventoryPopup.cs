@@ -74,10 +74,10 @@ public class InventoryPopup : MonoBehaviour
 
 		m_tapCollectCollider.enabled = true;
 
+		m_state.PauseGame(true, true, 0.3f);
+
 		// update store items
 		UpdateDisplay();
-
-		m_state.PauseGame(true, true, 0.3f);
 	}
 	
 	public void Close()
@@ -114,6 +114,7 @@ public class InventoryPopup : MonoBehaviour
 		// unit; the roles swap otherwise.
 		if (player.IsWaitingForAlly())
 		{
+			m_targetUnit = null;
 			GameObject[] allies = Utils.GetAllies();
 			if (allies != null && allies.Length > 0)
 			{
@@ -132,6 +133,7 @@ public class InventoryPopup : MonoBehaviour
 		else
 		{
 			m_targetUnit = player;
+			m_otherUnit = null;
 
 			GameObject[] allies = Utils.GetAllies();
 			if (allies != null && allies.Length > 0)
