@@ -221,6 +221,7 @@ public class IsometricController : MonoBehaviour
 		m_iDragFinger 	= iFingerIndex;
 		m_fv2DragStart 	= v2StartPos;
 		Ray screenray = Camera.main.ScreenPointToRay(m_fv2DragStart);
+		m_bHaveDragTarget = false;
 		
 		RaycastHit hit;
 		if (Physics.Raycast(screenray,out hit,1000, ~(1 << 13 | 1 << 2))) {
@@ -432,6 +433,7 @@ public class IsometricController : MonoBehaviour
 	{
 		if( !GestureAllowed )
 		{
+			Pinching = false;
 			return;
 		}
 		if( Pinching )

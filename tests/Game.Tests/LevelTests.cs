@@ -211,4 +211,28 @@ public class LevelTests : GameTest
 		Level.Until(() => Level.Find<GameOverScreen>() != null, 30);
 		Assert.Equal("DEFEAT!", Level.Find<GameOverScreen>().m_conditionLabel.text);
 	}
+
+	// A pinch that ends while the game is paused does not leave taps ignored afterwards.
+	[Fact]
+	public void APinchEndedDuringThePauseLeavesTapsWorking()
+	{
+		GameState gs = Level.Menus();
+		Level.Assets(new[] { Level.Wave(Level.Enemy("Thug")) });
+		Level.Load();
+		EngineHost.RunFrames(8);
+		EngineHost.Touches.Add(new Touch { fingerId = 5, position = new Vector2(100, 100), phase = TouchPhase.Moved });
+		EngineHost.Touches.Add(new Touch { fingerId = 6, position = new Vector2(300, 300), phase = TouchPhase.Moved });
+		EngineHost.RunFrame();
+		gs.PauseGame(true);
+		for (int i = 0; i < 2; i++)
+			EngineHost.Touches[i] = new Touch { fingerId = 5 + i, position = EngineHost.Touches[i].position, phase = TouchPhase.Ended };
+		EngineHost.RunFrame();
+		EngineHost.Touches.Clear();
+		EngineHost.RunFrame();
+		gs.PauseGame(false);
+
+		Vector3 vTile = Figures.Tile(-5, -4);
+		Level.Tap(vTile);
+		Level.Until(() => gs.PlayerChar.GetComponent<player_ai>().GetPosition() == vTile, 100);
+	}
 }
