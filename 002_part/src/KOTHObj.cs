@@ -88,7 +88,7 @@ public class KOTHObj : Objective
 		if (Parameters.Type == ObjectiveType.KOTH_Match_Points)
 		{
 			m_objects[0].Points += int.Parse(data[POINTS]);
-			if (m_objects[0].Points > m_iGoal)
+			if (m_objects[0].Points >= m_iGoal)
 			{
 				Completed();
 			}
