@@ -150,7 +150,7 @@ public class KingOfTheHillEvent : Activatable
 			    		Vector3 playerPos = player.transform.position;
 			    		// Moves the player's height into the collider's vertical range so only
 			    		// horizontal position decides containment.
-			    		playerPos.y = (boxCollider.bounds.min.y + (boxCollider.bounds.min.y + boxCollider.bounds.max.y)/2.0f);
+			    		playerPos.y = ((boxCollider.bounds.min.y + boxCollider.bounds.max.y)/2.0f);
 			    		if (boxCollider.bounds.Contains(playerPos))
 			    		{
 			    			// Activate only passes because Wake set IsAwake before spawning the
