@@ -272,6 +272,10 @@ public class LogoSplash : MonoBehaviour
 					StartCoroutine(LoadLevel());
 				}
 			}
+			else
+			{
+				DisplayFailurePopup();
+			}
 		}
 	}
 	
