@@ -77,6 +77,26 @@ public class MineEvent : Activatable
                 Debug.Log("MineEvent::FindTargets null activator");
             }
         }
+        else
+        {
+            // Takes every unit standing on the mine's own tile.
+            GameObject[] targets = Utils.GetUnitsInTileRange(gameObject, 0);
+
+            if (targets != null)
+            {
+                foreach (GameObject t in targets)
+                {
+                    if (t)
+                    {
+                        m_targets.Enqueue(t);
+                        if (m_debug)
+                        {
+                            Debug.Log("MineEvent::FindTargets Found new target: " + t.name);
+                        }
+                    }
+                }
+            }
+        }
     }
 
     protected virtual void ApplyMineEffect()
