@@ -19,6 +19,11 @@ public class MineTrigger : TriggerBase
 	
 	protected virtual void OnTriggerEnter (Collider other)
 	{
+		if (m_bCountdownActive && Activator != null)
+		{
+			return;
+		}
+		
 		// Activator is assigned before filtering and set back to null when the unit is rejected.
 		Activator = GetColliderParent (other);
 		
