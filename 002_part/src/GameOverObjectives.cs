@@ -58,7 +58,7 @@ public class GameOverObjectives : GameOverScreen {
 		for (int i=0; i< currentObjs.Length; i++)
 		{
 			//Show only incomplete objectives
-			if (currentObjs[i].IsCompleted)
+			if (currentObjs[i] != null && currentObjs[i].IsCompleted)
 			{
 				iNumComplete ++;
 				continue;

@@ -253,7 +253,8 @@ public class ObjectiveManager : MonoBehaviour
 				}
 				
 				// First shuffle the objective list
-				list.Sort(RandomizeObjectives);
+				ShuffleObjectives(list);
+				bool bRestarted = false;
 				// Walks the shuffled pool until a candidate passes all filters: not already
 				// active, premium room, points limit and matching property.
 				for (int i=0; i < list.Count; i++)
@@ -288,13 +289,14 @@ public class ObjectiveManager : MonoBehaviour
 						iUniqueId = list[i].UniqueId;
 						break;
 					}
-					else if (i == list.Count-1)
+					else if (i == list.Count-1 && !bRestarted)
 					{
 						// At this point we have run out of options for objectives - time to loop (start over)
 						//	and pick up more difficult objectives
 						list = new List<ObjectiveDesc>(m_objectives);
-						list.Sort(RandomizeObjectives);
+						ShuffleObjectives(list);
 						i = -1;
+						bRestarted = true;
 						
 						// Set to 1 rather than incremented, so reaching this only marks that
 						// looping has begun.
@@ -349,12 +351,23 @@ public class ObjectiveManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Random comparer used to shuffle; the result is not a proper ordering, so List.Sort gives an
+	/// Random comparer; the result is not a proper ordering, so List.Sort gives an
 	/// arbitrary mix rather than a uniform shuffle.
 	/// </summary>
 	protected int RandomizeObjectives(ObjectiveDesc a, ObjectiveDesc b)
 	{
 		return Random.Range(-1, 2);
+	}
+	
+	private void ShuffleObjectives(List<ObjectiveDesc> list)
+	{
+		for (int i = list.Count - 1; i > 0; i--)
+		{
+			int j = Random.Range(0, i + 1);
+			ObjectiveDesc temp = list[i];
+			list[i] = list[j];
+			list[j] = temp;
+		}
 	}
 	
 	public static void ProcessData(ObjectiveData data)
@@ -548,9 +561,9 @@ public class ObjectiveManager : MonoBehaviour
 		{
 			// Starting new session, save for backtracking
 			m_startMatchObjectives = new ObjectiveDesc[3];
-			m_startMatchObjectives[0] = m_currentObjectives[0].Parameters;
-			m_startMatchObjectives[1] = m_currentObjectives[1].Parameters;
-			m_startMatchObjectives[2] = m_currentObjectives[2].Parameters;
+			m_startMatchObjectives[0] = m_currentObjectives[0] != null ? m_currentObjectives[0].Parameters : null;
+			m_startMatchObjectives[1] = m_currentObjectives[1] != null ? m_currentObjectives[1].Parameters : null;
+			m_startMatchObjectives[2] = m_currentObjectives[2] != null ? m_currentObjectives[2].Parameters : null;
 			
 			// Wipe completion tracking
 			m_completedSlots = new bool[3];
@@ -785,17 +798,21 @@ public class ObjectiveManager : MonoBehaviour
 		return m_instance.NextObjectivesList();
 	}
 	/// <summary>
-	/// Indexes m_objectives using the chain position, which is an index into m_objectiveChain; with
-	/// -1 this starts at index 0.
+	/// Lists the chain entries after the chain position, which is an index into m_objectiveChain; with
+	/// -1 this starts at chain index 0.
 	/// </summary>
 	protected ObjectiveDesc[] NextObjectivesList()
 	{
 		// Gather the next objectives in line
 		List<ObjectiveDesc> list = new List<ObjectiveDesc>();
 		
-		for (int i=m_iHighestObjectiveIndex; i < m_objectives.Count; i++)
+		for (int i=m_iHighestObjectiveIndex+1; i < m_objectiveChain.Count; i++)
 		{
-			list.Add(m_objectives[i]);
+			ObjectiveDesc desc = GetObjectiveByUID(m_objectiveChain[i]);
+			if (desc != null)
+			{
+				list.Add(desc);
+			}
 		}
 		
 		return list.ToArray();

@@ -176,4 +176,16 @@ public class ObjectiveTests : GameTest
 		Assert.Equal(bSkipped ? new[] { 1, 4, 3 } : new[] { 1, 2, 3 }, Slots());
 		Assert.Equal(bSkipped ? iMoney - 50 + 30 : iMoney, CurrencyManager.GetSoftMoney());
 	}
+
+	// With fewer objectives than slots the last slot stays empty, and a match still starts.
+	[Fact]
+	public void WithTwoObjectivesTheThirdSlotStaysEmptyAndAMatchStarts()
+	{
+		Manager(new[] { 1, 2 }, KOs(1, 3), KOs(2, 3));
+		ObjectiveManager.NewProperty();
+		Assert.Equal(new[] { 1, 2, -1 }, Slots());
+
+		StartMatch();
+		Assert.Null(ObjectiveManager.GetSessionSnapshot()[2]);
+	}
 }
