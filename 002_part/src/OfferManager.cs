@@ -57,23 +57,21 @@ public static class OfferManager
     public static IEnumerator SendRequest(WWW www)
     {
         yield return www;
-        if (Debug.isDebugBuild)
+        if (www.error == null)
         {
-            if (www.error == null)
+            if (www.text != string.Empty)
             {
-                if (Debug.isDebugBuild && www.text != string.Empty)
-                {
+                if (Debug.isDebugBuild)
                     Debug.Log("OfferManager::SendRequest response: " + www.text);
-                    if (OfferCallBack != null)
-                    {
-                        OfferCallBack(www.text);
-                    }
+                if (OfferCallBack != null)
+                {
+                    OfferCallBack(www.text);
                 }
             }
-            else
-            {
-                Debug.Log("OfferManager::SendRequest error: " + www.error);
-            }
+        }
+        else if (Debug.isDebugBuild)
+        {
+            Debug.Log("OfferManager::SendRequest error: " + www.error);
         }
     }
 }

@@ -54,8 +54,9 @@ public class ServicesTests : GameTest, IDisposable
 					{
 						HttpListenerContext ctx = m_listener.GetContext();
 						lock (m_requests) m_requests.Add(ctx.Request.RawUrl);
-						// The id page answers sId; the other pages answer nothing.
-						byte[] body = Encoding.UTF8.GetBytes(ctx.Request.RawUrl == "/PlayerIdGenerator.php" ? sId : "");
+						// The id page answers sId, the in-game offer page an offer; the other pages answer nothing.
+						string sBody = ctx.Request.RawUrl == "/PlayerIdGenerator.php" ? sId : ctx.Request.RawUrl.StartsWith("/RequestIngameOffer") ? "offer" : "";
+						byte[] body = Encoding.UTF8.GetBytes(sBody);
 						ctx.Response.OutputStream.Write(body, 0, body.Length);
 						ctx.Response.Close();
 					}
@@ -362,9 +363,9 @@ public class ServicesTests : GameTest, IDisposable
 	}
 
 	// Job 23: OfferManager's two requests (no caller in the game) go to its host with the app id;
-	// the answer reaches OfferCallBack only in a debug build, so this build hears none.
+	// an answer that is not empty reaches OfferCallBack, also in a release build.
 	[Fact]
-	public void OfferRequestsCarryTheAppIdAndAReleaseBuildHearsNoAnswer()
+	public void OfferRequestsCarryTheAppIdAndAReleaseBuildHearsTheAnswer()
 	{
 		using (StatsServer server = new StatsServer())
 		{
@@ -374,12 +375,11 @@ public class ServicesTests : GameTest, IDisposable
 			OfferManager.OfferCallBack += heard;
 			OfferManager.UpdateMysteryBox();
 			OfferManager.RequestIngameOffer();
-			FramesUntil(() => server.Sent("Request").Length == 2);
-			Program.Command("frames 10");
+			FramesUntil(() => server.Sent("Request").Length == 2 && sHeard != null);
 			OfferManager.OfferCallBack -= heard;
 			Assert.Equal("/RequestDailyReward.php?app=" + BundleInfo.Identifier(), Assert.Single(server.Sent("RequestDailyReward")));
 			Assert.Equal("/RequestIngameOffer.php?app=" + BundleInfo.Identifier(), Assert.Single(server.Sent("RequestIngameOffer")));
-			Assert.Null(sHeard);
+			Assert.Equal("offer", sHeard);
 		}
 	}
 
