@@ -7,14 +7,16 @@ public static class PlayerIdentifier
     public const string PLAYER_ID = "PLAYER_UNIQUE_ID";
     private static StatTrackerDummy m_dummy = null;
     private static bool m_bUpdateLastSeen = false;
+    private static bool m_bLoading = false;
 
     public static int m_iMyIdentifier = 0;
 
     public static int GetMyIdentifier()
     {
-        if (m_iMyIdentifier == 0)
+        if (m_iMyIdentifier == 0 && !m_bLoading)
         {
-            LoadIdentifier();
+            m_bLoading = true;
+            StatDummy.StartCoroutine(LoadIdentifier());
         }
         return m_iMyIdentifier;
     }
@@ -57,6 +59,7 @@ public static class PlayerIdentifier
                 yield return www;
             }
         }
+        m_bLoading = false;
     }
 
     public static void RecordUserFacebookInfo(string sFacebookId,
