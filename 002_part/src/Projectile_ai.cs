@@ -82,6 +82,7 @@ public class Projectile_ai : FigureBase
 		m_transformWeapon = null;
 		m_bReturningToThrower = false;
 		m_bDestroyNextTick = false;
+		m_attack = null;
 	}
 
 	/// <summary>
