@@ -331,11 +331,15 @@ public class ResourceManager : MonoBehaviour
 			return;
 		}
 
+		if (!resource.activeList.Remove(gameobj))
+		{
+			return;
+		}
+
 		// Re-parents first, so an instance attached to a moving object stops following it.
 		gameobj.transform.parent = m_transform;
 
 		resource.freeList.Add(gameobj);
-		resource.activeList.Remove(gameobj);
 		
 		gameobj.SetActive(false);
 	}
@@ -347,10 +351,14 @@ public class ResourceManager : MonoBehaviour
 			return;
 		}
 
+		if (!resource.activeList.Remove(gameobj))
+		{
+			return;
+		}
+
 		gameobj.transform.parent = m_transform;
 
 		resource.freeList.Add(gameobj);
-		resource.activeList.Remove(gameobj);
 		
 		gameobj.SetActive(false);
 	}

@@ -118,4 +118,20 @@ public class EffectsTests : GameTest
 		Assert.True(floater == null);
 		Assert.True(arrow == null);
 	}
+
+	// An effect handed back before its particles end goes back to its pool once, not again when
+	// they end, so two requests get two instances.
+	[Fact]
+	public void AnEffectHandedBackEarlyIsPooledOnce()
+	{
+		Add<ResourceManager>();
+		Effect("Hits/Spark");
+		ResourceManager.RegisterPool("Hits/Spark", 1);
+		GameObject spark = ResourceManager.RequestPooledResource("Hits/Spark", Vector3.zero);
+		ResourceManager.ReturnToPool(spark);
+		EngineHost.RunFrames(30);
+
+		Assert.NotSame(ResourceManager.RequestPooledResource("Hits/Spark", Vector3.zero),
+			ResourceManager.RequestPooledResource("Hits/Spark", Vector3.zero));
+	}
 }
