@@ -121,6 +121,7 @@ public class SonicSerial : MonoBehaviour
 		
 		ResetA();
 		ResetB();
+		m_windowPosA	= WINDOW_LEN / 2;
 		ResetSerial();
 		
 		m_freq0 = false;
@@ -257,6 +258,7 @@ public class SonicSerial : MonoBehaviour
 	{
 		ResetA();
 		ResetB();
+		m_windowPosA	= WINDOW_LEN / 2;
 		
 		m_freq0 = false;
 		m_freq1 = false;
