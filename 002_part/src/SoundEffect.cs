@@ -41,6 +41,10 @@ public class SoundEffect : MonoBehaviour
 		// At zero effects volume, no clip is loaded or played.
 		if (SoundManager.Instance.FxVolume <= 0f)
 		{
+			if (m_bDestroyOnDone)
+			{
+				Destroy(gameObject);
+			}
 			return;
 		}
 		
@@ -48,6 +52,10 @@ public class SoundEffect : MonoBehaviour
 		if (!m_audioClip)
 		{
 			Debug.LogWarning ("SoundEffect::Reset unable to load " + sSoundEffect + " for prefab " + name);
+			if (m_bDestroyOnDone)
+			{
+				Destroy(gameObject);
+			}
 			return;
 		}
 
@@ -64,9 +72,8 @@ public class SoundEffect : MonoBehaviour
 			
 			if (m_bDestroyOnDone)
 			{
-				// The 0.1 s margin lets the clip finish before the object is destroyed; the delay
-				// is not added.
-				Destroy(gameObject, m_audioClip.length + 0.1f);
+				// The delay and a 0.1 s margin let the clip finish before the object is destroyed.
+				Destroy(gameObject, m_fDelay + m_audioClip.length + 0.1f);
 			}
 		}
 		else
