@@ -38,7 +38,7 @@ public class SoundManager : MonoBehaviour
         // LISTENER_POSITION_UPDATE_INTERVAL seconds.
         if (!m_bNeedInit)
         {
-            if (m_fListenerUpdateTimer < Time.time)
+            if (m_bAddAudioListener && m_fListenerUpdateTimer < Time.time)
             {
                 CreateAudioListener();
                 m_fListenerUpdateTimer = Time.time + LISTENER_POSITION_UPDATE_INTERVAL;
