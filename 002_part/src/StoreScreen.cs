@@ -263,6 +263,7 @@ public class StoreScreen : MenuScreen
 			MenuStoreItem m_menuItemPanel;
 			
 			int shownIndex = 0;
+			int shownCount = 0;
             for (int i = 0; i < stock.Length; i++)
             {
 				if((stock[i].StoreIcon.Contains("DC_") && Utils.CurrentProperty != FigureInfo.UniverseType.DC)
@@ -271,7 +272,7 @@ public class StoreScreen : MenuScreen
 					continue;
 				}
 				
-				if(i >= (shownIndex + 1) * 8)
+				if(shownCount >= (shownIndex + 1) * 8)
 				{
 					gridParent.Reposition();
 					m_pages.Add(newPageParent);
@@ -283,6 +284,7 @@ public class StoreScreen : MenuScreen
                 newChild = NGUITools.AddChild(gridParent.gameObject, itemPrefab);
                 m_menuItemPanel = newChild.GetComponent<MenuStoreItem>();
                 m_menuItemPanel.Item = stock[i];
+                shownCount++;
                 // Make sure the new item adds itself to the draggable panel
                 newChild.GetComponent<UIDragPanelContents>().draggablePanel = m_scrollPanel;
                 // Send OnClick() messages to this GUI object
