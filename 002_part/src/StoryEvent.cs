@@ -143,13 +143,24 @@ public class StoryEvent : Activatable
             }
         }
 
-        // Nothing in this class sets m_bButtonClicked.
+        // OnGUI sets m_bButtonClicked when the item's button is pressed.
         if (m_bUseButton && m_bButtonClicked)
         {
             bNextItemReady = true;
         }
 
         return bNextItemReady;
+    }
+
+    void OnGUI()
+    {
+        if (Activated && m_bUseButton && !m_bButtonClicked && m_iCurrentItemIndex > 0)
+        {
+            if (GUILayout.Button(m_dialogItems[m_iCurrentItemIndex - 1].m_sButtonText))
+            {
+                m_bButtonClicked = true;
+            }
+        }
     }
 
     void Update()

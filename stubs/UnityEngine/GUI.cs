@@ -38,6 +38,7 @@ namespace UnityEngine
 
 	public static class GUILayout
 	{
+		public static bool Button(string text) { return text == EngineHost.GUIClick; }
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
 	}

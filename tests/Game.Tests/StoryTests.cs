@@ -69,4 +69,19 @@ public class StoryTests : GameTest
 		Assert.Equal(bStarts, trigger.m_myEvent.Activated);
 		Assert.Equal(bStarts, trigger.Activator != null);
 	}
+
+	// A line with a button waits for it; the next line shows once it is pressed.
+	[Fact]
+	public void ALineWithAButtonWaitsForItsButton()
+	{
+		StoryTrigger trigger = StoryTile(new DialogItem { m_sText = "Welcome", m_bShowButton = true, m_sButtonText = "Next" }, Line("Fight on"));
+		EngineHost.RunFrame();
+		trigger.SendMessage("OnTriggerEnter", Figure("Player"));
+		EngineHost.RunFrames(60);
+		Assert.Null(GameObject.Find("dialogItem_1"));
+
+		EngineHost.GUIClick = "Next";
+		EngineHost.RunFrames(2);
+		Assert.Equal("Fight on", GameObject.Find("dialogItem_1").GetComponent<GUIText>().text);
+	}
 }
