@@ -9,32 +9,30 @@ public class UnitChangeTrigger : TriggerBase
 	
 	private void OnTriggerEnter (Collider other)
 	{		
-		m_activator = GetColliderParent (other);
+		GameObject activator = GetColliderParent (other);
 		
-		string tag = m_activator.tag;
+		string tag = activator.tag;
 		if (tag == "Enemy")
 		{
-			m_activator = null;
 			return;
 		}
 			
 		// Only units with an AI and a pending player move order qualify; enemies are rejected
 		// first by tag.
-		AI_Base ai = m_activator.GetComponent<AI_Base>();
+		AI_Base ai = activator.GetComponent<AI_Base>();
 		if(ai == null || !ai.HasPlayerOrderedMove)
 		{
-			m_activator = null;
 			return;
 		}
 		
 		// Compares tile indices, so any destination inside this tile counts as ordered here.
 		if(Utils.GetTileCenterIndex(ai.GetTargetDestination()) != Utils.GetTileCenterIndex(this.gameObject.transform.position))
 		{
-			m_activator = null; // Weren't ordered to this tile.
-			return;
+			return; // Weren't ordered to this tile.
 		}
 		
 		// A launch time above zero marks a pending launch; -1 means idle.
+		m_activator = activator;
 		m_fLaunchTime = Time.time + m_waitToLaunchTime;
 	}
 	
