@@ -740,6 +740,7 @@ public sealed class friendly_ai : AI_Base
 			// ally is now.
 			if (playerToPositonNew.sqrMagnitude > playerToThis.sqrMagnitude)
 			{
+				vCompromisePos = vNewPos;
 				return true;
 			}
 			return false;
