@@ -155,7 +155,7 @@ public class object_ai : FigureBase
         }
 
         // 如果碰撞对象已经以自己为攻击目标，则函数返回
-        if (attacker.GetAttackTarget() == this) return;
+        if (attacker.GetAttackTarget() == m_myGameObject) return;
 
         // 判断碰撞对象的位置
         bool bMove = false;
