@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Job 27: a level scene whose InitLevel has the debug flag adds the dev menu and the FPS display by
+// A level scene whose InitLevel has the debug flag adds the dev menu and the FPS display by
 // class name; the display counts the frame rate, and DisableFPS hides it. The menu opens on a tap
 // of "Dev Menu", folds away on "Hide", and "Main menu" leaves the match for the load screen.
 public class DebugToolsTests : GameTest

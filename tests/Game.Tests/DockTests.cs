@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 4: the toy dock (a tone signal at the microphone) and the tablet (figure pads on the screen).
+// The toy dock (a tone signal at the microphone) and the tablet (figure pads on the screen).
 public class DockTests : GameTest
 {
 	const int BIT_SAMPLES = 2204;	// two decoder windows a bit

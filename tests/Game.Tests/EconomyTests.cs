@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 15-18: soft currency, store purchase, in-app purchase, save and resume.
+// Soft currency, store purchase, in-app purchase, save and resume.
 public class EconomyTests : GameTest
 {
 	const string ROBIN = "com.quanezo.torderio.elite.02r_robin";

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Job 29: effects played through a power's EffectManager, pooled or not, the muzzle flash's flicker,
+// Effects played through a power's EffectManager, pooled or not, the muzzle flash's flicker,
 // the legacy particles' self-destruct, the off-screen pointer and the stat floater.
 public class EffectsTests : GameTest
 {
@@ -18,7 +18,7 @@ public class EffectsTests : GameTest
 		});
 	}
 
-	// Job 29: the hero's basic attack hits and its power plays the hit effects at the thug: the
+	// The hero's basic attack hits and its power plays the hit effects at the thug: the
 	// pooled flash at the chest (pooled as InitLevel pools the hero's effects), riding along and
 	// flickering, back in its pool when its particles end; the unpooled ring at the feet destroys
 	// itself.

@@ -156,7 +156,7 @@ static class Built
 	}
 }
 
-// Job 3: choose the hero, its build and an ally (bought with tokens) on the figure edit screens.
+// Choose the hero, its build and an ally (bought with tokens) on the figure edit screens.
 public class FigureChoiceTests : GameTest
 {
 	static GameObject Tile(string sName)

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Job 28: the tutorial and the credits as menu screens (prefabs under UI Prefabs/Menu/, named by the
+// The tutorial and the credits as menu screens (prefabs under UI Prefabs/Menu/, named by the
 // MenuManager's inspector strings), and the hero's timed hints on the HUD.
 public class HintsTests : GameTest
 {

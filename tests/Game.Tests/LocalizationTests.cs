@@ -4,7 +4,7 @@ using Xunit;
 
 public class LocalizationTests : GameTest
 {
-	// Job 25: MenuManager.Start loads the "copyright" table, whose text the main menu shows, and
+	// MenuManager.Start loads the "copyright" table, whose text the main menu shows, and
 	// StoreManager.Start the "inventory" table, which names the store's items, in English.
 	[Fact]
 	public void MainMenuAndStoreShowTextsFromTheLoadedTables()

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 5: game mode, map (unlocked by completed maps), difficulty and villain pack, then the match starts.
+// Game mode, map (unlocked by completed maps), difficulty and villain pack, then the match starts.
 public class MatchStartTests : GameTest
 {
 	// The map and overview screens, their list items, and what the main menu scene holds for them: scenarios and villain packs.

@@ -25,7 +25,7 @@ public class MenuTests : GameTest
 		return menu;
 	}
 
-	// Job 2: the menu opens on the main menu; its store button closes the button bar, whose spring
+	// The menu opens on the main menu; its store button closes the button bar, whose spring
 	// then swipes the store page in and hides the figure stands; the store's Back returns.
 	[Fact]
 	public void StoreButtonSwipesToTheStoreAndBackReturnsToTheMainMenu()

@@ -21,7 +21,7 @@ public class PowerTests : GameTest
 		return hero;
 	}
 
-	// Job 7: heroic fortitude (equipment) becomes a buff that turns one KO into a heal, then
+	// Heroic fortitude (equipment) becomes a buff that turns one KO into a heal, then
 	// expires and leaves the match inventory.
 	[Fact]
 	public void HeroicFortitudeSavesOneKOThenLeavesTheInventory()
@@ -46,7 +46,7 @@ public class PowerTests : GameTest
 		Assert.True(hero.TakeDamage(2, null));
 	}
 
-	// Job 7: the HUD's inventory popup (a button per item: count and icon) as the hero uses it. A
+	// The HUD's inventory popup (a button per item: count and icon) as the hero uses it. A
 	// medkit does nothing for an unhurt hero, heals a hurt one for a (saved) charge, and with none
 	// left sends the player to the store (its page here holds no widgets).
 	[Fact]
@@ -87,7 +87,7 @@ public class PowerTests : GameTest
 		Assert.NotNull(Object.FindObjectOfType(typeof(IngameStore)));
 	}
 
-	// Job 6: a thug's dial as the assets hold it ("Dials/Dial_3Clicks": a segment per click and a
+	// A thug's dial as the assets hold it ("Dials/Dial_3Clicks": a segment per click and a
 	// blob shadow). Spent clicks go black, the last left red; a heal gives them back; a KO takes
 	// the dial away.
 	[Fact]
@@ -115,7 +115,7 @@ public class PowerTests : GameTest
 		Assert.False(ring.gameObject.activeSelf);
 	}
 
-	// Issue 6: rocket boots give the figure leap/climb for 30 s: hindering terrain and breakaway
+	// Rocket boots give the figure leap/climb for 30 s: hindering terrain and breakaway
 	// no longer hold it, and the buff manager drops the power when it runs out.
 	[Fact]
 	public void RocketBootsAddALeapClimbThatIgnoresHinderingTerrainForThirtySeconds()
@@ -144,7 +144,7 @@ public class PowerTests : GameTest
 		Assert.True(hero.OnHinderingTerrain());
 	}
 
-	// Issue 6: a regeneration buff (passive) halves the hero's next heal interval (5 s) through
+	// A regeneration buff (passive) halves the hero's next heal interval (5 s) through
 	// the buff manager, and goes with the click it heals; an outwitted buff neither scales the
 	// interval nor lends its rules.
 	[Fact]

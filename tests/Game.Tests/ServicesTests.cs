@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 19-23 and 26: game services, sharing, push, player id and stats reports, offers and DLC,
+// Game services, sharing, push, player id and stats reports, offers and DLC,
 // the rating prompt. Where a test reads the reports, they go to a stats server on this machine.
 public class ServicesTests : GameTest, IDisposable
 {
@@ -106,7 +106,7 @@ public class ServicesTests : GameTest, IDisposable
 		return log.ToString();
 	}
 
-	// Job 22: the boot scene's Init asks the stats server for a player id and keeps it; a report the
+	// The boot scene's Init asks the stats server for a player id and keeps it; a report the
 	// game sends later (the OBB downloader's answer, typed as its message to Init) carries it, and
 	// the next start asks no more.
 	[Fact]
@@ -176,7 +176,7 @@ public class ServicesTests : GameTest, IDisposable
 		}
 	}
 
-	// Job 26: after a won match (ArenaManager sets the recent win; the GameState lives on) the
+	// After a won match (ArenaManager sets the recent win; the GameState lives on) the
 	// MainMenu's InitMainMenu asks for a rating 3 s in. The player's answer is reported once, with
 	// its prompt; a rating is kept for this version, so the next win asks no more.
 	[Fact]
@@ -243,7 +243,7 @@ public class ServicesTests : GameTest, IDisposable
 		Assert.Equal(sCondition == "win" ? 0 : iWin, PlayerPrefs.GetInt("appRating.recentwin"));
 	}
 
-	// Job 21: the MainMenu's PushNotificationManager registers with GCM (never registered here)
+	// The MainMenu's PushNotificationManager registers with GCM (never registered here)
 	// and stays across scene loads; a registration id the device sends is recorded with the stats
 	// server, and a push shows its title and text (keys in any case, defaults when missing).
 	[Fact]
@@ -270,7 +270,7 @@ public class ServicesTests : GameTest, IDisposable
 		}
 	}
 
-	// Job 20: a share from the main menu screen (as its prefab holds it) opens the options popup of
+	// A share from the main menu screen (as its prefab holds it) opens the options popup of
 	// the scene's SharingManager; its Facebook button asks UniShare to sign in, which never
 	// succeeds: the options close, and with no result popup of its own the manager hands the
 	// failure to OnShareResponse, where the screen shows it. Nothing is reported as shared.
@@ -341,7 +341,7 @@ public class ServicesTests : GameTest, IDisposable
 		Assert.Contains("OpenURL: mailto://?subject=Come and play&body=" + sText, Logged("send SharingOptions(Clone) ShareEmail"));
 	}
 
-	// Job 19: nothing in the game calls the leaderboard (no button or code path reaches it); its own
+	// Nothing in the game calls the leaderboard (no button or code path reaches it); its own
 	// entry points make the GooglePlay service object on first use, anew after a scene load. Sign-in
 	// never succeeds, and posts and views do nothing.
 	[Fact]
@@ -362,7 +362,7 @@ public class ServicesTests : GameTest, IDisposable
 		Assert.False(Add<GameCenter>().IsPlayerLoggedIn());
 	}
 
-	// Job 23: OfferManager's two requests (no caller in the game) go to its host with the app id;
+	// OfferManager's two requests (no caller in the game) go to its host with the app id;
 	// an answer that is not empty reaches OfferCallBack, also in a release build.
 	[Fact]
 	public void OfferRequestsCarryTheAppIdAndAReleaseBuildHearsTheAnswer()
@@ -383,7 +383,7 @@ public class ServicesTests : GameTest, IDisposable
 		}
 	}
 
-	// Job 23: DLCScreen as its prefab holds it lays ten DLCItem rows in its grid; a row given a
+	// DLCScreen as its prefab holds it lays ten DLCItem rows in its grid; a row given a
 	// bundle shows its name and "Click to Download", and "Ready" once the bundle's file is there.
 	// Nothing in the game starts BundleDefinition.Download, whose address is a fixed outside
 	// placeholder, so no download runs here.

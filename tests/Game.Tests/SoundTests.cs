@@ -3,7 +3,7 @@ using Xunit;
 
 public class SoundTests : GameTest
 {
-	// Job 24: in the MainMenu the SoundManager starts the music (on MenuManager's first frame) and
+	// In the MainMenu the SoundManager starts the music (on MenuManager's first frame) and
 	// the ambient player at the kept option.volume.* values; the options page's sliders, typed as
 	// the messages NGUI's sliders send, keep each new value and apply it at once.
 	[Fact]

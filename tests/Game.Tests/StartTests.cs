@@ -21,7 +21,7 @@ public class StartTests : GameTest
 
 	static string[] Tokens() { return StoreManager.Instance.GetTokenPacks().Select(t => t.Id).ToArray(); }
 
-	// Job 1: boot -> property_check -> LoadScreen -> MainMenu, the splash's and the picker's tween
+	// Boot -> property_check -> LoadScreen -> MainMenu, the splash's and the picker's tween
 	// callbacks typed in; a later pick from the main menu rebuilds the same store for the new universe.
 	[Fact]
 	public void TypedStepsWalkFromBootToTheMainMenuAndARepickRebuildsTheStore()

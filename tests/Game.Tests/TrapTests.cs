@@ -31,7 +31,7 @@ public class TrapTests : GameTest
 		trigger.SendMessage(bOn ? "OnTriggerEnter" : "OnTriggerExit", hero.GetComponent<Collider>());
 	}
 
-	// Job 8: a survival level whose scene holds a trap manager (its trap table), two trap spots
+	// A survival level whose scene holds a trap manager (its trap table), two trap spots
 	// on one trap layer and a powerup spot; the arena's powerup table and the trap and powerup
 	// prefabs. The first wave lays the traps and the powerup; the hero (in on click 3) picks the
 	// powerup up at once (with no floor here it would fall away after 1 s), steps off one trap

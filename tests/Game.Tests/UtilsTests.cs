@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the universe picks the currency key, the bought-item keys and the store ids.
+// The universe picks the currency key, the bought-item keys and the store ids.
 public class UtilsTests : GameTest
 {
 	[Theory]
