@@ -2415,7 +2415,7 @@ public class AI_Base : FigureBase
 
     void InitProjectileAttackState(AttackInfo info)
 	{
-		IsFiring(true);
+		SetFiring(true);
 		m_bInAttackAnim = true;
 		m_AttackInfo = info;
 		m_eAttackState = AttackState.ATTACK_START;

@@ -1260,7 +1260,7 @@ public class FigureBase : MonoBehaviour
 		get { return IsAttacking; }
 	}
 
-	protected void IsFiring(bool bFiring)
+	protected void SetFiring(bool bFiring)
 	{
 		m_bIsFiring = bFiring;
 	}
@@ -1502,7 +1502,7 @@ public class FigureBase : MonoBehaviour
 	// attack itself is already resolved; the projectile shows it).
 	public IEnumerator PlayAnimThenProjectile(GameObject goTarget, string sAnim, AttackInfo info, PowerBase power)
 	{
-		IsFiring(true);
+		SetFiring(true);
 		if (!string.IsNullOrEmpty(sAnim))
 		{
 			PlayAttackAnimation(sAnim);
@@ -1528,12 +1528,12 @@ public class FigureBase : MonoBehaviour
 				}
 			}
 		}
-		IsFiring(false);
+		SetFiring(false);
 	}
 
 	public void ThrownWeaponRetreived()
 	{
-		IsFiring(false);
+		SetFiring(false);
 	}
 
 	// Base contact: an opposing figure (or, with bIncludeObjects, an attackable object) in an
