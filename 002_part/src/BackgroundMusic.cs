@@ -24,11 +24,11 @@ public class BackgroundMusic : MonoBehaviour
 		// loaded.
 		if (m_audioSource && MusicVolume > 0f)
 		{
-			AudioClip m_bgMusic;
-			m_bgMusic = (AudioClip)Resources.Load(filename);
-			if (m_bgMusic)
+			AudioClip clip;
+			clip = (AudioClip)Resources.Load(filename);
+			if (clip)
 			{
-				m_audioSource.clip = m_bgMusic;
+				m_audioSource.clip = clip;
 				bResult = true;
 				m_audioSource.loop = true;
 			}

@@ -359,8 +359,8 @@ public class FigureID : MonoBehaviour {
 		// them the smallest squared error wins, and the result is 1-based (1..20) or -1 if none
 		// match.
 		float da, db, dc, dd, sq;
-		float m_sq = 1e+20f;
-		int m_id = -1;
+		float fBestSq = 1e+20f;
+		int iBestId = -1;
 
 		// Must equal the row count of m_figures3.
 		int i, len = 20;
@@ -372,15 +372,15 @@ public class FigureID : MonoBehaviour {
 				dd = Mathf.Abs(m_figures3[i, 3] - result.d);
 				if( dc < m_mmError && dd < m_mmError ) {
 					sq = da*da + db*db + dc*dc + dd*dd;
-					if( sq < m_sq ) {
-						m_sq = sq;
-						m_id = i + 1;
+					if( sq < fBestSq ) {
+						fBestSq = sq;
+						iBestId = i + 1;
 					}
 				}
 			}
 		}
 
-		return m_id;
+		return iBestId;
 	}
 	
 	// -------------------------------------------------------------------------
@@ -498,8 +498,8 @@ public class FigureID : MonoBehaviour {
 
 	int findFigure4 (FigureResult result) {
 		float da, db, dc, dd, de, dg, di, dn, sq;
-		float m_sq = 1e+20f;
-		int m_id = -1;
+		float fBestSq = 1e+20f;
+		int iBestId = -1;
 
 	    // Must equal the row count of m_figures4.
 	    int i, len = 32;
@@ -517,9 +517,9 @@ public class FigureID : MonoBehaviour {
 				
 				sq = da*da + db*db + dc*dc + dd*dd + de*de + dg*dg + di*di + dn*dn;
 				
-				if( sq < m_sq ) {
-					m_sq = sq;
-					m_id = i + 20 + 1;
+				if( sq < fBestSq ) {
+					fBestSq = sq;
+					iBestId = i + 20 + 1;
 				}
 			}
 
@@ -536,14 +536,14 @@ public class FigureID : MonoBehaviour {
 				
 				sq = da*da + db*db + dc*dc + dd*dd + de*de + dg*dg + di*di + dn*dn;
 				
-				if( sq < m_sq ) {
-					m_sq = sq;
-					m_id = i + 20 + 1;
+				if( sq < fBestSq ) {
+					fBestSq = sq;
+					iBestId = i + 20 + 1;
 				}
 			}
 		}
 
-		return m_id;
+		return iBestId;
 	}
 
 	// -------------------------------------------------------------------------

@@ -48,8 +48,8 @@ public class SoundEffect : MonoBehaviour
 			return;
 		}
 		
-		AudioClip m_audioClip = SoundManager.Instance.LoadSound (sSoundEffect, true, false);
-		if (!m_audioClip)
+		AudioClip audioClip = SoundManager.Instance.LoadSound (sSoundEffect, true, false);
+		if (!audioClip)
 		{
 			Debug.LogWarning ("SoundEffect::Reset unable to load " + sSoundEffect + " for prefab " + name);
 			if (m_bDestroyOnDone)
@@ -61,7 +61,7 @@ public class SoundEffect : MonoBehaviour
 
 		if (GetAudioSource())
 		{
-			GetAudioSource().clip = m_audioClip;
+			GetAudioSource().clip = audioClip;
 			GetAudioSource().volume = SoundManager.Instance.FxVolume;
 			GetAudioSource().minDistance = m_fMinDistance;
 			GetAudioSource().maxDistance = m_fMaxDistance;
@@ -73,7 +73,7 @@ public class SoundEffect : MonoBehaviour
 			if (m_bDestroyOnDone)
 			{
 				// The delay and a 0.1 s margin let the clip finish before the object is destroyed.
-				Destroy(gameObject, m_fDelay + m_audioClip.length + 0.1f);
+				Destroy(gameObject, m_fDelay + audioClip.length + 0.1f);
 			}
 		}
 		else

@@ -260,7 +260,7 @@ public class StoreScreen : MenuScreen
 			GameObject newPageParent = NGUITools.AddChild(m_grid.gameObject);
 			StoreGrid gridParent = newPageParent.AddComponent<StoreGrid>();
 			GameObject newChild;
-			MenuStoreItem m_menuItemPanel;
+			MenuStoreItem menuItem;
 			
 			int shownIndex = 0;
 			int shownCount = 0;
@@ -282,8 +282,8 @@ public class StoreScreen : MenuScreen
 				}
 				
                 newChild = NGUITools.AddChild(gridParent.gameObject, itemPrefab);
-                m_menuItemPanel = newChild.GetComponent<MenuStoreItem>();
-                m_menuItemPanel.Item = stock[i];
+                menuItem = newChild.GetComponent<MenuStoreItem>();
+                menuItem.Item = stock[i];
                 shownCount++;
                 // Make sure the new item adds itself to the draggable panel
                 newChild.GetComponent<UIDragPanelContents>().draggablePanel = m_scrollPanel;
