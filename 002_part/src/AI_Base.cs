@@ -40,7 +40,7 @@ public class AI_Base : FigureBase
 		ATTACK_END
 	};
 	
-	protected float m_iNextAICheck = 0;
+	protected float m_fNextAICheck = 0;
 	protected GameObject m_goMyAttacker = null;
 	protected float m_fNewTargetDelay = 0;
 	protected float m_fNextFindTargetTime = 0;
@@ -96,7 +96,7 @@ public class AI_Base : FigureBase
 		m_iMaxTokens = 1;
 		// Starting the first AI check at a random offset inside one tick interval keeps many
 		// fighters spawned on the same frame from all thinking on that same frame.
-		m_iNextAICheck = Time.time + UnityEngine.Random.Range(0.0f, AICHECK_TICK_INTERVAL);
+		m_fNextAICheck = Time.time + UnityEngine.Random.Range(0.0f, AICHECK_TICK_INTERVAL);
 		m_vKnockBackLocation = Vector3.zero;
 		m_qSlopeRotation = Quaternion.identity;
 		Initialize();
@@ -470,11 +470,11 @@ public class AI_Base : FigureBase
 	protected void UpdateFigure()
 	{
 	// Let us delay our next AI check a little
-		if (m_iNextAICheck < Time.time && !m_bIsDummy)
+		if (m_fNextAICheck < Time.time && !m_bIsDummy)
 		{
 			// The next check is pushed forward from the last scheduled time, not from now. After a
 			// long stall the AI runs once per frame until it has caught up with the clock.
-			m_iNextAICheck += AICHECK_TICK_INTERVAL;
+			m_fNextAICheck += AICHECK_TICK_INTERVAL;
 			
 		// Don't attack or move if paused
 			bool bIsPaused = false;

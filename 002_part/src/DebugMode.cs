@@ -86,9 +86,9 @@ public class DebugMode : ArenaManager
         if (oNextVillainSpawnLoc != null)
         {
             Vector3 vLoc = oNextVillainSpawnLoc.GetStartLoc();
-            Quaternion vRotation = oNextVillainSpawnLoc.GetStartRotation();
+            Quaternion qRotation = oNextVillainSpawnLoc.GetStartRotation();
 
-            GameObject go = Instantiate(Resources.Load(sPrefabPath), vLoc, vRotation) as GameObject;
+            GameObject go = Instantiate(Resources.Load(sPrefabPath), vLoc, qRotation) as GameObject;
             minion_ai thisChar = go.GetComponent<minion_ai>();
             // Dummies are unaware of the player and get extra click HP equal to the current level
             // index.

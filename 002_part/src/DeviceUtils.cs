@@ -6,7 +6,7 @@ public struct AndroidDeviceRecord
 	public string						model;
 	public float						dpi;
 
-	public									AndroidDeviceRecord(string iModel, float iDPI) { model = iModel; dpi = iDPI; }
+	public									AndroidDeviceRecord(string sModel, float fDPI) { model = sModel; dpi = fDPI; }
 }
 
 public static class DeviceUtils
@@ -90,11 +90,11 @@ public static class DeviceUtils
 
 	public static float	GetDPI()
 	{
-		string iModel = UnityEngine.SystemInfo.deviceModel;
+		string sModel = UnityEngine.SystemInfo.deviceModel;
 		// The loop has no length check and relies on the 0 DPI sentinel to stop.
 		for( int i = 0; m_androidDevices[i].dpi > 0.0f; ++i )
 		{
-			if( iModel.IndexOf( m_androidDevices[i].model ) >= 0 )
+			if( sModel.IndexOf( m_androidDevices[i].model ) >= 0 )
 			{
 				return m_androidDevices[i].dpi;
 			}

@@ -131,8 +131,8 @@ public class DockAndTordeRioHandler : MonoBehaviour
 		{
 		}
 
-        int sFigID = m_figureID.GetFigureID();
-        result = InterpretFigID(sFigID);
+        int iFigID = m_figureID.GetFigureID();
+        result = InterpretFigID(iFigID);
         if (result >= 0)
         {
         }
@@ -173,10 +173,10 @@ public class DockAndTordeRioHandler : MonoBehaviour
 		return m_iSticker;
 	}
 
-    public int InterpretFigID(int sFigID)
+    public int InterpretFigID(int iFigID)
     {
         // Values below 1 mean no figure was seen.
-        if (sFigID < 1)
+        if (iFigID < 1)
         {
             return -1;
         }
@@ -184,7 +184,7 @@ public class DockAndTordeRioHandler : MonoBehaviour
         // Translate main number if needed
         int mainNumber = -1;
         // IDs outside 1 to 20 leave mainNumber at -1 and are ignored.
-        switch (sFigID)
+        switch (iFigID)
         {
             case 1: mainNumber = 65543; break;
             case 2: mainNumber = 65544; break;

@@ -134,7 +134,7 @@ public class EffectManager
         string sFloorEffect = FloorActivationEffect;
         string sSound = ActivationSound;
 
-        Vector3 sOverheadPos;
+        Vector3 vOverheadPos;
         bool bOverheadPosAttached;
         
         // With no target, or a target without FigureBase, effects count as on screen.
@@ -154,47 +154,47 @@ public class EffectManager
         //overhead effect
         if (bOnScreen && bOnScreen && !string.IsNullOrEmpty(sOverheadEffect))
         {
-            sOverheadPos = tTransform.position;
+            vOverheadPos = tTransform.position;
             // The overhead effect sits two units above the head height. With a head height of 1.5
             // it is 3.5 above the transform.
-            sOverheadPos.y += fHeadHeight + 2f;
+            vOverheadPos.y += fHeadHeight + 2f;
             bOverheadPosAttached = bAttachIfNeeded;
-            Utils.PlayEffect(sOverheadEffect, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sOverheadEffect, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         //head effect
         if (bOnScreen && !string.IsNullOrEmpty(sHeadEffect))
         {
-            sOverheadPos = tTransform.position;
-            sOverheadPos.y += fHeadHeight;
+            vOverheadPos = tTransform.position;
+            vOverheadPos.y += fHeadHeight;
             bOverheadPosAttached = bAttachIfNeeded;
-            Utils.PlayEffect(sHeadEffect, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sHeadEffect, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         // The sound is not gated on being on screen, so it plays even when visuals are skipped.
         if (!string.IsNullOrEmpty(sSound))
         {
-            sOverheadPos = tTransform.position;
+            vOverheadPos = tTransform.position;
             bOverheadPosAttached = bAttachIfNeeded;
-            Utils.PlayEffect(sSound, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sSound, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         //chest effect
         if (bOnScreen && !string.IsNullOrEmpty(sChestEffect))
         {
-            sOverheadPos = tTransform.position;
-            sOverheadPos.y += fChestHeight;
+            vOverheadPos = tTransform.position;
+            vOverheadPos.y += fChestHeight;
             bOverheadPosAttached = bAttachIfNeeded;
-            Utils.PlayEffect(sChestEffect, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sChestEffect, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         //floor effect
         if (bOnScreen && !string.IsNullOrEmpty(sFloorEffect))
         {
             // The floor effect uses its own attach flag, not bAttachIfNeeded.
-            sOverheadPos = new Vector3(tTransform.position.x, tTransform.position.y, tTransform.position.z);
+            vOverheadPos = new Vector3(tTransform.position.x, tTransform.position.y, tTransform.position.z);
             bOverheadPosAttached = m_bAttachFloorActivationEffect;
-            Utils.PlayEffect(sFloorEffect, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sFloorEffect, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         if(m_bDebug)
@@ -315,42 +315,42 @@ public class EffectManager
 
 
         //play overhead effect
-        Vector3 sEffectPos;
+        Vector3 vEffectPos;
         bool bAttachedToTransform;
         bool bOnscreen = fbTarget.IsOnscreen;
 
         if (bOnscreen && !string.IsNullOrEmpty(sOverheadEffect))
         {
-            sEffectPos = fbTarget.transform.position;
+            vEffectPos = fbTarget.transform.position;
             // The hit overhead is one unit above the figure height and is never attached.
-            sEffectPos.y += fbTarget.GetFigureHeight() + 1f;
+            vEffectPos.y += fbTarget.GetFigureHeight() + 1f;
             bAttachedToTransform = false;
-            Utils.PlayEffect(sOverheadEffect, sEffectPos, bAttachedToTransform, fbTarget.transform);
+            Utils.PlayEffect(sOverheadEffect, vEffectPos, bAttachedToTransform, fbTarget.transform);
         }
 
         //play hit sound?
         if (!string.IsNullOrEmpty(sSound))
         {
             // The sound plays at the chest and always follows the target.
-            sEffectPos = fbTarget.GetChestPosition();            
+            vEffectPos = fbTarget.GetChestPosition();            
             bAttachedToTransform = true;
-            Utils.PlayEffect(sSound, sEffectPos, bAttachedToTransform, fbTarget.transform);
+            Utils.PlayEffect(sSound, vEffectPos, bAttachedToTransform, fbTarget.transform);
         }
 
         //play chest effect
         if (bOnscreen && !string.IsNullOrEmpty(sChestEffect))
         {
-            sEffectPos = fbTarget.GetChestPosition();
+            vEffectPos = fbTarget.GetChestPosition();
             bAttachedToTransform = true;
-            Utils.PlayEffect(sChestEffect, sEffectPos, bAttachedToTransform, fbTarget.transform);
+            Utils.PlayEffect(sChestEffect, vEffectPos, bAttachedToTransform, fbTarget.transform);
         }
 
         //play floor effect
         if (bOnscreen && !string.IsNullOrEmpty(sFloorEffect))
         {
-            sEffectPos = fbTarget.GetPosition();
+            vEffectPos = fbTarget.GetPosition();
             bAttachedToTransform = m_bAttachFloorHitEffect;
-            Utils.PlayEffect(sFloorEffect, sEffectPos, bAttachedToTransform, fbTarget.transform);
+            Utils.PlayEffect(sFloorEffect, vEffectPos, bAttachedToTransform, fbTarget.transform);
         }
 
         if (m_bDebug)
@@ -380,7 +380,7 @@ public class EffectManager
         string sFloorEffect = FloorImmediateEffect;
         string sSound = ImmediateSound;
 
-        Vector3 sOverheadPos;
+        Vector3 vOverheadPos;
         bool bOverheadPosAttached;
 
         bool bOnScreen=true;
@@ -399,45 +399,45 @@ public class EffectManager
         // Here the sound plays before the visuals and, again, regardless of being on screen.
         if (!string.IsNullOrEmpty(sSound))
         {
-            sOverheadPos = tTransform.position;
+            vOverheadPos = tTransform.position;
             bOverheadPosAttached = bAttachIfNeeded;
-            Utils.PlayEffect(sSound, sOverheadPos, bOverheadPosAttached,tParent);
+            Utils.PlayEffect(sSound, vOverheadPos, bOverheadPosAttached,tParent);
         }
 
         //overhead effect
         if (bOnScreen && !string.IsNullOrEmpty(sOverheadEffect))
         {
-            sOverheadPos = tTransform.position;
-            sOverheadPos.y += fHeadHeight + 2f;
+            vOverheadPos = tTransform.position;
+            vOverheadPos.y += fHeadHeight + 2f;
             bOverheadPosAttached = bAttachIfNeeded;
-            Utils.PlayEffect(sOverheadEffect, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sOverheadEffect, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         //head effect
         if (bOnScreen && !string.IsNullOrEmpty(sHeadEffect))
         {
-            sOverheadPos = tTransform.position;
-            sOverheadPos.y += fHeadHeight;
+            vOverheadPos = tTransform.position;
+            vOverheadPos.y += fHeadHeight;
             bOverheadPosAttached = bAttachIfNeeded;
-            Utils.PlayEffect(sHeadEffect, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sHeadEffect, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         //chest effect
         if (bOnScreen && !string.IsNullOrEmpty(sChestEffect))
         {
-            sOverheadPos = tTransform.position;
-            sOverheadPos.y += fChestHeight;
+            vOverheadPos = tTransform.position;
+            vOverheadPos.y += fChestHeight;
             bOverheadPosAttached = bAttachIfNeeded;
-            Utils.PlayEffect(sChestEffect, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sChestEffect, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         //floor effect
         if (bOnScreen && !string.IsNullOrEmpty(sFloorEffect))
         {
-            sOverheadPos = new Vector3(tTransform.position.x, tTransform.position.y, tTransform.position.z);
+            vOverheadPos = new Vector3(tTransform.position.x, tTransform.position.y, tTransform.position.z);
             // Immediate floor effects share the activation floor attach flag.
             bOverheadPosAttached = m_bAttachFloorActivationEffect;
-            Utils.PlayEffect(sFloorEffect, sOverheadPos, bOverheadPosAttached, tParent);
+            Utils.PlayEffect(sFloorEffect, vOverheadPos, bOverheadPosAttached, tParent);
         }
 
         if (m_bDebug)

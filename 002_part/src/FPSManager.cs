@@ -14,7 +14,7 @@ public class FPSManager : MonoBehaviour
     private float m_fFPS;
     private float m_fMaxFPS;
     private float m_fFPS_accum;
-    private int m_fFPS_frames;
+    private int m_iFPS_frames;
     private float m_fFPS_timeleft;
 
     private float[] m_aLastFPS = new float[5];
@@ -83,7 +83,7 @@ public class FPSManager : MonoBehaviour
         // This accumulates instant frame rates scaled by timeScale. For example, 30 frames at 1/60
         // s sum to 1800, and 1800/30 gives 60.
         m_fFPS_accum += Time.timeScale / Time.deltaTime;
-        ++m_fFPS_frames;
+        ++m_iFPS_frames;
 
         // Interval ended - update GUI text and start new interval
         if (m_fFPS_timeleft <= 0.0)
@@ -99,7 +99,7 @@ public class FPSManager : MonoBehaviour
                 fLast5Avg += m_aLastFPS[i];
             }
 
-            m_aLastFPS[4] = m_fFPS_accum / m_fFPS_frames;
+            m_aLastFPS[4] = m_fFPS_accum / m_iFPS_frames;
             fLast5Avg+=m_aLastFPS[4];
 
 
@@ -139,7 +139,7 @@ public class FPSManager : MonoBehaviour
             // Start a new half-second interval.
             m_fFPS_timeleft = m_fFPS_updateInterval;
             m_fFPS_accum = 0f;
-            m_fFPS_frames = 0;
+            m_iFPS_frames = 0;
         }
     }
     #endregion

@@ -9,9 +9,9 @@ public struct FigureTouch
 	public float x;
 	public float y;
 	
-	public FigureTouch (int fi, float fx, float fy)
+	public FigureTouch (int iId, float fx, float fy)
 	{
-		id = fi;
+		id = iId;
 		x = fx;
 		y = fy;			
 	}

@@ -54,7 +54,7 @@ public class GameState : MonoBehaviour {
 	private bool m_bIsTurnbased;
 	private int m_iTicketCount;
 	private GUIText m_turnDisplay;
-	private string m_iNextLevel;
+	private string m_sNextLevel;
 	private float m_fOrigTimeScale;
 
 	// Hurt screen flash
@@ -170,8 +170,8 @@ public class GameState : MonoBehaviour {
 		set { m_bWasMenuClick = value;}
 		}
 	public string NextLevel {
-		get { return m_iNextLevel;}
-		set { m_iNextLevel = value;}
+		get { return m_sNextLevel;}
+		set { m_sNextLevel = value;}
 		}
 	public Scenario CurrentScenario
 	{

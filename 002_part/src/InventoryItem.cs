@@ -17,8 +17,8 @@ public class InventoryItem : StoreItemDetails
     ///////////////////////////////////////////////////////////
     // CONSTRUCTOR
     ///////////////////////////////////////////////////////////
-    public InventoryItem(string sId, int iName, int iDesc, string sIcon, string sPower, SpecialPowerBase.Type activation, float iPrice, bool bSingleUse, string sStoreIcon)
-        : base(sId, iName, iDesc, sIcon, iPrice, sStoreIcon, false)
+    public InventoryItem(string sId, int iName, int iDesc, string sIcon, string sPower, SpecialPowerBase.Type activation, float fPrice, bool bSingleUse, string sStoreIcon)
+        : base(sId, iName, iDesc, sIcon, fPrice, sStoreIcon, false)
     {
         m_sPowerName = sPower;
         m_activation = activation;

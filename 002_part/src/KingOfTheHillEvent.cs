@@ -15,7 +15,7 @@ public class KingOfTheHillEvent : Activatable
     public string m_sCrateName = "Items/Arena/KOTHCrate";
     public bool m_bSnapToGround = true;
     
-    private float m_iUV_X_OffsetActive = 0.5f;
+    private float m_fUV_X_OffsetActive = 0.5f;
     public float m_fDrawSize = 1.5f;
     public string m_sIconName = "mfv_logo.jpg";
 
@@ -25,7 +25,7 @@ public class KingOfTheHillEvent : Activatable
     protected Renderer m_myRenderer = null;
     protected bool m_bIsAwake = false;
 
-    float m_iUV_X_Offset;
+    float m_fUV_X_Offset;
     Material m_material = null;
     private Queue<GameObject> m_targets;
     protected string m_sInstanceId;
@@ -113,7 +113,7 @@ public class KingOfTheHillEvent : Activatable
         if (m_material)
         {
             Vector2 UVOffset = m_material.mainTextureOffset;
-            UVOffset.x = m_iUV_X_OffsetActive;
+            UVOffset.x = m_fUV_X_OffsetActive;
             m_material.mainTextureOffset = UVOffset;
         }
 
@@ -180,7 +180,7 @@ public class KingOfTheHillEvent : Activatable
         if (m_material)
         {
             Vector2 UVOffset = m_material.mainTextureOffset;
-            UVOffset.x = m_iUV_X_Offset;
+            UVOffset.x = m_fUV_X_Offset;
             m_material.mainTextureOffset = UVOffset;
         }
 

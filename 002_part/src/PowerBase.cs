@@ -348,8 +348,8 @@ public class PowerBase : MonoBehaviour
 		return iDamage - m_iInDamageMod;
 	}
 
-	public void AdjustSpeed(ref float iValue) {
-		iValue += m_iSpeedMod;
+	public void AdjustSpeed(ref float fValue) {
+		fValue += m_iSpeedMod;
 	}
 
 	public virtual void AdjustAttack(ref int iValue, Ranges range) {

@@ -70,23 +70,23 @@ public static class StatTracker
 	/// Only spaces are replaced in the URL; the product id is not escaped, so an id with &amp; or #
 	/// would break the query string.
 	/// </summary>
-	public static void ReportHardCurrencyPurchase(string iProductId, int iQuantity, int iStoreLocation = MAIN_MENU_STORE)
+	public static void ReportHardCurrencyPurchase(string sProductId, int iQuantity, int iStoreLocation = MAIN_MENU_STORE)
 	{
 		int iPlayerId = PlayerIdentifier.GetMyIdentifier();
 
-		string sURL = HostName + "ReportHardCurrencyPurchase.php?playerid=" + iPlayerId + "&productid=" + iProductId + "&quantity=" + iQuantity + "&store=" + iStoreLocation + "&universe=" + Utils.CurrentProperty.ToString();
+		string sURL = HostName + "ReportHardCurrencyPurchase.php?playerid=" + iPlayerId + "&productid=" + sProductId + "&quantity=" + iQuantity + "&store=" + iStoreLocation + "&universe=" + Utils.CurrentProperty.ToString();
 		sURL = sURL.Replace(" ", "_");
 		WWW www = new WWW(sURL);
 		StatDummy.StartRequest(www);
 	}
 
 	//reports monetization purchase failure on the stat server
-	public static void ReportHardCurrencyPurchaseFailure(string iProductId, int iQuantity , string sErrorMsg, int iStoreLocation = MAIN_MENU_STORE)
+	public static void ReportHardCurrencyPurchaseFailure(string sProductId, int iQuantity , string sErrorMsg, int iStoreLocation = MAIN_MENU_STORE)
 	{
 		int iPlayerId = PlayerIdentifier.GetMyIdentifier();
 		// Only the error message is escaped, and the whole URL then has its spaces turned into
 		// underscores.
-		string sURL = HostName + "ReportHardCurrencyPurchaseFailure.php?playerid=" + iPlayerId + "&productid=" + iProductId + "&quantity=" + iQuantity + "&errormsg=" + WWW.EscapeURL(sErrorMsg) + "&store=" + iStoreLocation + "&universe=" + Utils.CurrentProperty.ToString();
+		string sURL = HostName + "ReportHardCurrencyPurchaseFailure.php?playerid=" + iPlayerId + "&productid=" + sProductId + "&quantity=" + iQuantity + "&errormsg=" + WWW.EscapeURL(sErrorMsg) + "&store=" + iStoreLocation + "&universe=" + Utils.CurrentProperty.ToString();
 		sURL = sURL.Replace(" ", "_");
 		WWW www = new WWW(sURL);
 		StatDummy.StartRequest(www);

@@ -10,7 +10,7 @@ public class StoreItemDetails
 	protected LocalizedString m_sName;
 	protected LocalizedString m_sDescription;
 	protected string m_sIcon;
-	protected float m_iPrice;
+	protected float m_fPrice;
 	protected string m_sStoreIcon;
 	protected StoreProduct m_product;
 	protected string m_displayPrice;
@@ -25,10 +25,10 @@ public class StoreItemDetails
 	{
 	}
 
-	public StoreItemDetails(string sId, int iName, int iDesc, string sIcon, float iPrice, string sStoreIcon, bool bReal = false)
+	public StoreItemDetails(string sId, int iName, int iDesc, string sIcon, float fPrice, string sStoreIcon, bool bReal = false)
 	{
 		m_sId = sId;
-		m_iPrice = iPrice;
+		m_fPrice = fPrice;
 		m_sIcon = sIcon;
 		m_sStoreIcon = sStoreIcon;
 
@@ -47,7 +47,7 @@ public class StoreItemDetails
 		m_sId = xml.GetValue("@id");
 		m_sName = Localizer.GetString("inventory",int.Parse(xml.GetValue("name>0>_text")));
 		m_sDescription = Localizer.GetString("inventory",int.Parse(xml.GetValue("desc>0>_text")));
-		m_iPrice = float.Parse(xml.GetValue("price>0>_text"));
+		m_fPrice = float.Parse(xml.GetValue("price>0>_text"));
 		m_sIcon = xml.GetValue("gameicon>0>_text");
 		m_sStoreIcon = xml.GetValue("storeicon>0>_text");
 	}
@@ -57,7 +57,7 @@ public class StoreItemDetails
 		m_sId = xml.GetValue("@id");
 		m_sName = Localizer.GetString("inventory",int.Parse(xml.GetValue("name>0>_text")));
 		m_sDescription = Localizer.GetString("inventory",int.Parse(xml.GetValue("desc>0>_text")));
-		m_iPrice = float.Parse(xml.GetValue("price>0>_text"));
+		m_fPrice = float.Parse(xml.GetValue("price>0>_text"));
 		m_sIcon = xml.GetValue("gameicon>0>_text");
 		m_sStoreIcon = xml.GetValue("storeicon>0>_text");
 		// Reset to false; it only becomes true again once a Product is assigned.
@@ -119,9 +119,9 @@ public class StoreItemDetails
 		{
 			if (m_product != null)
 			{
-				return m_iPrice;
+				return m_fPrice;
 			}
-			return m_iPrice;
+			return m_fPrice;
 		}
 	}
 
@@ -133,7 +133,7 @@ public class StoreItemDetails
 			{
 				return m_product.price;
 			}
-			return m_iPrice.ToString();
+			return m_fPrice.ToString();
 		}
 	}
 

@@ -13,8 +13,8 @@ public class StoreItemPersistant : StoreItemDetails
     {
     }
 
-	public StoreItemPersistant(string sId, int iName, int iDesc, string sIcon, float iPrice, string sStoreIcon, bool bReal = false)
-		:base(sId, iName, iDesc, sIcon, iPrice, sStoreIcon, bReal)
+	public StoreItemPersistant(string sId, int iName, int iDesc, string sIcon, float fPrice, string sStoreIcon, bool bReal = false)
+		:base(sId, iName, iDesc, sIcon, fPrice, sStoreIcon, bReal)
 	{
 	}
 

@@ -57,7 +57,7 @@ public sealed class friendly_ai : AI_Base
 			}
 		}
 		this.m_qTargetRotation = Quaternion.identity;
-		this.m_iNextAICheck += 3f;
+		this.m_fNextAICheck += 3f;
 	}
 	
 	private void Awake()
