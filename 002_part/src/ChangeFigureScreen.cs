@@ -743,7 +743,7 @@ public class ChangeFigureScreen : PauseScreen
 
 					StatTracker.ReportSoftCurrencyPurchase(item.GetStoreItem().Name, 
 					                                       iPrice, 
-					                                       3, 
+					                                       StatTracker.CHANGE_FIG_SCREEN, 
 					                                       bDiscount);
 
 					// fancy version to make it look like it's working

@@ -615,7 +615,7 @@ public class ConfigureUnit : MenuScreen {
                 bool first_time;
 
                 amount = 1;
-                kind = 3;
+                kind = StatTracker.CHANGE_FIG_SCREEN;
                 first_time = true;
 
                 StatTracker.ReportSoftCurrencyPurchase(unit.GetStoreItem().Name, amount, kind, first_time);				

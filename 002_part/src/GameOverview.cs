@@ -542,7 +542,7 @@ public class GameOverview : MenuScreen
 
         Menu.PlayMenuButtonSound();
 
-		StatTracker.ReportSoftCurrencyPurchase(m_selectedItem.StoreItem.Name, 1, 7, true);
+		StatTracker.ReportSoftCurrencyPurchase(m_selectedItem.StoreItem.Name, 1, StatTracker.GAME_OVERVIEW, true);
  
 		m_playButton.collider.enabled = true;
 		m_playButton.GetComponentInChildren<UISprite>().color = Color.white;

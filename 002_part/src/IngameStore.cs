@@ -219,7 +219,7 @@ public class IngameStore : PauseScreen
 				m_errorMessage.text = "You have successfully bought " + item.Name;
 				OpenError();
 				
-				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, 1, false);
+				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, StatTracker.INGAME_STORE, false);
 				StoreObj.SendData(m_fullDetails.Item.Id, 1, true);
 			}
 			
@@ -253,7 +253,7 @@ public class IngameStore : PauseScreen
 		m_errorMessage.text = "You have successfully bought " + details.Icon + " tokens.";
 		OpenError();
 		
-		StatTracker.ReportHardCurrencyPurchase(details.Id, 1, 1);
+		StatTracker.ReportHardCurrencyPurchase(details.Id, 1, StatTracker.INGAME_STORE);
 		StoreObj.SendData(details.Id, 1, true);
 	}
 	private void OnPurchaseFailure (string errorMsg)
@@ -261,7 +261,7 @@ public class IngameStore : PauseScreen
 		m_errorMessage.text = errorMsg;
 		OpenError();
 		
-		StatTracker.ReportHardCurrencyPurchaseFailure(m_iapAttempt.Id, 1, errorMsg, 1);
+		StatTracker.ReportHardCurrencyPurchaseFailure(m_iapAttempt.Id, 1, errorMsg, StatTracker.INGAME_STORE);
 	}
 	
 	//=========================================================================

@@ -163,6 +163,6 @@ public class MultiscrollStore : MenuScreen {
 		m_selectedItem.Save(true);
 
 		m_fullDetailItem.Item = m_selectedItem;
-		StatTracker.ReportSoftCurrencyPurchase(m_selectedItem.Name,1,8); 
+		StatTracker.ReportSoftCurrencyPurchase(m_selectedItem.Name,1,StatTracker.MULTISCROLL_STORE); 
 	}
 }

@@ -407,7 +407,7 @@ public class StoreScreen : MenuScreen
 				CurrencyManager.ChangeSoftMoney((int)item.Price * -1);
 				UpdateMoney();
 				
-				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, 2, false);
+				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, StatTracker.MAIN_MENU_STORE, false);
 			break;
 			
 			case Page.FIGURES:
@@ -427,7 +427,7 @@ public class StoreScreen : MenuScreen
 				CurrencyManager.ChangeSoftMoney((int)item.Price * -1);
 				UpdateMoney();
 				
-				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, 2, false);
+				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, StatTracker.MAIN_MENU_STORE, false);
 			break;
 			
 			case Page.MAPS:
@@ -447,7 +447,7 @@ public class StoreScreen : MenuScreen
 				CurrencyManager.ChangeSoftMoney((int)item.Price * -1);
 				UpdateMoney();
 				
-				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, 2, false);
+				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, StatTracker.MAIN_MENU_STORE, false);
 			break;
 			
 			case Page.POWERUPS:
@@ -474,7 +474,7 @@ public class StoreScreen : MenuScreen
 				m_errorMessage.text = "You have successfully bought " + item.Name;
 				OpenError();
 				
-				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, 2, false);
+				StatTracker.ReportSoftCurrencyPurchase(item.Id, 1, StatTracker.MAIN_MENU_STORE, false);
 			break;
 			
 			case Page.TOKENS:
@@ -488,7 +488,7 @@ public class StoreScreen : MenuScreen
 				OpenError();
 				m_bSessionBuyIAP = true;
 				
-				StatTracker.ReportHardCurrencyPurchase(item.Id, 1, 2);
+				StatTracker.ReportHardCurrencyPurchase(item.Id, 1, StatTracker.MAIN_MENU_STORE);
 			break;
 		}
 	}
@@ -503,7 +503,7 @@ public class StoreScreen : MenuScreen
 		m_errorMessage.text = errorMsg;
 		OpenError();
 		
-		StatTracker.ReportHardCurrencyPurchaseFailure(m_iapAttempt.Id, 1, errorMsg, 2);
+		StatTracker.ReportHardCurrencyPurchaseFailure(m_iapAttempt.Id, 1, errorMsg, StatTracker.MAIN_MENU_STORE);
 	}
 	
 	protected void OnProductRequestComplete()
