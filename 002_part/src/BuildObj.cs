@@ -171,9 +171,9 @@ public class BuildObj : Objective {
             return;
         }
 
-        CharDef def = GetCharacter(data[0]);
+        CharDef def = GetCharacter(data[DATA_CHARACTER]);
         // The slot must be 0 to 2, or the array index throws.
-        def.BuildsUsed[int.Parse(data[1])] = true;
+        def.BuildsUsed[int.Parse(data[DATA_BUILD])] = true;
     }
 
     /// <summary>

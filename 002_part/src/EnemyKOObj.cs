@@ -45,7 +45,7 @@ public class EnemyKOObj : CountObjective {
     {
         base.SetParameters(data);
 
-        m_iGoal = int.Parse(data.GenericData[0]);
+        m_iGoal = int.Parse(data.GenericData[PARAM_GOAL]);
 
         if (data.Type == ObjectiveType.Total_Quick_Minion_KO)
         {

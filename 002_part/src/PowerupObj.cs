@@ -28,7 +28,7 @@ public class PowerupObj : CountObjective
         }
 
         // goal
-        m_iGoal = Int32.Parse(data.GenericData[0]);
+        m_iGoal = Int32.Parse(data.GenericData[PARAM_GOAL]);
     }
 
     /// <summary> Updates objectives data with event data </summary>

@@ -120,7 +120,7 @@ public class VillainPackObj : Objective
         string sBoss = m_state.PlayerInfo.Prefab;
         // The name compared is the current player's prefab, not the name in the event data, so a
         // Single objective only counts while playing as its first hero.
-        if (Parameters.Type == ObjectiveType.Villain_Pack_Single && sBoss != Parameters[0])
+        if (Parameters.Type == ObjectiveType.Villain_Pack_Single && sBoss != Parameters[PARAM_HERO1])
             return;
 
         // one of the trio has bit the dust
@@ -128,11 +128,11 @@ public class VillainPackObj : Objective
         {
             // Trio sets the flag of whichever listed hero matches; a prefab matching none leaves
             // the flags unchanged.
-            if (sBoss == Parameters[0])
+            if (sBoss == Parameters[PARAM_HERO1])
                 m_heroDefeats[0] = true;
-            else if (sBoss == Parameters[1])
+            else if (sBoss == Parameters[PARAM_HERO2])
                 m_heroDefeats[1] = true;
-            else if (sBoss == Parameters[2])
+            else if (sBoss == Parameters[PARAM_HERO3])
                 m_heroDefeats[2] = true;
         }
 
@@ -160,10 +160,10 @@ public class VillainPackObj : Objective
     static public void InitializeInspectorData(ObjectiveDesc objective)
     {
         objective.GenericData = new string[5];
-        objective[0] = string.Empty;
-        objective[1] = string.Empty;
-        objective[2] = string.Empty;
-        objective[4] = string.Empty;
+        objective[PARAM_HERO1] = string.Empty;
+        objective[PARAM_HERO2] = string.Empty;
+        objective[PARAM_HERO3] = string.Empty;
+        objective[PARAM_SURVIVAL] = string.Empty;
         // Slot 3 holds difficulty and defaults to Any; the hero slots and the survival map slot
         // start empty.
         objective[PARAM_DIFFICULTY] = Difficulty.Any.ToString();
@@ -176,7 +176,7 @@ public class VillainPackObj : Objective
         ObjectiveData data = new ObjectiveData();
         data.Type = typeof(VillainPackObj);
         data.GenericData = new string[1];
-        data.GenericData[0] = sBoss;
+        data.GenericData[DATA_BOSS] = sBoss;
         Objective.SendToManager(data);
         return data;
     }
