@@ -395,7 +395,7 @@ public class TrapManager : UnityEngine.MonoBehaviour
     private bool IsTrapAtLoc(Vector3 vLoc)
     {
         // Set this to what ever trap layers you need
-        int iLayerMask = (1<<9) | (1<<10);
+        int iLayerMask = (1 << (int)Layers.PLAYER) | (1 << (int)Layers.ENEMY);
         iLayerMask = ~iLayerMask;
         
         return Utils.IsTileOccupied(vLoc, iLayerMask);
