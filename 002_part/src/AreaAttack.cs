@@ -21,7 +21,7 @@ public class AreaAttack : SpecialPowerBase {
 		PlayActivationEffects(attackerBase);
 		
 		// Each unit of AOE range gives 2.5 world units of radius; range 1 gives a 2.5-unit sphere.
-		float fStrikeRadius = m_iAOERange*2.5f;
+		float fStrikeRadius = m_iAOERange*Utils.TILE_SIZE;
 		
 		AttackResult resultAttack = AttackResult.MISS;
 		

@@ -271,7 +271,7 @@ public sealed class player_ai : AI_Base
             if (fbTarget != null && fbTarget.PlayerAttackable()) {
                 if (fbTarget != this) {
                     Vector3 fbDiff = vMoveTarget - fbTarget.GetPosition();
-                    if (fbDiff.sqrMagnitude > (2.5f*2.5f)) {
+                    if (fbDiff.sqrMagnitude > (Utils.TILE_SIZE*Utils.TILE_SIZE)) {
                         fbTarget = null;
                     }
                 } else {
@@ -939,7 +939,7 @@ public sealed class player_ai : AI_Base
                     FigureBase fbFigure = GetFigureBaseOccupyingPosition(vPosition);
                     // Hmmmm I don't want to select the hero?
                     if (fbFigure && fbFigure.IsHero() == false) {
-                        if ((vTarget - fbFigure.GetPosition()).sqrMagnitude < (2.5f*2.5f)) {
+                        if ((vTarget - fbFigure.GetPosition()).sqrMagnitude < (Utils.TILE_SIZE*Utils.TILE_SIZE)) {
                             fbBestMatch = fbFigure;
                             vDiff = vDiffChecker;
                         } else {
