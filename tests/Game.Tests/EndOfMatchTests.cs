@@ -37,7 +37,7 @@ public class EndOfMatchTests : GameTest
 		int iScore = arena.GetTotalScore();
 		int iGlory = ScoreManager.GetGloryFromScore(iScore);
 		Assert.Equal("VICTORY!", over.m_conditionLabel.text);
-		Assert.True(iScore >= (2 * 10 + 50) * 2.8f);
+		Assert.True(iScore >= (2 * ScoreManager.MINION_POINT_VAL + ScoreManager.BOSS_POINT_VAL) * ScoreManager.VETERAN_MULTIPLIER);
 		Assert.Equal(iScore.ToString(), over.m_totalScore.text);
 		Assert.Equal(new[] { "2", "1" }, new[] { over.m_minionKOCount.text, over.m_bossKOCount.text });
 		Assert.True(iGlory > 0);
@@ -61,7 +61,7 @@ public class EndOfMatchTests : GameTest
 	[Fact]
 	public void TheHighScoreTableKeepsTheTenBestAndBossProgressOnlyRises()
 	{
-		for (int i = 1; i <= 10; i++)
+		for (int i = 1; i <= ScoreManager.HIGH_SCORE_COUNT; i++)
 			Assert.Equal(0, ScoreManager.NewScore("Map", SURVIVAL, "VillainPacks/P", i * 100, 1, i, -1));
 		Assert.Equal(6, ScoreManager.NewScore("Other Map", SURVIVAL, "VillainPacks/P", 450, 3, 42, 7, "Ann"));
 		Assert.Equal(-1, ScoreManager.NewScore("Map", SURVIVAL, "VillainPacks/P", 150, 2, 1, -1));
