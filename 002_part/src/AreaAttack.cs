@@ -56,8 +56,8 @@ public class AreaAttack : SpecialPowerBase {
 	}
 
 	private AttackResult AttemptAreaAttack(GameObject goAttacker, GameObject goTarget) {
-		FigureBase attackerBase = goAttacker.GetComponent<FigureBase>() as FigureBase;
-		FigureBase targetBase = goTarget.GetComponent<FigureBase>() as FigureBase;
+		FigureBase attackerBase = goAttacker.GetComponent<FigureBase>();
+		FigureBase targetBase = goTarget.GetComponent<FigureBase>();
 		int iDistFromTargetToSource = Utils.GridDistanceBetween(goAttacker.transform.position, goTarget.transform.position);
 		
 		// Farther than melee reach counts as ranged and goes through range and LOS checks;

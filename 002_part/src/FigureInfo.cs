@@ -135,10 +135,10 @@ public class FigureInfo
     {
         get
         {
-            GameObject obj = Resources.Load<GameObject>("Figures/Heroes/" + m_sPrefabName) as GameObject;
+            GameObject obj = Resources.Load<GameObject>("Figures/Heroes/" + m_sPrefabName);
             if (obj == null)
             {
-                obj = Resources.Load<GameObject>("Figures/Allies/" + m_sPrefabName + "_ally") as GameObject;
+                obj = Resources.Load<GameObject>("Figures/Allies/" + m_sPrefabName + "_ally");
             }
 
             if (obj == null)

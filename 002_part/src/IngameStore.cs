@@ -303,7 +303,7 @@ public class IngameStore : PauseScreen
 		{
 			InventoryItem item = (InventoryItem)m_fullDetails.Item;
 			
-			GameState state = (GameState)GameObject.FindObjectOfType(typeof(GameState)) as GameState;
+			GameState state = GameObject.FindObjectOfType(typeof(GameState)) as GameState;
 			state.AddInventory (item);
 			
 			if (m_bUpdateViewCount)

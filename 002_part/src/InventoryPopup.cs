@@ -218,10 +218,10 @@ public class InventoryPopup : MonoBehaviour
 	{
 		// Colour order matters: the count sets red or white first, then an active non-passive item
 		// overrides it with green.
-		SetItemCount(((Component)popupItem).gameObject, popupItem.Item.Charges);
+		SetItemCount(popupItem.gameObject, popupItem.Item.Charges);
 		if (popupItem.Item.Activation != SpecialPowerBase.Type.PASSIVE)
 		{
-			SetActive(((Component)popupItem).gameObject, popupItem.IsActive);
+			SetActive(popupItem.gameObject, popupItem.IsActive);
 		}
 	}
 

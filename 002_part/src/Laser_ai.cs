@@ -163,7 +163,7 @@ public sealed class Laser_ai : Projectile_ai
 			Debug.Log("AdjustSpeed: "+m_fSpeed);
 		if(m_AttackerFigureBase == null)
 		{
-			m_AttackerFigureBase = m_goAttacker.GetComponent<FigureBase>() as FigureBase;
+			m_AttackerFigureBase = m_goAttacker.GetComponent<FigureBase>();
 		}	
 		
 		m_vecEndPos = m_MyTransform.position;

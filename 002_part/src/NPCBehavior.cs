@@ -70,7 +70,7 @@ public class NPCBehavior : MonoBehaviour
   	// small offset.
   	healthBar.Set(tempVector.x - 50, Screen.height - tempVector.y - num, 100, 10);
   	
-  	float healthPercentage = (((float)(currentClick)) / ((float)(maxClicks)));
+  	float healthPercentage = (float)currentClick / maxClicks;
   	
   	GUI.BeginGroup(healthBar);
   	GUI.DrawTexture(new Rect(0, 0, healthBar.width, healthBar.height), healthBarBG, ScaleMode.StretchToFill);

@@ -90,7 +90,7 @@ public class ReviveItem : SpecialPowerBase
 		}
 		else
 		{
-			Object deadMan = (Object) Resources.Load("Figures/Allies/Deadman");
+			Object deadMan = Resources.Load("Figures/Allies/Deadman");
 			if (deadMan == null)
 			{
 				CallRevive();

@@ -54,7 +54,7 @@ public class StoreInventory {
         {
             iIndex = m_items.Count - 1;
         }
-        return (InventoryItem) m_items[iIndex];
+        return m_items[iIndex];
     }
 
     /// <summary>

@@ -844,7 +844,7 @@ public sealed class player_ai : AI_Base
         Vector3 vTargetPos = GetTileCenterPosition(vNewTargetLocation);
         // The marker is added only when the destination was set and the tile center is not
         // occupied by this hero itself.
-        bool bTargetOccupied = (GetFigureBaseOccupyingPosition(vTargetPos) != (FigureBase)this);
+        bool bTargetOccupied = (GetFigureBaseOccupyingPosition(vTargetPos) != this);
         if (SetDestinationIfAvailable(vTargetPos) && bTargetOccupied) {
             AddMovementMarker(vTargetPos, vNormal, bOutsideOfNavMesh);
         } else {
@@ -948,7 +948,7 @@ public sealed class player_ai : AI_Base
                             }
                         }
                     } else {
-                        if (m_debug && fbFigure != (FigureBase)this) {
+                        if (m_debug && fbFigure != this) {
                             Debug.Log (" fbTarget is null or is a Hero " + (fbFigure ? fbFigure.transform.name : "null") + ": " + vPosition.x + ", " + vPosition.z);
                         }
                     }
