@@ -16,7 +16,7 @@ namespace UnityEngine
 		string m_sError;
 		byte[] m_Bytes = new byte[0];
 
-		public WWW(string url) : this(url, (byte[])null, null) { }
+		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;

@@ -182,7 +182,7 @@ public class FigureChoiceTests : GameTest
 		OpenEditMain();
 		FigureManager figures = FigureManager.Instance;
 		Tile("Batman").SendMessage("OnClick");
-		Built.Find<ConfigureUnit>().SendMessage("SelectBuild2", (GameObject)null);
+		Built.Find<ConfigureUnit>().SendMessage("SelectBuild2", null);
 		Built.Find<ConfigureUnit>().Next();
 		EngineHost.RunFrames(60);
 

@@ -174,7 +174,7 @@ public class IngameTests : GameTest
 		EngineHost.RunFrame();
 		MainPauseScreen pause = Find<MainPauseScreen>();
 
-		pause.SendMessage(sButton, (GameObject)null);
+		pause.SendMessage(sButton, null);
 		Assert.True(pause.transform.Find(sWarning).gameObject.activeSelf);
 		pause.SendMessage(sConfirm);
 		Assert.Equal("LoadScreen", Application.loadedLevelName);
