@@ -738,13 +738,10 @@ public class ChangeFigureScreen : PauseScreen
 					// Hook up the figure info
 					FigureManager.Instance.SelectEditByInfo(item.Unit, false);
 
-					int iPrice = 1;
-					bool bDiscount = true;
-
 					StatTracker.ReportSoftCurrencyPurchase(item.GetStoreItem().Name, 
-					                                       iPrice, 
+					                                       1, 
 					                                       StatTracker.CHANGE_FIG_SCREEN, 
-					                                       bDiscount);
+					                                       true);
 
 					// fancy version to make it look like it's working
 					if (m_bMainFigure)

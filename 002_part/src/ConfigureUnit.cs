@@ -610,15 +610,7 @@ public class ConfigureUnit : MenuScreen {
 
 
                 // New Currency Manager.
-                int amount;
-                int kind;
-                bool first_time;
-
-                amount = 1;
-                kind = StatTracker.CHANGE_FIG_SCREEN;
-                first_time = true;
-
-                StatTracker.ReportSoftCurrencyPurchase(unit.GetStoreItem().Name, amount, kind, first_time);				
+                StatTracker.ReportSoftCurrencyPurchase(unit.GetStoreItem().Name, 1, StatTracker.CHANGE_FIG_SCREEN, true);				
 				
 				UICheckbox check = unit.GetComponent<UICheckbox>();
 				check.isChecked = true;

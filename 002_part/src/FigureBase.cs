@@ -130,8 +130,7 @@ public class FigureBase : MonoBehaviour
 		}
 		GetBuffManager();
 
-		int iMax = MaxClickIndex();
-		m_iCurrentClick = Mathf.Clamp(m_iStartingClick, 0, iMax - 1);
+		m_iCurrentClick = Mathf.Clamp(m_iStartingClick, 0, MaxClickIndex() - 1);
 		// A click HP copied in before Start (GameState.ReplaceUnit) is kept.
 		if (m_iCurrentClickHp <= 0 || m_iCurrentClickHp > PermClickHp)
 		{
