@@ -21,7 +21,7 @@ public class AreaAttack : SpecialPowerBase {
 		PlayActivationEffects(attackerBase);
 		
 		// Each unit of AOE range gives 2.5 world units of radius; range 1 gives a 2.5-unit sphere.
-		float fStrikeRadius = m_iAOERange*2.5f;
+		float fStrikeRadius = m_iAOERange*Utils.TILE_SIZE;
 		
 		AttackResult resultAttack = AttackResult.MISS;
 		
@@ -56,8 +56,8 @@ public class AreaAttack : SpecialPowerBase {
 	}
 
 	private AttackResult AttemptAreaAttack(GameObject goAttacker, GameObject goTarget) {
-		FigureBase attackerBase = goAttacker.GetComponent<FigureBase>() as FigureBase;
-		FigureBase targetBase = goTarget.GetComponent<FigureBase>() as FigureBase;
+		FigureBase attackerBase = goAttacker.GetComponent<FigureBase>();
+		FigureBase targetBase = goTarget.GetComponent<FigureBase>();
 		int iDistFromTargetToSource = Utils.GridDistanceBetween(goAttacker.transform.position, goTarget.transform.position);
 		
 		// Farther than melee reach counts as ranged and goes through range and LOS checks;

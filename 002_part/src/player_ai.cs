@@ -271,7 +271,7 @@ public sealed class player_ai : AI_Base
             if (fbTarget != null && fbTarget.PlayerAttackable()) {
                 if (fbTarget != this) {
                     Vector3 fbDiff = vMoveTarget - fbTarget.GetPosition();
-                    if (fbDiff.sqrMagnitude > (2.5f*2.5f)) {
+                    if (fbDiff.sqrMagnitude > (Utils.TILE_SIZE*Utils.TILE_SIZE)) {
                         fbTarget = null;
                     }
                 } else {
@@ -844,7 +844,7 @@ public sealed class player_ai : AI_Base
         Vector3 vTargetPos = GetTileCenterPosition(vNewTargetLocation);
         // The marker is added only when the destination was set and the tile center is not
         // occupied by this hero itself.
-        bool bTargetOccupied = (GetFigureBaseOccupyingPosition(vTargetPos) != (FigureBase)this);
+        bool bTargetOccupied = (GetFigureBaseOccupyingPosition(vTargetPos) != this);
         if (SetDestinationIfAvailable(vTargetPos) && bTargetOccupied) {
             AddMovementMarker(vTargetPos, vNormal, bOutsideOfNavMesh);
         } else {
@@ -939,7 +939,7 @@ public sealed class player_ai : AI_Base
                     FigureBase fbFigure = GetFigureBaseOccupyingPosition(vPosition);
                     // Hmmmm I don't want to select the hero?
                     if (fbFigure && fbFigure.IsHero() == false) {
-                        if ((vTarget - fbFigure.GetPosition()).sqrMagnitude < (2.5f*2.5f)) {
+                        if ((vTarget - fbFigure.GetPosition()).sqrMagnitude < (Utils.TILE_SIZE*Utils.TILE_SIZE)) {
                             fbBestMatch = fbFigure;
                             vDiff = vDiffChecker;
                         } else {
@@ -948,7 +948,7 @@ public sealed class player_ai : AI_Base
                             }
                         }
                     } else {
-                        if (m_debug && fbFigure != (FigureBase)this) {
+                        if (m_debug && fbFigure != this) {
                             Debug.Log (" fbTarget is null or is a Hero " + (fbFigure ? fbFigure.transform.name : "null") + ": " + vPosition.x + ", " + vPosition.z);
                         }
                     }
