@@ -55,22 +55,7 @@ public class MineEvent : Activatable
             {    
                 // With no activator, takes units standing on the mine's own tile, since the range
                 // is 0.
-                GameObject[] targets = Utils.GetUnitsInTileRange(gameObject, 0);
-
-                if (targets != null)
-                {
-                    foreach (GameObject t in targets)
-                    {
-                        if (t)
-                        {
-                            m_targets.Enqueue(t);
-                            if (m_debug)
-                            {
-                                Debug.Log("MineEvent::FindTargets Found new target: " + t.name);
-                            }
-                        }
-                    }
-                }
+                EnqueueUnitsOnTile();
             }
             else
             {
@@ -79,20 +64,25 @@ public class MineEvent : Activatable
         }
         else
         {
-            // Takes every unit standing on the mine's own tile.
-            GameObject[] targets = Utils.GetUnitsInTileRange(gameObject, 0);
+            EnqueueUnitsOnTile();
+        }
+    }
 
-            if (targets != null)
+    // Takes every unit standing on the mine's own tile.
+    private void EnqueueUnitsOnTile()
+    {
+        GameObject[] targets = Utils.GetUnitsInTileRange(gameObject, 0);
+
+        if (targets != null)
+        {
+            foreach (GameObject t in targets)
             {
-                foreach (GameObject t in targets)
+                if (t)
                 {
-                    if (t)
+                    m_targets.Enqueue(t);
+                    if (m_debug)
                     {
-                        m_targets.Enqueue(t);
-                        if (m_debug)
-                        {
-                            Debug.Log("MineEvent::FindTargets Found new target: " + t.name);
-                        }
+                        Debug.Log("MineEvent::FindTargets Found new target: " + t.name);
                     }
                 }
             }
