@@ -143,26 +143,26 @@ public class ExplosionEvent : Activatable
             }
 
             PlayHitEffects(target);
+        }
 
-            //affect clickable objects
-            if (m_affected != null)
+        //affect clickable objects
+        if (m_affected != null)
+        {
+            float distance, x;
+            Vector3 direction;
+            foreach (GameObject o in m_affected)
             {
-                float distance, x;
-                Vector3 direction;
-                foreach (GameObject o in m_affected)
+                FigureBase affectedFigure = o.GetComponent<FigureBase>();
+                if (affectedFigure && !affectedFigure.IsDead())
                 {
-                    FigureBase affectedFigure = o.GetComponent<FigureBase>();
-                    if (affectedFigure && !affectedFigure.IsDead())
-                    {
-                        direction = o.transform.position - MyTransform.position;
-                        distance = direction.magnitude;
-                        direction.Normalize();
+                    direction = o.transform.position - MyTransform.position;
+                    distance = direction.magnitude;
+                    direction.Normalize();
 
-                        x = (distance / Utils.TILE_SIZE);
-                        if (x < 1) x = 1;
-                        affectedFigure.ApplyForce(direction * (m_iDamageAmount * 2 / x));
+                    x = (distance / Utils.TILE_SIZE);
+                    if (x < 1) x = 1;
+                    affectedFigure.ApplyForce(direction * (m_iDamageAmount * 2 / x));
 
-                    }
                 }
             }
         }

@@ -114,7 +114,7 @@ public class TrapTests : GameTest
 	}
 
 	// On a level, an explosion hurts the figures within its range (a hero and a thug 2.5 units off)
-	// and not one further off (a thug 5 units off).
+	// and not one further off (a thug 5 units off); clickables beyond its range are pushed.
 	[Fact]
 	public void AnExplosionHurtsTheFiguresInItsRangeOnly()
 	{
@@ -129,5 +129,19 @@ public class TrapTests : GameTest
 		bomb.m_effects = new EffectManager();
 		bomb.Activate();
 		Assert.Equal(new[] { 2, 2, 0 }, new[] { hero.CurrentClick(), near.CurrentClick(), far.CurrentClick() });
+
+		// A crate in the outer ring of a bomb with no figure in range is still pushed.
+		var crateObject = new GameObject("Crate") { tag = "ClickableObject" };
+		crateObject.transform.position = new Vector3(0, 0, -25);
+		Figures.Dress<object_ai>(crateObject, null);
+		crateObject.AddComponent<BoxCollider>();
+		Rigidbody body = crateObject.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		EngineHost.RunFrame();
+		ExplosionEvent lone = Add<ExplosionEvent>();
+		lone.transform.position = new Vector3(0, 0, -20);
+		lone.m_effects = new EffectManager();
+		lone.Activate();
+		Assert.False(body.isKinematic);
 	}
 }
