@@ -960,12 +960,12 @@ public class FigureManager : MonoBehaviour
         switch (m_editing)
         {
             case EditSlot.MAIN:
-                SelectFigure(m_figures[iId], m_mainContainer, false);
                 m_iMainFigureId = iId;
+                SelectFigure(m_figures[iId], m_mainContainer, false);
                 break;
             case EditSlot.ALLY:
-                SelectFigure(m_figures[iId], m_allyContainer, false);
                 m_iAllyFigureId = iId;
+                SelectFigure(m_figures[iId], m_allyContainer, false);
                 break;
             default:
                 break;

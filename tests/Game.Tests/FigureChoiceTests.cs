@@ -226,6 +226,12 @@ public class FigureChoiceTests : GameTest
 		Assert.Null(figures.AllyFigure);
 		figures.EditAlly();
 		figures.SelectEditByInfo(list[21], true);	// Catwoman
+		figures.EditMain();
+		figures.SelectEditById(7);	// Batman again, by index: Catwoman is from another universe
+		Assert.Null(figures.AllyFigure);
+		figures.SelectEditById(20);
+		figures.EditAlly();
+		figures.SelectEditByInfo(list[21], true);
 		figures.MainBase.SetBuildByIndex(2);
 		figures.AllyBase.SetBuildByIndex(1);
 		figures.EndEditing();
