@@ -68,6 +68,11 @@ public class SharingManager : MonoBehaviour
 	
 	private void OnDestroy()
 	{
+		Facebook.instance.OnOauthCallBack 	-= AuthorizationCallBack;
+		Twitter.instance.OnOauthCallBack 	-= AuthorizationCallBack;
+		
+		Facebook.instance.OnCallBack 		-= ResultCallBack;
+		Twitter.instance.OnCallBack 		-= ResultCallBack;
 	}
 	
 	protected void AuthorizationCallBack() 

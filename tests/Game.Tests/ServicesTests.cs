@@ -304,6 +304,23 @@ public class ServicesTests : GameTest, IDisposable
 			Assert.Empty(server.Sent("RecordUserFacebookInfo"));
 			Object.Destroy(screen.gameObject);
 			Program.Command("frames 1");
+
+			// After a reload, the next share is answered once, by the new scene's manager.
+			int iAnswers = 0;
+			SharingManager.ShareResponse counter = (bSuccess, platform) => iAnswers++;
+			SharingManager.OnShareResponse += counter;
+			try
+			{
+				Program.Command("load MainMenu");
+				Program.Command("frames 2");
+				SharingManager.FacebookShare("again");
+				Program.Command("frames 2");
+			}
+			finally
+			{
+				SharingManager.OnShareResponse -= counter;
+			}
+			Assert.Equal(1, iAnswers);
 		}
 	}
 
